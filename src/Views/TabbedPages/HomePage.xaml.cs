@@ -1,0 +1,274 @@
+using BasePage = WelnoLin.Views.Pages.Base.BasePage;
+using dotMorten.Xamarin.Forms;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Target.Models;
+using Target.ViewModels.GetProduct;
+using WelnoLin.DependencyServices;
+using WelnoLin.Languages;
+using WelnoLin.Models.ApiViewModel;
+using WelnoLin.Models.WelnoLin;
+using WelnoLin.Renderers;
+using WelnoLin.ViewModel;
+using WelnoLin.Views.CustomView;
+using WelnoLin.Views.Pages;
+using WelnoLin.Views.Pages.Base;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.CommunityToolkit.UI.Views.Options;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using WelnoLin.Services;
+using WelnoLin.Helpers;
+
+namespace WelnoLin.Views.TabbedPages
+{
+    // Learn more about making custom code visible in the Xamarin.Forms previewer
+    // by visiting https://aka.ms/xamarinforms-previewer
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HomePage : BasePage
+    {
+        HomePageViewModel ViewModel;
+        bool BackButton;        
+        public HomePage()
+        {
+            InitializeComponent();
+            
+            APIServices.CheckUpdate();            
+
+            HomePageViewModel.Instance= new HomePageViewModel();
+            ViewModel = HomePageViewModel.Instance;
+            BindingContext = ViewModel;
+
+            ViewModel.ContentChanged += ViewModel_ContentChanged;
+
+            if (WelnoLin.Helpers.Settings.IsGuest)
+            {
+                loginImage.IsVisible = true;
+               Anim();
+            }
+            else
+            {
+                loginImage.IsVisible = false;
+            }
+
+
+        }
+        private async void ViewModel_ContentChanged(object sender, System.EventArgs e)
+        {
+            await Task.Delay(100);
+            ScrollToAsync();
+        }
+        internal Animation Shake()
+        {
+            int offset = 7;
+            var shakeAnimation = new Animation();
+            shakeAnimation.WithConcurrent((f) => loginImage.TranslationX = f, loginImage.TranslationX + offset,
+                loginImage.TranslationX, Easing.Linear, 0, 0.1);
+            shakeAnimation.WithConcurrent((f) => loginImage.TranslationX = f, loginImage.TranslationX - offset,
+                loginImage.TranslationX, Easing.Linear, 0.1, 0.2);
+            shakeAnimation.WithConcurrent((f) => loginImage.TranslationX = f, loginImage.TranslationX + offset,
+                loginImage.TranslationX, Easing.Linear, 0.2, 0.3);
+            shakeAnimation.WithConcurrent((f) => loginImage.TranslationX = f, loginImage.TranslationX - offset,
+                loginImage.TranslationX, Easing.Linear, 0.3, 0.4);
+            shakeAnimation.WithConcurrent((f) => loginImage.TranslationX = f, loginImage.TranslationX + offset,
+                loginImage.TranslationX, Easing.Linear, 0.4, 0.5);
+            shakeAnimation.WithConcurrent((f) => loginImage.TranslationX = f, loginImage.TranslationX - offset,
+                loginImage.TranslationX, Easing.Linear, 0.5, 0.6);
+            shakeAnimation.WithConcurrent((f) => loginImage.TranslationX = f, loginImage.TranslationX + offset,
+                loginImage.TranslationX, Easing.Linear, 0.6, 0.7);
+            shakeAnimation.WithConcurrent((f) => loginImage.TranslationX = f, loginImage.TranslationX - offset,
+                loginImage.TranslationX, Easing.Linear, 0.7, 0.8);
+            return shakeAnimation;
+        }
+
+        private void GetCountriesFromFile()
+        {
+            ViewModel.SearchList = new System.Collections.ObjectModel.ObservableCollection<string>(JsonConvert.DeserializeObject<List<string>>(Preferences.Get("SearchList", JsonConvert.SerializeObject(new List<string>()))));
+        }
+        private void SearchEntry_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs e)
+        {
+            AutoSuggestBox autoSuggestBox = (AutoSuggestBox)sender;
+            autoSuggestBox.ItemsSource = GetSuggestions(autoSuggestBox.Text);
+
+        }
+
+
+        List<string> GetSuggestions(string input)
+        {
+            if (!string.IsNullOrWhiteSpace(input))
+                return ViewModel.SearchList.Where(c => c.StartsWith(input, StringComparison.InvariantCultureIgnoreCase)).ToList();
+            return null;
+        }
+        private void SearchEntry_QuerySubmitted(object sender, AutoSuggestBoxQuerySubmittedEventArgs e)
+        {
+            ViewModel.SearchCommand.Execute(null);
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            if (!BackButton)
+            {
+                if (Device.RuntimePlatform == "Android")
+                {
+                    DependencyService.Get<Toast>().Show(AppResources.CloseTost);
+                }
+                else
+                {
+                    this.DisplayToastAsync(new ToastOptions
+                    {
+                        IsRtl = Helpers.Settings.SelectLanguage == "ar" ? true : false,
+                        Duration = TimeSpan.FromSeconds(3),
+                        MessageOptions = new MessageOptions
+                        {
+                            Message = AppResources.CloseTost,
+                        }
+                    });
+                }
+                BackButtonTimer();
+                BackButton = true;
+                return true;
+            }
+            else
+            {
+                return false;
+            }
+        }
+        private async Task BackButtonTimer()
+        {
+            await System.Threading.Tasks.Task.Delay(2000);
+            BackButton = false;
+        }
+
+        async void ProductDetailClick(object sender, EventArgs e)
+        {
+            var item = sender as PancakeView;
+            if (item is null)
+                return;
+
+            var Command = item.BindingContext as GetProduct;
+            if (Command is null)
+                return;
+            if (Command.isAvailable == true)
+
+                await Navigation.PushModalAsync(new ProductDetail(Command));
+        }
+
+        async void ClickCategory(object sender, EventArgs e)
+        {
+            var item = sender as PancakeView;
+            if (item is null)
+                return;
+
+            var Command = item.BindingContext as Category;
+            if (Command is null)
+                return;
+
+            if (Command.Categorys.Count == 1)
+            {
+                await Navigation.PushAsync(new FullProductsListPage(new SearchModel
+                {
+                    CategoryID = Command.Categorys[0].ID,
+                    KeyWords = new List<string>(),
+                    ProductCount = 20,
+                    ProductPage = 0,
+                }, Command.DisplayName,"",Command));
+            }
+            else
+            {
+                await Navigation.PushAsync(new CategoryListPage(Command));
+            }
+        }
+        async void VireAllTapped(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new ProductsListPage(ViewModel.BestSellProducts, AppResources.BestSeller));
+        }
+        private void DragGestureRecognizer_DropCompleted(object sender, DropCompletedEventArgs e)
+        {
+        }
+        private void DropBasketITem(object sender, DropEventArgs e)
+        {
+        }
+        private void DragGestureRecognizer_DragStarting(object sender, DragStartingEventArgs e)
+        {
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+        }
+
+        private async void ViewAllPreviousViewed(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new ProductsListPage(ViewModel.LastViews, AppResources.LastView));
+        }
+        private void BorderlessSearchBar_SearchButtonPressed(object sender, EventArgs e)
+        {
+        }
+
+        private async void FavViewAll(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new ProductsListPage(ViewModel.FavProducts, AppResources.MyFavorites));
+        }
+
+        void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+                var homePage = new HomeTabbedPage();
+                NavigationPage navigationPage = new NavigationPage(new MainPage());
+                NavigationPage.SetHasNavigationBar(navigationPage, false);
+                NavigationPage.SetHasNavigationBar(homePage, false);
+                Application.Current.MainPage = navigationPage;
+                Application.Current.MainPage.Navigation.PushModalAsync(new LoginPage());
+        }
+        async private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
+        {
+            var item = sender as Grid;
+            if (item is null)
+                return;
+
+            var Command = item.BindingContext as SliderModel;
+            if (Command is null)
+                return;
+
+            if (Command.Product != null)
+            {
+                await Navigation.PushAsync(new ProductDetail(Command.Product));
+            }
+
+            if (Command.Category != null)
+            {
+                await Navigation.PushAsync(new FullProductsListPage(new SearchModel
+                {
+                    CategoryID = Command.Category.ID,
+                    KeyWords = new List<string>(),
+                    ProductCount = 20,
+                    ProductPage = 0,
+                }, Command.Category.DisplayName,"",Command.Category));
+            }
+        }
+        public void ScrollToAsync()
+        {
+
+            CategoriesScrollView.ScrollToAsync(CategoriesScrollView.Content, ScrollToPosition.End, true);
+            PreviousViewedScrollView.ScrollToAsync(PreviousViewedScrollView.Content, ScrollToPosition.End, false);
+            MyFavoritesScrollView.ScrollToAsync(MyFavoritesScrollView.Content, ScrollToPosition.End, false);
+            BestSellerScrollView.ScrollToAsync(BestSellerScrollView.Content, ScrollToPosition.End, false);
+        }
+
+        private void CategoriesScrollView_DescendantAdded(object sender, ElementEventArgs e)
+        {
+        }
+
+        private void BestSeller_ItemAppearing(object sender, ItemVisibilityEventArgs e)
+        {
+        }
+
+        private void BasePage_Appearing_1(object sender, EventArgs e)
+        {
+        }
+    }
+}

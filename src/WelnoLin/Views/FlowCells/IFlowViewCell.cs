@@ -1,0 +1,10 @@
+using WelnoLin.Helpers;
+
+namespace WelnoLin.Views.FlowCells
+{
+    [Preserve(AllMembers = true)]
+    public interface IFlowViewCell
+    {
+        void OnTapped();
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using WelnoLin.Extension;
+using WelnoLin.Models;
+using WelnoLin.Views.ModalPages;
+using WelnoLin.ViewModel;
+using WelnoLin.Views.Pages.Base;
+using Xamarin.CommunityToolkit.UI.Views.Options;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace WelnoLin.Views.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MyAddress : BasePage
+    {
+        #region Private Members
+        bool _open = false;
+        #endregion
+        #region ViewModel
+        MyAddressPageViewModel ViewModel;
+        #endregion
+        #region End Pages
+        OrderDetails OrderDetails;
+        AddNewAddressPage AAPage;
+        #endregion
+        #region Outer Class
+        #endregion
+        public MyAddress()
+        {
+            InitializeComponent();
+            ViewModel = new MyAddressPageViewModel();
+            BindingContext = ViewModel;
+        }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ViewModel.Load();
+        }
+        #region Events
+        private void OpenDetailClick(object sender, EventArgs e)
+        {
+            if (!(sender is StackLayout _sender))
+                return;
+
+            if (!(_sender.BindingContext is ProductListModel _item))
+                return;
+            _item.VisibleItemDelete = _item.VisibleItemDelete == _open ? true : false;
+            _item.Rotate = _item.VisibleItemDelete == _open ? 0 : 90;
+
+        }
+        private async void ProductDetailClick(object sender, EventArgs e)
+        {
+            if (!(sender is StackLayout _sender))
+                return;
+
+            if (!(_sender.BindingContext is Target.Models.Order _item))
+                return;
+            OrderDetails = new OrderDetails(_item);
+            OrderDetails.Disappearing += OrderDetails_Disappearing;
+            await Navigation.PushAsync(OrderDetails);
+        }
+        private void OrderDetails_Disappearing(object sender, EventArgs e)
+        {
+
+        }
+        private async void SwipeItem_Invoked(object sender, EventArgs e)
+        {
+            if (!(sender is SwipeItem swipeItem))
+                return;
+
+            if (!(swipeItem.BindingContext is Target.Models.UserAddress item))
+                return;
+            await ViewModel.Delete(item);
+        }
+        private async void SwipeItem_Invoked_1(object sender, EventArgs e)
+        {
+            if (!(sender is SwipeItem swipeItem))
+                return;
+
+            if (!(swipeItem.BindingContext is Target.Models.UserAddress item))
+                return;
+            await ViewModel.SetPrimary(item);
+        }
+        #endregion
+        private void NavigationBarPartialView_AddButtonClick(object sender, EventArgs e)
+        {
+            AAPage = new AddNewAddressPage(ViewModel.Positions);
+            AAPage.Disappearing += AAPage_Disappearing;
+            Navigation.PushModalAsync(AAPage);
+        }
+
+        private void AAPage_Disappearing(object sender, EventArgs e)
+        {
+            if (AAPage.ViewModel.Address != null)
+            {
+                ViewModel.Addresses.Add(AAPage.ViewModel.Address);
+            }
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using WelnoLin.MarkupExtensions;
+using WelnoLin.Models;
+using WelnoLin.Processors;
+using WelnoLin.Renderers;
+using WelnoLin.Services.Interfaces;
+using WelnoLin.ViewControl;
+using WelnoLin.Views.Pages.Base;
+using WelnoLin.Views.Popup;
+using Xamanimation;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using GoogleDrdsAdms = WelnoLin.Analytics.GoogleAnalyticsImplementation;
+using FirebaseDrdsAdms = WelnoLin.Analytics.FirebaseAnalyticsImplementation;
+using GoogleADMS = WelnoLin.Services.Advertisment.GoogleServices;
+using MetaADMS = WelnoLin.Services.Advertisment.MetaServices;
+
+using WelnoLin.Config;
+namespace WelnoLin.Views.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ProductDetail : BasePage
+    {
+        public ProductDetail()
+        {
+            InitializeComponent();
+            #region ADS
+            GoogleADMS.GoogleBannerAds0001.Content = GoogleBannerAds0001;
+            GoogleBannerAds0001.Padding = new Thickness(0);
+            GoogleBannerAds0001.Margin = new Thickness(5,0,5,100);
+            GoogleADMS.GoogleBannerAds0004.Content = GoogleBannerAds0004;
+            GoogleBannerAds0004.Padding = new Thickness(0);
+            #endregion
+
+        }
+
+        private static DataTemplate CreateDetailRowTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var grid = new Grid { BackgroundColor = Color.Transparent };
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(50) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+
+                var titleLabel = new Label
+                {
+                    Margin = new Thickness(0),
+                    Padding = new Thickness(0, 5, 0, 0),
+                    FontAttributes = FontAttributes.Bold,
+                    FontSize = 18,
+                    VerticalOptions = LayoutOptions.CenterAndExpand
+                };
+                titleLabel.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProBold");
+                titleLabel.SetBinding(Label.TextProperty, new Binding("Title"));
+                titleLabel.SetDynamicResource(Label.TextColorProperty, "PriceLabelColor");
+                grid.Children.Add(titleLabel);
+
+                var valueLabel = new Label
+                {
+                    Margin = new Thickness(0),
+                    Padding = new Thickness(0, 5, 0, 0),
+                    FontSize = 18,
+                    VerticalOptions = LayoutOptions.CenterAndExpand
+                };
+                Grid.SetColumn(valueLabel, 1);
+                valueLabel.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProBold");
+                valueLabel.SetBinding(Label.TextProperty, new Binding("Value"));
+                valueLabel.SetDynamicResource(Label.TextColorProperty, "LabelTextColor");
+                grid.Children.Add(valueLabel);
+
+                return new ViewCell { View = grid };
+            });
+        }
+    }
+}
