@@ -1,0 +1,13 @@
+using Xunit;
+
+namespace WelnoLin.Tests
+{
+    public class SmokeTests
+    {
+        [Fact]
+        public void Builds()
+        {
+            Assert.True(true);
+        }
+    }
+}
