@@ -10,7 +10,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Target.Areas.API.Model;
 using Target.Models;
-using Target.Utility;
 using Target.ViewModels.GetProduct;
 using WelnoLin.Helpers;
 using WelnoLin.Languages;
@@ -27,6 +26,7 @@ namespace WelnoLin.Services
     public class APIServices
     {
         public static string APIUrl { get; set; } = "https://shop.example/api/Cleints/Cleints/";
+        public static string MapUrl { get; set; } = "https://shop.example/app/map.json";
         private async static Task<ResultModel> ApiBase(object mInput, string Url, bool ISWait = true, bool ISDisplayAlertOn = true)
         {
             if (ISWait)
@@ -129,7 +129,7 @@ namespace WelnoLin.Services
             var Http = new HttpClient(new HttpClientHandler());
             try
             {
-                HttpResponseMessage Result = await Http.GetAsync($"https://shop.example/app/map.json");
+                HttpResponseMessage Result = await Http.GetAsync(MapUrl);
                 if (Result.IsSuccessStatusCode)
                 {
                     return await Result.Content.ReadAsStringAsync();
@@ -509,7 +509,7 @@ namespace WelnoLin.Services
             return !result.IsError;
 
         }
-        public async static Task<bool> RateOrder(Guid ID, short Rate, string Text)
+        public async static Task<bool> RateOrder(Guid ID, short Rate, string Text = "")
         {
             var result = await ApiBase(new MInputModel { Model = new RateModel { OrderID = ID, Rate = Rate, Text = Text } }, "RateOrder");
             PopupsHelper.Loading.Dismiss(null);

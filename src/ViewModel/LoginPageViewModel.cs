@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
-using Target.ViewModels.Login;
 using WelnoLin.Services;
 using WelnoLin.Helpers;
 using Xamarin.CommunityToolkit.Extensions;

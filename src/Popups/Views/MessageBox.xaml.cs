@@ -21,7 +21,7 @@ namespace WelnoLin.Popups.Views
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            this.Dismiss();
+            Dismiss(null);
         }
     }
 }

@@ -14,6 +14,9 @@ namespace WelnoLin.Views.Pages
 {
     public partial class MyAddress : BasePage
     {
+        private StackLayout DetailsLoader;
+        private ButtonWithSpinner ButtonWithSpinner;
+
         private void InitializeComponent()
         {
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);

@@ -10,12 +10,15 @@ using WelnoLin.MarkupExtensions;
 using WelnoLin.Views.CustomView;
 using WelnoLin.Views.Pages.Base;
 using WelnoLin.Views.PartialViews;
-using WelnoLin.ViewModels.GeneralAndMyOrders;
 
 namespace WelnoLin.Views.Pages
 {
     public partial class MyOrderPage : BasePage
     {
+        private StackLayout DetailsLoader;
+        private ButtonWithSpinner ButtonWithSpinner;
+        private DataTemplate MyOrderTemplate;
+
         private void InitializeComponent()
         {
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
@@ -126,7 +129,8 @@ namespace WelnoLin.Views.Pages
             var ordersView = new RepeaterView { Margin = new Thickness(0, 0, 0, 10) };
             ordersView.SetValue(Layout.PaddingProperty, new Thickness(2));
             ordersView.SetBinding(RepeaterView.ItemsSourceProperty, "Orders");
-            ordersView.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(CreateOrderTemplate));
+            LoadDataTemplate();
+            ordersView.SetValue(RepeaterView.ItemTemplateProperty, MyOrderTemplate);
 
             var ordersStack = new StackLayout();
             ordersStack.SetBinding(StateLayout.CurrentStateProperty, "MainState");

@@ -4,15 +4,12 @@ using System.Net.Http;
 using Target.Models;
 
 using WelnoLin.CustomControl;
-using WelnoLin.Enums;
 using WelnoLin.Models;
 using WelnoLin.ViewModel;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using static WelnoLin.CustomControl.InternalResources;
-using static Target.Utilities;
 
 namespace WelnoLin.Views.Pages
 {

@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace WelnoLin.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderDetails : Base.BasePage
     {
-        public OrderDetails ()
-        {
-            InitializeComponent ();
-        }
-
         private void LoadDataTemplate()
         {
             OrderList.ItemTemplate = new DataTemplate(() =>

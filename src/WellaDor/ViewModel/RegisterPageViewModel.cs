@@ -36,6 +36,7 @@ namespace WelnoLin.ViewModel
         private bool _IsVisibleLogout;
         private RegisterPage SPage;
         private bool _CodeErorr;
+        private Color _BC, _BC2, _BC3, _BC4, _BC5, _BC6, _BC7, _BC8;
         public string FirstName
         {
             get => _FirstName;

@@ -105,6 +105,8 @@ namespace WelnoLin.ViewModel
         public string StatusText { get; set; }
 
         public string Value { get; set; }
+
+        public Color BGColor { get; set; }
     }
 
 }

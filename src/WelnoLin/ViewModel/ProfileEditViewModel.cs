@@ -31,6 +31,7 @@ namespace WelnoLin.ViewModel
             }
         }
         private DateTime _BirthDay;
+        private Color _BC, _BC2, _BC3;
         public DateTime BirthDay
         {
             get => _BirthDay;

@@ -4,17 +4,14 @@ using System.Globalization;
 using System.Threading;
 using WelnoLin.Helpers;
 using WelnoLin.Languages;
-using WelnoLin.Modules.ModCommon;
 using WelnoLin.Services;
 using WelnoLin.Views;
 using WelnoLin.Views.CustomView;
 using WelnoLin.Views.Pages;
 using Plugin.LocalNotification;
-using WelnoLin.Modules.MovClient;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
-using AppFunctionsClass = WelnoLin.AppFunctionsClass;
 
 namespace WelnoLin
 {

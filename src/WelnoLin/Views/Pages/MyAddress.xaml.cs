@@ -1,5 +1,4 @@
 using System;
-using WelnoLin.Extension;
 using WelnoLin.Models;
 using WelnoLin.Views.ModalPages;
 using WelnoLin.ViewModel;

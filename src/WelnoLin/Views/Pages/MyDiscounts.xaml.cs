@@ -1,17 +1,12 @@
 using System.Collections.Generic;
 using FFImageLoading.Forms;
-using WelnoLin.ApiServices;
-using WelnoLin.Controllers;
 using WelnoLin.CustomControl;
-using WelnoLin.DataModel.Remote;
 using WelnoLin.Helpers;
 using WelnoLin.Languages;
 using WelnoLin.MarkupExtensions;
-using WelnoLin.ViewModels;
 using WelnoLin.Views.CustomView;
 using WelnoLin.Views.Pages.Base;
 using WelnoLin.Views.PartialViews;
-using WelnoLin.ViewTemplates;
 using Xamanimation;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
@@ -21,9 +16,11 @@ using Xamarin.Forms.Xaml;
 
 namespace WelnoLin.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyDiscounts : BasePage
     {
+        private StackLayout DetailsLoader;
+        private ButtonWithSpinner ButtonWithSpinner;
+
         private void InitializeComponent()
         {
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
@@ -170,7 +167,7 @@ namespace WelnoLin.Views.Pages
             var discountsRepeater = new RepeaterView { Margin = new Thickness(0, 0, 0, 10) };
             discountsRepeater.SetBinding(RepeaterView.ItemsSourceProperty, "Discounts");
             discountsRepeater.SetValue(Layout.PaddingProperty, new Thickness(2));
-            discountsRepeater.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(LoadDiscountTemplate));
+            discountsRepeater.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(LoadDataTemplate));
             stateContainer.Children.Add(discountsRepeater);
 
             scrollView.Content = stateContainer;

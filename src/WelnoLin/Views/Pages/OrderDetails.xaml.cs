@@ -23,6 +23,7 @@ namespace WelnoLin.Views.Pages
         public OrderDetails(Order order)
         {
             InitializeComponent();
+            LoadDataTemplate();
             ViewModel = new OrderDetailsViewModel(order);
 
             switch (order.Status)

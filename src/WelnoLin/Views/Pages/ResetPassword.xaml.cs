@@ -13,7 +13,6 @@ using XFPINView.Helpers;
 
 namespace WelnoLin.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResetPassword : BasePage
     {
         private NavigationBarPartialView Navbar;
@@ -27,11 +26,6 @@ namespace WelnoLin.Views.Pages
         private BorderlessEntry PassEntry;
         private BorderlessEntry PassComEntry;
         private Ellipse InnerBoxView;
-
-        public ResetPassword()
-        {
-            InitializeComponent();
-        }
 
         private void InitializeComponent()
         {

@@ -120,6 +120,7 @@ namespace WelnoLin.Views.PartialViews
         }
         public static BindableProperty BackButtonVisibleroperty = BindableProperty.Create(nameof(BackButtonVisibler), typeof(bool), typeof(NavigationBarPartialView), true, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue)
                       => ((NavigationBarPartialView)bindable).BackButtonVisibler = (bool)newValue);
+        public static readonly BindableProperty BackButtonVisiblerProperty = BackButtonVisibleroperty;
         public bool BackButtonVisibler
         {
             get => (bool)GetValue(BackButtonVisibleroperty);

@@ -1,18 +1,10 @@
 using System;
-using System.Net.NetworkInformation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using WelnoLin.ViewModel;
 using WelnoLin.Services;
-using WelnoLin.Models.Base;
-using WelnoLin.Services.Responses;
-using System.Security.Cryptography;
-using WelnoLin.Models.Enum;
-using WelnoLin.Services.Requests;
-using WelnoLin.Services.ResponsesHub;
 using Xamarin.Essentials;
 using WelnoLin.Models;
-using WelnoLin.ViewModel.Base;
 using WelnoLin.Views.Pages.Base;
 
 namespace WelnoLin.Views.Pages

@@ -9,8 +9,11 @@ namespace WelnoLin.Views.Pages
 {
     public partial class MyAddress : global::WelnoLin.Views.Pages.Base.BasePage
     {
-        private sealed partial class bv
+        private sealed partial class AddressItemTemplate
         {
+            internal object[] ParentValues;
+            internal MyAddress Root;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();
@@ -31,7 +34,7 @@ namespace WelnoLin.Views.Pages
                     BackgroundColor = Color.FromRgb(243, 71, 112)
                 };
                 deleteItem.SetBinding(Element.ClassIdProperty, "ID");
-                deleteItem.Invoked += root.SwipeItem_Invoked;
+                deleteItem.Invoked += Root.SwipeItem_Invoked;
                 var leftItems = new SwipeItems { Mode = SwipeMode.Execute };
                 leftItems.Add(deleteItem);
                 swipeView.LeftItems = leftItems;
@@ -42,7 +45,7 @@ namespace WelnoLin.Views.Pages
                 };
                 primaryItem.SetBinding(Element.ClassIdProperty, "ID");
                 primaryItem.SetDynamicResource(SwipeItem.BackgroundColorProperty, "MainColor");
-                primaryItem.Invoked += root.SwipeItem_Invoked_1;
+                primaryItem.Invoked += Root.SwipeItem_Invoked_1;
                 var rightItems = new SwipeItems { Mode = SwipeMode.Execute };
                 rightItems.Add(primaryItem);
                 swipeView.RightItems = rightItems;
@@ -56,7 +59,7 @@ namespace WelnoLin.Views.Pages
                 };
                 itemStack.SetDynamicResource(VisualElement.BackgroundColorProperty, "ItemColor");
                 var tap = new TapGestureRecognizer();
-                tap.Tapped += root.ProductDetailClick;
+                tap.Tapped += Root.ProductDetailClick;
                 itemStack.GestureRecognizers.Add(tap);
 
                 var mainGrid = new Grid();
