@@ -1,5 +1,4 @@
 using WelnoLin.Helpers;
-using WelnoLin.Helpers.EventArg;
 using WelnoLin.Models;
 using WelnoLin.Views.Pages.Base;
 using System;
