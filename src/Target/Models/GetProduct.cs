@@ -36,6 +36,15 @@ namespace Target.ViewModels.GetProduct
                     return Units[0].Price.ToString();
             }
         }
+        public string OldPrice
+        {
+            get
+            {
+                if (Prod == null || Units == null || Units.Count == 0 || Prod.Price <= Convert.ToSingle(Price))
+                    return null;
+                return Prod.Price.ToString();
+            }
+        }
         public string ProductCount
         {
             get

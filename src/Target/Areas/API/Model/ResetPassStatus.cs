@@ -1,0 +1,9 @@
+namespace Target.Areas.API.Model
+{
+    public enum ResetPassStatus
+    {
+        OK,
+        UsernotFound,
+        Failed
+    }
+}
