@@ -91,7 +91,7 @@ namespace ShopServer
             {
                 for (int i = 0; i < p.Units.Count; i++)
                 {
-                    p.Units[i].ID = p.Units[i].ID == Guid.Empty ? Id(1, p.ID, i) : p.Units[i].ID;
+                    p.Units[i].ID = Id(1, p.ID, i);
                 }
                 for (int i = 0; i < p.Attrs.Count; i++)
                 {
@@ -494,7 +494,7 @@ namespace ShopServer
         // The app's OrderResultModel: Code is an OrderResultList name. Only available lines are ordered; the basket is emptied.
         object PlaceOrder(User u, PlaceOrderModel m)
         {
-            object Result(string code, Order order = null) => new { Code = code, Order = order == null ? null : OrderJson(order) };
+            object Result(string code) => new { Code = code };
             var lines = u.Cart.Select(Line).Where(l => l.IsAvailable).ToList();
             if (lines.Count == 0)
             {
@@ -554,7 +554,7 @@ namespace ShopServer
             {
                 u.UsedCodes.Add(discount.Code);
             }
-            return Result("Success", order);
+            return Result("Success");
         }
 
         // "3" = cancelled (only while on hold, status "0"; the stock comes back), "2" = refused.
@@ -599,7 +599,7 @@ namespace ShopServer
             {
                 return new Reply { Model = "0" };
             }
-            return new Reply { Model = "1", UpdateInfo = new { NewVersion = latest, Url = ios ? s.IOSURL : s.AndroidURL, Required = ios ? s.UpToDateRequiredIOS : s.UpToDateRequired } };
+            return new Reply { Model = "1", UpdateInfo = new { NewVersion = latest, Url = ios ? s.IOSURL : s.AndroidURL } };
         }
 
         static string Dotted(string v) => v != null && !v.Contains('.') ? v + ".0" : v;
