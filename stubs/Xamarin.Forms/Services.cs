@@ -1,0 +1,346 @@
+// Stand-in for Xamarin.Forms Device, DependencyService, MessagingCenter, OnPlatform/OnIdiom, Command,
+// animations (finish at once with final values) and the attributes XAML reads (ContentProperty, Parameter).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace Xamarin.Forms
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ContentPropertyAttribute : Attribute
+    {
+        public ContentPropertyAttribute(string name) { Name = name; }
+        public string Name { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public sealed class ParameterAttribute : Attribute
+    {
+        public ParameterAttribute(string name) { Name = name; }
+        public string Name { get; }
+    }
+
+    public static class Device
+    {
+        public const string iOS = "iOS";
+        public const string Android = "Android";
+        public const string UWP = "UWP";
+
+        public static string RuntimePlatform { get; set; } = Android;
+        public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
+        public static FlowDirection FlowDirection { get; set; } = FlowDirection.LeftToRight;
+        public static bool IsInvokeRequired => Application.SyncContext != null && System.Threading.SynchronizationContext.Current != Application.SyncContext;
+
+        public static void SetFlags(IReadOnlyList<string> flags) { }
+
+        /// <summary>Posts to the UI SynchronizationContext captured by Application (inline when there is none).</summary>
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            var ctx = Application.SyncContext;
+            if (ctx == null)
+                action();
+            else
+                ctx.Post(_ => action(), null);
+        }
+
+        public static Task InvokeOnMainThreadAsync(Action action)
+        {
+            var tcs = new TaskCompletionSource<bool>();
+            BeginInvokeOnMainThread(() =>
+            {
+                try { action(); tcs.SetResult(true); }
+                catch (Exception e) { tcs.SetException(e); }
+            });
+            return tcs.Task;
+        }
+
+        /// <summary>Runs the callback on the UI context after each interval while it returns true.</summary>
+        public static void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Task.Delay(interval).ContinueWith(_ => BeginInvokeOnMainThread(() =>
+            {
+                if (callback())
+                    StartTimer(interval, callback);
+            }));
+        }
+
+        public static double GetNamedSize(NamedSize size, Type targetElementType) => size == NamedSize.Large ? 22 : size == NamedSize.Small ? 12 : 16;
+    }
+
+    public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
+
+    public static class DependencyService
+    {
+        static readonly Dictionary<Type, Func<object>> Factories = new Dictionary<Type, Func<object>>();
+        static readonly Dictionary<Type, object> Instances = new Dictionary<Type, object>();
+
+        public static void Register<T>() where T : class => Register<T, T>();
+        public static void Register<TInterface, TImpl>() where TInterface : class where TImpl : class, TInterface
+        {
+            lock (Factories)
+            {
+                Factories[typeof(TInterface)] = () => Activator.CreateInstance(typeof(TImpl));
+                Instances.Remove(typeof(TInterface));
+            }
+        }
+        public static void RegisterSingleton<T>(T instance) where T : class
+        {
+            lock (Factories)
+                Instances[typeof(T)] = instance;
+        }
+
+        /// <summary>The registered implementation (one shared instance), or null when none is registered.</summary>
+        public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
+        {
+            lock (Factories)
+            {
+                if (fetchTarget == DependencyFetchTarget.NewInstance)
+                    return Factories.TryGetValue(typeof(T), out var f) ? (T)f() : null;
+                if (Instances.TryGetValue(typeof(T), out var o))
+                    return (T)o;
+                if (!Factories.TryGetValue(typeof(T), out var make))
+                    return null;
+                var made = (T)make();
+                Instances[typeof(T)] = made;
+                return made;
+            }
+        }
+    }
+
+    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
+
+    public interface IMessagingCenter { }
+
+    public class MessagingCenter : IMessagingCenter
+    {
+        public static IMessagingCenter Instance { get; } = new MessagingCenter();
+        static readonly List<(WeakReference subscriber, string message, Type sender, Type args, Action<object, object> call)> Subs
+            = new List<(WeakReference, string, Type, Type, Action<object, object>)>();
+
+        public static void Send<TSender, TArgs>(TSender sender, string message, TArgs args) where TSender : class
+            => Deliver(sender, message, typeof(TSender), typeof(TArgs), args);
+        public static void Send<TSender>(TSender sender, string message) where TSender : class
+            => Deliver(sender, message, typeof(TSender), null, null);
+
+        static void Deliver(object sender, string message, Type tsender, Type targs, object args)
+        {
+            List<Action<object, object>> calls;
+            lock (Subs)
+            {
+                Subs.RemoveAll(s => !s.subscriber.IsAlive);
+                calls = Subs.Where(s => s.message == message && s.sender.IsAssignableFrom(tsender) && s.args == targs).Select(s => s.call).ToList();
+            }
+            foreach (var c in calls)
+                c(sender, args);
+        }
+
+        public static void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback, TSender source = null) where TSender : class
+        {
+            lock (Subs)
+                Subs.Add((new WeakReference(subscriber), message, typeof(TSender), typeof(TArgs),
+                    (s, a) => { if (source == null || source == s) callback((TSender)s, (TArgs)a); }));
+        }
+
+        public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback, TSender source = null) where TSender : class
+        {
+            lock (Subs)
+                Subs.Add((new WeakReference(subscriber), message, typeof(TSender), null,
+                    (s, a) => { if (source == null || source == s) callback((TSender)s); }));
+        }
+
+        public static void Unsubscribe<TSender, TArgs>(object subscriber, string message) where TSender : class
+        {
+            lock (Subs)
+                Subs.RemoveAll(s => s.subscriber.Target == subscriber && s.message == message && s.sender == typeof(TSender) && s.args == typeof(TArgs));
+        }
+
+        public static void Unsubscribe<TSender>(object subscriber, string message) where TSender : class
+        {
+            lock (Subs)
+                Subs.RemoveAll(s => s.subscriber.Target == subscriber && s.message == message && s.sender == typeof(TSender) && s.args == null);
+        }
+    }
+
+    public class On
+    {
+        public IList<string> Platform { get; set; } = new List<string>();
+        public object Value { get; set; }
+    }
+
+    [ContentProperty("Platforms")]
+    public class OnPlatform<T>
+    {
+        bool _hasDefault;
+        T _default;
+        public T Default { get => _default; set { _hasDefault = true; _default = value; } }
+        public IList<On> Platforms { get; } = new List<On>();
+
+        public static implicit operator T(OnPlatform<T> onPlatform)
+        {
+            foreach (var on in onPlatform.Platforms)
+                if (on.Platform.Contains(Device.RuntimePlatform))
+                    return (T)Conv.To(on.Value, typeof(T));
+            return onPlatform._hasDefault ? onPlatform._default : default(T);
+        }
+    }
+
+    public class OnIdiom<T>
+    {
+        bool _hasDefault;
+        T _default;
+        public T Default { get => _default; set { _hasDefault = true; _default = value; } }
+        public T Phone { get; set; }
+        public T Tablet { get; set; }
+        public T Desktop { get; set; }
+        public T TV { get; set; }
+        public T Watch { get; set; }
+
+        public static implicit operator T(OnIdiom<T> onIdiom)
+        {
+            switch (Device.Idiom)
+            {
+                case TargetIdiom.Phone: return onIdiom.Phone;
+                case TargetIdiom.Tablet: return onIdiom.Tablet;
+                case TargetIdiom.Desktop: return onIdiom.Desktop;
+                case TargetIdiom.TV: return onIdiom.TV;
+                case TargetIdiom.Watch: return onIdiom.Watch;
+                default: return onIdiom._hasDefault ? onIdiom._default : default(T);
+            }
+        }
+    }
+
+    public class Command : ICommand
+    {
+        readonly Action<object> _execute;
+        readonly Func<object, bool> _canExecute;
+
+        public Command(Action execute) : this(o => execute()) { }
+        public Command(Action<object> execute) { _execute = execute ?? throw new ArgumentNullException(nameof(execute)); }
+        public Command(Action execute, Func<bool> canExecute) : this(o => execute(), o => canExecute()) { }
+        public Command(Action<object> execute, Func<object, bool> canExecute) : this(execute) { _canExecute = canExecute; }
+
+        public event EventHandler CanExecuteChanged;
+        public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
+        public void Execute(object parameter) => _execute(parameter);
+        public void ChangeCanExecute() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+    }
+
+    public sealed class Command<T> : Command
+    {
+        public Command(Action<T> execute) : base(o => execute(o == null ? default(T) : (T)Conv.To(o, typeof(T)))) { }
+        public Command(Action<T> execute, Func<T, bool> canExecute)
+            : base(o => execute(o == null ? default(T) : (T)Conv.To(o, typeof(T))), o => canExecute(o == null ? default(T) : (T)Conv.To(o, typeof(T)))) { }
+    }
+
+    public class Easing
+    {
+        readonly Func<double, double> _f;
+        public Easing(Func<double, double> easingFunc) { _f = easingFunc; }
+        public double Ease(double v) => _f(v);
+        public static readonly Easing Linear = new Easing(x => x);
+        public static readonly Easing SinIn = new Easing(x => 1 - Math.Cos(x * Math.PI / 2));
+        public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI / 2));
+        public static readonly Easing SinInOut = new Easing(x => -Math.Cos(Math.PI * x) / 2 + .5);
+        public static readonly Easing CubicIn = new Easing(x => x * x * x);
+        public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1, 3) + 1);
+        public static readonly Easing CubicInOut = new Easing(x => x < .5 ? 4 * x * x * x : Math.Pow(2 * x - 2, 3) / 2 + 1);
+        public static readonly Easing BounceIn = new Easing(x => x);
+        public static readonly Easing BounceOut = new Easing(x => x);
+        public static readonly Easing SpringIn = new Easing(x => x);
+        public static readonly Easing SpringOut = new Easing(x => x);
+        public static implicit operator Easing(Func<double, double> func) => new Easing(func);
+    }
+
+    public interface IAnimatable
+    {
+        void BatchBegin();
+        void BatchCommit();
+    }
+
+    /// <summary>An animation tree; running it calls every callback once with its final value.</summary>
+    public class Animation : IEnumerable<Animation>
+    {
+        readonly List<Animation> _children = new List<Animation>();
+        readonly Action<double> _callback;
+        readonly double _start, _end;
+        readonly Action _finished;
+
+        public Animation() { }
+        public Animation(Action<double> callback, double start = 0, double end = 1, Easing easing = null, Action finished = null)
+        {
+            _callback = callback;
+            _start = start;
+            _end = end;
+            _finished = finished;
+        }
+
+        public void Add(double beginAt, double finishAt, Animation animation) => _children.Add(animation);
+        public Animation Insert(double beginAt, double finishAt, Animation animation) { Add(beginAt, finishAt, animation); return this; }
+        public Animation WithConcurrent(Animation animation, double beginAt = 0, double finishAt = 1) { _children.Add(animation); return this; }
+        public Animation WithConcurrent(Action<double> callback, double start = 0, double end = 1, Easing easing = null, double beginAt = 0, double finishAt = 1)
+        {
+            _children.Add(new Animation(callback, start, end, easing));
+            return this;
+        }
+
+        public void Commit(IAnimatable owner, string name, uint rate = 16, uint length = 250, Easing easing = null,
+            Action<double, bool> finished = null, Func<bool> repeat = null)
+            => owner.Animate(name, this, rate, length, easing, finished, repeat);
+
+        internal void RunToEnd()
+        {
+            _callback?.Invoke(_end);
+            foreach (var c in _children)
+                c.RunToEnd();
+            _finished?.Invoke();
+        }
+
+        public IEnumerator<Animation> GetEnumerator() => _children.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public static class AnimationExtensions
+    {
+        public static void Animate(this IAnimatable self, string name, Animation animation, uint rate = 16, uint length = 250, Easing easing = null,
+            Action<double, bool> finished = null, Func<bool> repeat = null)
+        {
+            animation.RunToEnd();
+            finished?.Invoke(1, false);
+        }
+
+        public static void Animate(this IAnimatable self, string name, Action<double> callback, double start, double end, uint rate = 16, uint length = 250,
+            Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
+        {
+            callback(end);
+            finished?.Invoke(end, false);
+        }
+
+        public static void Animate(this IAnimatable self, string name, Action<double> callback, uint rate = 16, uint length = 250, Easing easing = null,
+            Action<double, bool> finished = null, Func<bool> repeat = null)
+            => self.Animate(name, callback, 0, 1, rate, length, easing, finished, repeat);
+
+        public static bool AbortAnimation(this IAnimatable self, string handle) => false;
+        public static bool AnimationIsRunning(this IAnimatable self, string handle) => false;
+    }
+
+    /// <summary>View animations: each sets its final value at once and returns a completed task (false = not cancelled).</summary>
+    public static class ViewExtensions
+    {
+        static readonly Task<bool> Done = Task.FromResult(false);
+
+        public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, Easing easing = null) { view.Opacity = opacity; return Done; }
+        public static Task<bool> ScaleTo(this VisualElement view, double scale, uint length = 250, Easing easing = null) { view.Scale = scale; return Done; }
+        public static Task<bool> RelScaleTo(this VisualElement view, double dscale, uint length = 250, Easing easing = null) { view.Scale += dscale; return Done; }
+        public static Task<bool> RotateTo(this VisualElement view, double rotation, uint length = 250, Easing easing = null) { view.Rotation = rotation; return Done; }
+        public static Task<bool> RelRotateTo(this VisualElement view, double drotation, uint length = 250, Easing easing = null) { view.Rotation += drotation; return Done; }
+        public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, Easing easing = null)
+        {
+            view.TranslationX = x;
+            view.TranslationY = y;
+            return Done;
+        }
+        public static void CancelAnimations(this VisualElement view) { }
+    }
+}
