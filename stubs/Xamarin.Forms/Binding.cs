@@ -108,6 +108,8 @@ namespace Xamarin.Forms
                     try { value = string.Format(_binding.StringFormat, value); }
                     catch (FormatException) { value = value.ToString(); }
                 }
+                try { value = Conv.To(value, _property.ReturnType); }
+                catch (Exception) { value = null; }
                 if (value == null && _property.ReturnType.IsValueType)
                     value = _property.DefaultValue;
             }

@@ -453,7 +453,6 @@ namespace Xamarin.Forms
         protected abstract void Invoke(T sender);
     }
 
-    [ContentProperty("MergedDictionaries")]
     public class ResourceDictionary : IEnumerable<KeyValuePair<string, object>>
     {
         readonly Dictionary<string, object> _own = new Dictionary<string, object>();
