@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using WelnoLin.Controls.Animations;
 using WelnoLin.CustomControl;
-using WelnoLin.CustomControl.Controls;
 using WelnoLin.DependencyServices;
 using WelnoLin.Helpers;
 using WelnoLin.Languages;
@@ -21,8 +19,6 @@ using System.Linq;
 using Xamarin.Essentials;
 using Newtonsoft.Json;
 using Xamarin.CommunityToolkit.Extensions;
-using WelnoLin.Models.Search;
-using WelnoLin.ViewModel.ProductListViewModel;
 
 namespace WelnoLin.Views.Pages
 {
@@ -31,14 +27,13 @@ namespace WelnoLin.Views.Pages
 
     public partial class ProductDetail : Base.BasePage
     {
-        List<StartList> _startList = new List<StartList>();
-        List<CommentModel> _comments = new List<CommentModel>();
         readonly Target.ViewModels.GetProduct.GetProduct _products;
         ProductDetailViewModel ViewModel;
         public ProductDetail(Target.ViewModels.GetProduct.GetProduct product)
         {
             this._products = product;
             InitializeComponent();
+            LoadTemplates();
             ViewModel = new ProductDetailViewModel(product);
             Navbar.FavVisible = !product.Prod.ISFav;
             Navbar.FavVisible2 = product.Prod.ISFav;
@@ -66,10 +61,18 @@ namespace WelnoLin.Views.Pages
         public ProductDetail(long ID)
         {
             InitializeComponent();
+            LoadTemplates();
             this.ID = ID;
             ViewModel = new ProductDetailViewModel(ID);
             ViewModel.ContentChanged += ViewModel_ContentChanged;
             BestSellerScrollView.ScrollToAsync(BestSellerScrollView.Content, ScrollToPosition.Center, false);
+        }
+
+        void LoadTemplates()
+        {
+            AtrrsList.ItemTemplate = CreateDetailsTemplate();
+            OneValueList.ItemTemplate = CreateDetailRowTemplate();
+            BestSellerList.ItemTemplate = CreateProductItemTemplate();
         }
 
         async void ViewModel_ContentChanged(object sender, EventArgs e)

@@ -1,20 +1,13 @@
 using System;
 using WelnoLin.MarkupExtensions;
 using WelnoLin.Services;
-using WelnoLin.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace WelnoLin.Views.TabbedPages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CheckoutPage : Pages.Base.BasePage
     {
-        public CheckoutPage()
-        {
-            InitializeComponent();                        
-        }
-
-		private static DataTemplate CreateDetailTemplate()
+		private static DataTemplate CreateAttributeItemTemplate()
 		{
 			return new DataTemplate(() =>
 			{

@@ -9,6 +9,7 @@ using Xamarin.Forms.Xaml;
 namespace WelnoLin.Views.TabbedPages {
     public partial class HomePage : BasePage {
         private sealed partial class ay {
+            internal HomePage root;
             internal object LoadDataTemplate() {
                 var card = new PancakeView();
                 card.Margin = new Thickness(5.0);

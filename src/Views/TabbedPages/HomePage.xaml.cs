@@ -1,5 +1,6 @@
 using BasePage = WelnoLin.Views.Pages.Base.BasePage;
 using dotMorten.Xamarin.Forms;
+using FFImageLoading.Forms;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -11,7 +12,6 @@ using Target.ViewModels.GetProduct;
 using WelnoLin.DependencyServices;
 using WelnoLin.Languages;
 using WelnoLin.Models.ApiViewModel;
-using WelnoLin.Models.WelnoLin;
 using WelnoLin.Renderers;
 using WelnoLin.ViewModel;
 using WelnoLin.Views.CustomView;
@@ -37,6 +37,10 @@ namespace WelnoLin.Views.TabbedPages
         public HomePage()
         {
             InitializeComponent();
+            SlidersView.ItemTemplate = CreateImageItemTemplate();
+            CategoriesList.ItemTemplate = CreateCategoryItemTemplate();
+            BestSellerList.ItemTemplate = MyFavoritesList.ItemTemplate = PreviousViewedList.ItemTemplate =
+                new DataTemplate(() => new ay { root = this }.LoadDataTemplate());
             
             APIServices.CheckUpdate();            
 
@@ -257,6 +261,80 @@ namespace WelnoLin.Views.TabbedPages
             PreviousViewedScrollView.ScrollToAsync(PreviousViewedScrollView.Content, ScrollToPosition.End, false);
             MyFavoritesScrollView.ScrollToAsync(MyFavoritesScrollView.Content, ScrollToPosition.End, false);
             BestSellerScrollView.ScrollToAsync(BestSellerScrollView.Content, ScrollToPosition.End, false);
+        }
+
+        private DataTemplate CreateCategoryItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var root = new ViewCell();
+
+                var image = new CachedImage
+                {
+                    RetryCount = 10,
+                    RetryDelay = 500,
+                    DownsampleUseDipUnits = true,
+                    Aspect = Aspect.AspectFill,
+                    HeightRequest = 240,
+                    BackgroundColor = Color.White,
+                    ErrorPlaceholder = ImageSource.FromFile("noimage"),
+                    LoadingPlaceholder = ImageSource.FromFile("noimage")
+                };
+                image.SetBinding(CachedImage.SourceProperty, new Binding("Image", stringFormat: "https://shop-assets.example/Images/{0}"));
+
+                var nameLabel = new Label
+                {
+                    VerticalOptions = LayoutOptions.Start,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                };
+                nameLabel.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
+                nameLabel.SetBinding(Label.TextProperty, "DisplayName");
+                nameLabel.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
+
+                var descriptionLabel = new Label
+                {
+                    FontSize = Device.RuntimePlatform == Device.iOS ? 14 : 12,
+                    HorizontalOptions  = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.Start
+                };
+                descriptionLabel.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
+                descriptionLabel.SetBinding(Label.TextProperty, "DisplayDescEn");
+                descriptionLabel.SetDynamicResource(Label.TextColorProperty, "DescLabelColor");
+
+                root.View = new PancakeView
+                {
+                    Margin = new Thickness(5),
+                    WidthRequest = Device.Idiom == TargetIdiom.Tablet ? 300 : Device.Idiom == TargetIdiom.Phone ? 320 : -1,
+                    CornerRadius = 8,
+                    Elevation = 2,
+                    HasShadow = false,
+                    HeightRequest = 350,
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.StartAndExpand,
+                    Content = new StackLayout
+                    {
+                        Children =
+                        {
+                            image,
+                            new StackLayout
+                            {
+                                Padding = new Thickness(5),
+                                Children =
+                                {
+                                    nameLabel,
+                                    descriptionLabel,
+                                }
+                            }
+                        }
+                    }
+                };
+                root.View.SetDynamicResource(VisualElement.BackgroundColorProperty, "ItemColor");
+                var tappedEvent = new TapGestureRecognizer();
+                tappedEvent.Tapped += ClickCategory;
+                root.View.GestureRecognizers.Add(tappedEvent);
+                return root;
+
+            });
         }
 
         private void CategoriesScrollView_DescendantAdded(object sender, ElementEventArgs e)

@@ -96,7 +96,6 @@ namespace WelnoLin.ViewModel
 
         }
 
-        public List<StartList> StartList { get; set; }
         private GetProduct _Product;
         public GetProduct Product
         {

@@ -3,13 +3,12 @@ using WelnoLin.CustomControl;
 using WelnoLin.DependencyServices;
 using WelnoLin.Helpers;
 using WelnoLin.Languages;
+using WelnoLin.MarkupExtensions;
 using WelnoLin.Models;
 using WelnoLin.Models.ApiViewModel;
 using WelnoLin.Services;
-using WelnoLin.Validations;
 using WelnoLin.ViewModel;
 using Target.ViewModels.GetProduct;
-using WelnoLin.Enums;
 using WelnoLin.Views.CustomView;
 using WelnoLin.Views.Pages;
 using WelnoLin.Views.Pages.Base;
@@ -32,6 +31,7 @@ namespace WelnoLin.Views.TabbedPages
             InitializeComponent();
             ViewModel = new CheckoutPageViewModel();
             BindingContext = ViewModel;
+            OrderList.ItemTemplate = CreateOrderItemTemplate();
         }
 
         protected override async void OnAppearing()
@@ -141,6 +141,102 @@ namespace WelnoLin.Views.TabbedPages
             {
                 ViewModel.Products.Add(product);
             }
+        }
+
+        private DataTemplate CreateOrderItemTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var productImage = new Image
+                {
+                    Aspect = Aspect.AspectFill,
+                    HeightRequest = 70,
+                    WidthRequest = 70
+                };
+                productImage.SetBinding(Image.SourceProperty, new Binding("Img", stringFormat: "https://images.shop.example/imgs/144x144{0}"));
+
+                var imageFrame = new PancakeView
+                {
+                    Padding = new Thickness(0),
+                    HorizontalOptions = LayoutOptions.Start,
+                    Margin = new Thickness(0, 0, 10, 0),
+                    VerticalOptions = LayoutOptions.FillAndExpand
+                };
+                imageFrame.SetDynamicResource(VisualElement.StyleProperty, "PancakeFrameStyle");
+                imageFrame.SetValue(PancakeView.CornerRadiusProperty, new CornerRadius(35));
+                imageFrame.Content = productImage;
+
+                var lblName = new Label { FontSize = 15 };
+                lblName.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
+                lblName.SetBinding(Label.TextProperty, "DisplayName");
+                lblName.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
+
+                var spanUnit = new Span();
+                spanUnit.SetBinding(Span.TextProperty, "DisplayProductUnit");
+                var spanQty = new Span();
+                spanQty.SetBinding(Span.TextProperty, "Qty");
+                var formattedUnit = new FormattedString();
+                formattedUnit.Spans.Add(spanUnit);
+                formattedUnit.Spans.Add(new Span { Text = " X " });
+                formattedUnit.Spans.Add(spanQty);
+
+                var lblUnit = new Label { FontSize = 12 };
+                lblUnit.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
+                lblUnit.SetDynamicResource(Label.TextColorProperty, "DescLabelColor");
+                lblUnit.FormattedText = formattedUnit;
+
+                var attributes = new RepeaterView { VerticalOptions = LayoutOptions.FillAndExpand };
+                attributes.SetBinding(RepeaterView.ItemsSourceProperty, "Atts");
+                attributes.SetBinding(VisualElement.IsVisibleProperty, "ProductIsVisible");
+                attributes.SetValue(RepeaterView.ItemTemplateProperty, CreateAttributeItemTemplate());
+
+                var details = new StackLayout
+                {
+                    HorizontalOptions = LayoutOptions.StartAndExpand,
+                    VerticalOptions = LayoutOptions.EndAndExpand
+                };
+                details.Children.Add(lblName);
+                details.Children.Add(lblUnit);
+                details.Children.Add(attributes);
+
+                var lblPrice = new Label
+                {
+                    Margin = new Thickness(0, 0, 10, 0),
+                    FontSize = 16,
+                    HorizontalOptions = LayoutOptions.End,
+                    VerticalOptions = LayoutOptions.CenterAndExpand
+                };
+                lblPrice.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
+                lblPrice.SetBinding(Label.TextProperty, new PriceFormat { Price = "Total" }.ProvideValue(null) as BindingBase);
+                lblPrice.SetDynamicResource(Label.TextColorProperty, "PriceLabelColor");
+
+                var itemLayout = new StackLayout
+                {
+                    Padding = new Thickness(5),
+                    Orientation = StackOrientation.Horizontal,
+                    VerticalOptions = LayoutOptions.FillAndExpand
+                };
+                itemLayout.SetDynamicResource(VisualElement.BackgroundColorProperty, "ItemColor");
+                var tapGestureRecognizerItem = new TapGestureRecognizer();
+                tapGestureRecognizerItem.Tapped += ClickItem;
+                itemLayout.GestureRecognizers.Add(tapGestureRecognizerItem);
+                itemLayout.Children.Add(imageFrame);
+                itemLayout.Children.Add(details);
+                itemLayout.Children.Add(lblPrice);
+
+                var swipeView = new SwipeView { Content = itemLayout };
+
+                var itemFrame = new PancakeView
+                {
+                    Margin = new Thickness(0, 0, 0, 0),
+                    Padding = new Thickness(0),
+                    HeightRequest = 80
+                };
+                itemFrame.SetDynamicResource(VisualElement.StyleProperty, "PancakeFrameStyle");
+                itemFrame.Content = swipeView;
+
+                return new ViewCell { View = itemFrame };
+            });
         }
     }
 }

@@ -5,9 +5,9 @@ namespace WelnoLin.Views.TabbedPages
 {
     public partial class BasketPage :BasePage
     {
-        private void LoadBasket()
+        private DataTemplate LoadAttributeTemplate()
         {
-            this.listviewCart.ItemTemplate = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 ViewCell viewCell = new ViewCell();
                 StackLayout stackLayout = new StackLayout();

@@ -1,12 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using WelnoLin.Helpers;
-using WelnoLin.ViewModels;
-using WelnoLin.ViewModels.Home;
-using WelnoLin.ViewModels.Kyc;
-using WelnoLin.ViewModels.Profile;
 using WelnoLin.Views.Pages.Base;
-using WelnoLin.Views.Profile;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

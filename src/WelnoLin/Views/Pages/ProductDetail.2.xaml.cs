@@ -1,38 +1,15 @@
 using WelnoLin.MarkupExtensions;
 using WelnoLin.Models;
-using WelnoLin.Processors;
 using WelnoLin.Renderers;
-using WelnoLin.Services.Interfaces;
-using WelnoLin.ViewControl;
 using WelnoLin.Views.Pages.Base;
-using WelnoLin.Views.Popup;
 using Xamanimation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GoogleDrdsAdms = WelnoLin.Analytics.GoogleAnalyticsImplementation;
-using FirebaseDrdsAdms = WelnoLin.Analytics.FirebaseAnalyticsImplementation;
-using GoogleADMS = WelnoLin.Services.Advertisment.GoogleServices;
-using MetaADMS = WelnoLin.Services.Advertisment.MetaServices;
 
-using WelnoLin.Config;
 namespace WelnoLin.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductDetail : BasePage
     {
-        public ProductDetail()
-        {
-            InitializeComponent();
-            #region ADS
-            GoogleADMS.GoogleBannerAds0001.Content = GoogleBannerAds0001;
-            GoogleBannerAds0001.Padding = new Thickness(0);
-            GoogleBannerAds0001.Margin = new Thickness(5,0,5,100);
-            GoogleADMS.GoogleBannerAds0004.Content = GoogleBannerAds0004;
-            GoogleBannerAds0004.Padding = new Thickness(0);
-            #endregion
-
-        }
-
         private static DataTemplate CreateDetailRowTemplate()
         {
             return new DataTemplate(() =>

@@ -1,18 +1,13 @@
 using FFImageLoading.Forms;
-using WelnoLin.Entity;
-using WelnoLin.Entity.OrderEntity;
 using WelnoLin.Languages;
 using WelnoLin.MarkupExtensions;
-using WelnoLin.Models.ProductModel;
 using WelnoLin.Views.CustomView;
 using WelnoLin.Views.Pages.Base;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static WelnoLin.Constants.ApplicationObjectsEnums;
 
 namespace WelnoLin.Views.Pages {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ProductDetail : BasePage {
 		private DataTemplate CreateProductItemTemplate() {
 			return new DataTemplate(() => {

@@ -1,9 +1,6 @@
 using System;
 using Target.ViewModels.GetProduct;
-using WelnoLin.Enums;
-using WelnoLin.Helper;
 using WelnoLin.Languages;
-using WelnoLin.Models.Product;
 using WelnoLin.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,10 +3,7 @@ using System.Threading.Tasks;
 using FFImageLoading.Forms;
 using WelnoLin.DependencyServices;
 using WelnoLin.Models;
-using WelnoLin.ViewModels;
-using WelnoLin.ViewModels.TabbedPages;
 using WelnoLin.Views.Pages.Base;
-using WelnoLin.Views.Pages.ItemViews;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
@@ -18,7 +15,6 @@ using System.Net.Http;
 
 namespace WelnoLin.Views.TabbedPages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePage : BasePage
     {
         #region Override Events
@@ -38,7 +34,7 @@ namespace WelnoLin.Views.TabbedPages
         #endregion
 
         #region Shake Login Icon
-        public async Task Shake()
+        public async Task Anim()
         {
             while (true)
             {

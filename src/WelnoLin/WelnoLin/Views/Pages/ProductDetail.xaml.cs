@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace WelnoLin.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductDetail : BasePage
     {
         #region Templates
