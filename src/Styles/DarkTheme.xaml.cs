@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace WelnoLin.Styles
+{
+    public partial class DarkTheme : ResourceDictionary
+    {
+        public DarkTheme()
+        {
+            InitializeComponent();
+        }
+    }
+}
