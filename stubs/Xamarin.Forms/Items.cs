@@ -273,6 +273,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HeaderProperty = BindableProperty.Create("Header", typeof(object), typeof(ListView), null);
         public static readonly BindableProperty FooterProperty = BindableProperty.Create("Footer", typeof(object), typeof(ListView), null);
         public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create("VerticalScrollBarVisibility", typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
+        public new event EventHandler<ScrolledEventArgs> Scrolled;
+        /// <summary>Host hook: the list was scrolled to the given vertical offset.</summary>
+        public void SendScrolled(double y) => Scrolled?.Invoke(this, new ScrolledEventArgs(0, y));
         public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create("HorizontalScrollBarVisibility", typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
 
         public ListView() { }

@@ -470,7 +470,7 @@ namespace Xamarin.Forms.Xaml
             }
             else
             {
-                var ev = obj.GetType().GetEvent(local);
+                var ev = obj.GetType().GetEvents().FirstOrDefault(x => x.Name == local);
                 if (ev != null)
                 {
                     WireEvent(obj, ev, a.Value);
