@@ -9,7 +9,6 @@ using Target.ViewModels.GetProduct;
 using WelnoLin.Services;
 using Newtonsoft.Json;
 using WelnoLin.Helpers;
-using Target.ViewModels.GetCartItems;
 using System.Collections.Specialized;
 using WelnoLin.Models.ApiViewModel;
 using Xamarin.Essentials;

@@ -1,4 +1,4 @@
-using WelnoLin.CustomControl;
+using WelnoLin.Renderers;
 using WelnoLin.Views.CustomView;
 using WelnoLin.Views.Pages.Base;
 using Xamarin.Forms;
