@@ -1,5 +1,4 @@
 using dotMorten.Xamarin.Forms;
-using FFImageLoading.Forms.Scheduling;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification;
 using System;

@@ -140,6 +140,9 @@ namespace Xamarin.Forms
         void IAnimatable.BatchBegin() { }
         void IAnimatable.BatchCommit() { }
 
+        /// <summary>A view navigates through the page that holds it.</summary>
+        public virtual INavigation Navigation => (Parent as VisualElement)?.Navigation;
+
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColor", typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create("IsVisible", typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create("IsEnabled", typeof(bool), typeof(VisualElement), true);

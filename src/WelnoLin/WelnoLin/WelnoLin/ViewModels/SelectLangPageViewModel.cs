@@ -5,7 +5,6 @@ namespace WelnoLin
     using System.Threading;
     using WelnoLin.Languages;
     using WelnoLin.ViewModel;
-    using Xamarin.CommunityToolkit.ObjectModel;
     using Xamarin.Forms;
 
     public class Lang
