@@ -30,6 +30,17 @@ namespace Host
                 Console.Error.WriteLine("WelnoLin.App is not in the build yet (issue 4): nothing to start.");
                 return 1;
             }
+            var stdout = Console.Out;
+            using (var phone = Phone.Start(() => (Xamarin.Forms.Application)Activator.CreateInstance(appType), api, data))
+            {
+                stdout.Write(phone.TakeOutput());
+                string line;
+                while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+                {
+                    stdout.Write(phone.Run(line));
+                    stdout.Flush();
+                }
+            }
             return 0;
         }
     }

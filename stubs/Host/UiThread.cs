@@ -123,9 +123,10 @@ namespace Host
         /// <summary>
         /// Waits until the queue is empty and no async-void operation is outstanding (idle for <paramref name="grace"/>,
         /// so that a continuation of an un-awaited task can still arrive), or until nothing was queued for
-        /// <paramref name="quiet"/> while operations are still outstanding (timers, awaited alerts), or <paramref name="cap"/>.
+        /// <paramref name="quiet"/> while operations are still outstanding (long timers), or <paramref name="cap"/>; once idle,
+        /// <paramref name="userTurn"/> (e.g. an alert waits for an answer) ends the wait without the quiet time.
         /// </summary>
-        public void Settle(TimeSpan grace, TimeSpan quiet, TimeSpan cap)
+        public void Settle(TimeSpan grace, TimeSpan quiet, TimeSpan cap, Func<bool> userTurn)
         {
             if (IsUiThread)
                 throw new InvalidOperationException("Settle is called from the driver's thread, not the UI thread");
@@ -140,7 +141,7 @@ namespace Host
                     if (_queue.Count == 0 && !_busy)
                     {
                         var idle = now - _lastActivity;
-                        if (idle >= (_outstanding <= 0 ? grace : quiet))
+                        if (idle >= (_outstanding <= 0 || userTurn() ? grace : quiet))
                             return;
                     }
                     Monitor.Wait(_gate, 20);
