@@ -112,9 +112,13 @@ namespace Host
                     default: Console.WriteLine("[error] commands: show, tap, type, enter, pick, back, map, push, alert, quit"); break;
                 }
             }
-            catch (Exception e) when (e is ArgumentException || e is InvalidOperationException)
+            catch (PhoneException e)
             {
                 Console.WriteLine("[error] " + e.Message);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("[crash] " + e);
             }
             return TakeOutput();
         }
@@ -124,7 +128,7 @@ namespace Host
         {
             int end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : rest.IndexOf(' ');
             if (rest.Length == 0 || (rest[0] == '"' && end < 0))
-                throw new ArgumentException("missing argument");
+                throw new PhoneException("missing argument");
             if (end < 0)
                 end = rest.Length;
             var head = rest[0] == '"' ? rest.Substring(1, end - 1) : rest.Substring(0, end);
@@ -133,7 +137,7 @@ namespace Host
         }
 
         static double Number(string s) =>
-            double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : throw new ArgumentException("not a number: " + s);
+            double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : throw new PhoneException("not a number: " + s);
 
         /// <summary>Closes what the app left open (alerts, popups), forgets the app and stops the UI thread.</summary>
         public void Dispose()
@@ -168,5 +172,11 @@ namespace Host
             public void SetStatusBarColor(Color color, bool darkStatusBarTint) =>
                 Console.WriteLine("[statusbar] " + color.ToHex() + (darkStatusBarTint ? " dark tint" : " light tint"));
         }
+    }
+
+    /// <summary>A command the phone cannot play (nothing matches, nothing to type into ...).</summary>
+    public sealed class PhoneException : Exception
+    {
+        public PhoneException(string message) : base(message) { }
     }
 }

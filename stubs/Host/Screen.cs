@@ -48,7 +48,7 @@ namespace Host
                 }
                 foreach (var a in Page.PendingAlerts)
                     sb.AppendLine("[alert] " + a);
-                return sb.ToString();
+                return sb.Length > 0 ? sb.ToString() : "[page] none\n";
             });
         }
 
@@ -175,6 +175,8 @@ namespace Host
                         sb.Append(" \"").Append(t.Replace("\n", "\\n")).Append('"');
                     break;
             }
+            if (e is ActivityIndicator ai && ai.IsRunning)
+                sb.Append(" (running)");
             if (e is VisualElement v && !v.IsEnabled)
                 sb.Append(" (disabled)");
             return sb.ToString();
@@ -189,8 +191,8 @@ namespace Host
             {
                 case null: return "none";
                 case FileImageSource f: return f.File;
-                case UriImageSource u: return u.Uri?.ToString();
-                default: return source.GetType().Name;
+                case UriImageSource u: return u.Uri?.Segments.LastOrDefault();
+                default: return source.ToString();
             }
         }
 
@@ -200,15 +202,15 @@ namespace Host
         {
             target = (target ?? "").Trim();
             if (target.Length == 0)
-                throw new ArgumentException("which element? give #n, an x:Name or a text");
+                throw new PhoneException("which element? give #n, an x:Name or a text");
             var sections = Sections();
             if (target.StartsWith("#") && int.TryParse(target.Substring(1), out var n))
             {
                 if (n < 1 || n > _shown.Count)
-                    throw new ArgumentException($"no {target} in the last show");
+                    throw new PhoneException($"no {target} in the last show");
                 var e = _shown[n - 1].Element;
                 if (!sections.Any(s => s.Nodes.Any(x => x.Element == e)))
-                    throw new ArgumentException($"{target} is no longer on the screen; show again");
+                    throw new PhoneException($"{target} is no longer on the screen; show again");
                 return e;
             }
             foreach (var section in sections)
@@ -220,7 +222,7 @@ namespace Host
                 if (hit != null)
                     return hit;
             }
-            throw new ArgumentException($"nothing on the screen matches '{target}'");
+            throw new PhoneException($"nothing on the screen matches '{target}'");
         }
 
         /// <summary>Runs a command against the screen on the UI thread, lets the app settle, then reports popups that came or went.</summary>
@@ -291,7 +293,7 @@ namespace Host
                     return;
                 }
             }
-            throw new ArgumentException($"nothing happens on a tap at {Describe(e)}");
+            throw new PhoneException($"nothing happens on a tap at {Describe(e)}");
         }
 
         public void Type(string target, string text) => Act(() =>
@@ -300,7 +302,7 @@ namespace Host
             {
                 case InputView input: input.Text = text; break;
                 case AutoSuggestBox box: box.Text = text; break;
-                case var e: throw new ArgumentException($"cannot type into {Describe(e)}");
+                case var e: throw new PhoneException($"cannot type into {Describe(e)}");
             }
         });
 
@@ -310,7 +312,7 @@ namespace Host
             {
                 case InputView input: input.SendCompleted(); break;
                 case AutoSuggestBox box: box.SubmitQuery(); break;
-                case var e: throw new ArgumentException($"no Completed on {Describe(e)}");
+                case var e: throw new PhoneException($"no Completed on {Describe(e)}");
             }
         });
 
@@ -337,7 +339,7 @@ namespace Host
                         ((CollectionView)list).SelectedItem = chosen.BindingContext;
                     return;
             }
-            throw new ArgumentException($"cannot pick in {Describe(e)}");
+            throw new PhoneException($"cannot pick in {Describe(e)}");
         });
 
         /// <summary>Index of the item whose display text equals <paramref name="text"/>, else the first containing it.</summary>
@@ -348,7 +350,7 @@ namespace Host
             if (i < 0)
                 i = texts.FindIndex(t => t != null && t.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
             if (i < 0)
-                throw new ArgumentException($"no item '{text}' among [{string.Join(", ", texts)}]");
+                throw new PhoneException($"no item '{text}' among [{string.Join(", ", texts)}]");
             return i;
         }
 
@@ -356,8 +358,8 @@ namespace Host
         /// page pops itself when nothing handles it); unhandled on the main page, the phone leaves the app.</summary>
         public void Back() => Act(() =>
         {
-            var app = Application.Current ?? throw new InvalidOperationException("no app");
-            var top = app.TopPage ?? throw new InvalidOperationException("no page");
+            var app = Application.Current ?? throw new PhoneException("no app");
+            var top = app.TopPage ?? throw new PhoneException("no page");
             if (top.SendBackButtonPressed())
                 return;
             if (app.ModalStack.Contains(top))
@@ -369,7 +371,7 @@ namespace Host
         /// <summary>Answers the oldest pending DisplayAlert (yes = accept).</summary>
         public void Alert(bool yes) => Act(() =>
         {
-            var alert = Page.PendingAlerts.FirstOrDefault() ?? throw new InvalidOperationException("no alert is open");
+            var alert = Page.PendingAlerts.FirstOrDefault() ?? throw new PhoneException("no alert is open");
             alert.Answer(yes);
         });
 
@@ -377,7 +379,7 @@ namespace Host
         public void Map(double latitude, double longitude) => Act(() =>
         {
             var map = Sections().SelectMany(s => s.Nodes).Select(n => n.Element).OfType<Map>().FirstOrDefault()
-                ?? throw new InvalidOperationException("no map on the screen");
+                ?? throw new PhoneException("no map on the screen");
             map.SendMapClicked(new Position(latitude, longitude));
         });
 
