@@ -108,8 +108,9 @@ namespace Host
                     case "back": Back(); break;
                     case "map": Map(Number(Head(ref rest)), Number(rest)); break;
                     case "push": Push(Head(ref rest), rest); break;
-                    case "alert": Alert(rest.Equals("yes", StringComparison.OrdinalIgnoreCase)); break;
-                    default: Console.WriteLine("[error] commands: show, tap, type, enter, pick, back, map, push, alert, quit"); break;
+                    case "alert" when rest == "yes" || rest == "no": Alert(rest == "yes"); break;
+                    case "quit": break;
+                    default: Console.WriteLine("[error] commands: show, tap <name|text|#n>, type <name|#n> <text>, enter <name|#n>, pick <name|#n> <item>, back, map <lat> <lon>, push <title> <body>, alert yes|no, quit"); break;
                 }
             }
             catch (PhoneException e)
