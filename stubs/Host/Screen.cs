@@ -215,7 +215,8 @@ namespace Host
             }
             foreach (var section in sections)
             {
-                var nodes = section.Nodes.Select(x => x.Element).ToList();
+                // a page's title is read on its tab only (a button "Login" wins over a page titled "Login")
+                var nodes = section.Nodes.Select(x => x.Element).Where(e => !(e is Page) || section.Header == "[tabs]").ToList();
                 var hit = nodes.FirstOrDefault(e => Name(e) == target)
                     ?? nodes.FirstOrDefault(e => Texts(e).Any(t => t == target))
                     ?? nodes.FirstOrDefault(e => Texts(e).Any(t => t != null && t.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0));
