@@ -199,7 +199,6 @@ namespace WelnoLin.Services
             }, "Register", false, false);
             if (!Result.IsError)
             {
-                SendNotiToken();
                 //auto login
                 Settings.IsLogin = true;
                 Settings.PhoneNumber = PhoneNumber;
@@ -211,6 +210,7 @@ namespace WelnoLin.Services
                 Settings.BarthDay = user.BirthDay;
                 Settings.UserID = user.Id;
                 Settings.Name = (user.FirstName) + " " + (user.LastNmae);
+                SendNotiToken();
                 //End auto login
             }
             else

@@ -37,15 +37,19 @@ namespace Xamarin.Forms
                 if (_mainPage == value)
                     return;
                 var old = _mainPage;
-                if (IsStarted && _modal.Count == 0)
-                    old?.SendDisappearing();
+                if (IsStarted)
+                    TopPage?.SendDisappearing();
                 if (old != null && old.Parent == this)
                     old.Parent = null;
+                // A new main page replaces the whole screen: the modal pages of the old one go with it.
+                foreach (var modal in _modal.Where(m => m.Parent == this))
+                    modal.Parent = null;
+                _modal.Clear();
                 _mainPage = value;
                 if (value != null)
                     value.Parent = this;
                 OnPropertyChanged();
-                if (IsStarted && _modal.Count == 0)
+                if (IsStarted)
                     value?.SendAppearing();
             }
         }
