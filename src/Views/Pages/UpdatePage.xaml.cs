@@ -18,7 +18,7 @@ namespace WelnoLin.Views.Pages
         {
             InitializeComponent();
             Info = info;
-            Previous = Application.Current.MainPage;
+            Previous = Application.Current.MainPage is UpdatePage shown ? shown.Previous : Application.Current.MainPage;
             VersionLabel.Text = "v" + info.NewVersion;
         }
 
