@@ -140,6 +140,20 @@ namespace Xamarin.Forms
         void IAnimatable.BatchBegin() { }
         void IAnimatable.BatchCommit() { }
 
+        /// <summary>A view's Navigation is that of the page holding it.</summary>
+        public INavigation Navigation
+        {
+            get
+            {
+                Element e = this;
+                while (e != null && !(e is Page))
+                {
+                    e = e.Parent;
+                }
+                return ((Page)e ?? Application.Current?.TopPage)?.Navigation;
+            }
+        }
+
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColor", typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create("IsVisible", typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create("IsEnabled", typeof(bool), typeof(VisualElement), true);

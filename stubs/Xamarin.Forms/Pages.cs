@@ -233,7 +233,7 @@ namespace Xamarin.Forms
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
         public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
-        public INavigation Navigation => _navigation ?? (_navigation = new PageNavigation(this));
+        public new INavigation Navigation => _navigation ?? (_navigation = new PageNavigation(this));
         public IList<ToolbarItem> ToolbarItems { get; } = new List<ToolbarItem>();
 
         /// <summary>True while the page is shown (between Appearing and Disappearing).</summary>
