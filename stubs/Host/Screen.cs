@@ -303,6 +303,7 @@ namespace Host
             {
                 case InputView input: input.Text = text; break;
                 case AutoSuggestBox box: box.Text = text; break;
+                case XFPINView.PINView pin: pin.PINValue = text; break;
                 case var e: throw new PhoneException($"cannot type into {Describe(e)}");
             }
         });
