@@ -18,11 +18,22 @@ namespace WelnoLin.Tests
         public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "welnolin-test-" + Guid.NewGuid().ToString("N"));
         public string ApiUrl { get; private set; }
 
-        public static Shop Open(Action<JObject> change = null)
+        /// <summary>A fresh phone; signedIn: the phone already keeps the session of the server's seeded
+        /// customer (0991000001 / secret1, confirmed), past the first-launch pages, in English.</summary>
+        public static Shop Open(bool signedIn = false, Action<JObject> change = null)
         {
             var shop = new Shop();
             shop.Server = ShopServer.Server.StartAsync("http://127.0.0.1:0", null, change).GetAwaiter().GetResult();
             shop.ApiUrl = shop.Server.Urls.First().TrimEnd('/') + "/api/Cleints/Cleints/";
+            if (signedIn)
+            {
+                Directory.CreateDirectory(shop.DataDir);
+                File.WriteAllText(Path.Combine(shop.DataDir, "preferences.json"), new JObject
+                {
+                    ["FirstLaunch"] = "False", ["SelectLanguage"] = "en", ["IsLogin"] = "True", ["IsConfirm"] = "True",
+                    ["PhoneNumber"] = "0991000001", ["Password"] = "secret1",
+                }.ToString());
+            }
             shop.Start();
             return shop;
         }

@@ -14,5 +14,16 @@ namespace WelnoLin.Tests
                 Assert.Contains("LangPicker", screen);
             }
         }
+
+        [Fact]
+        public void SignedInStartShowsTheTabs()
+        {
+            using (var shop = Shop.Open(signedIn: true))
+            {
+                var screen = shop.Show();
+                Assert.Contains("[tabs]", screen);
+                Assert.Contains("HomePage", screen);
+            }
+        }
     }
 }
