@@ -321,7 +321,7 @@ namespace WelnoLin.Services
                 return null;
             }
         }
-        public async static Task<bool> UpdateQty(long ID, float QTY, bool ISWait = false)
+        public async static Task<bool> UpdateQty(Guid ID, float QTY, bool ISWait = false)
         {
             ResultModel Result = await ApiBase(new MInputModel { Model = new object[] { ID, QTY } }, "UpdateQty", ISWait);
             return !Result.IsError;

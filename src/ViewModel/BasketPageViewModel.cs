@@ -99,11 +99,11 @@ namespace WelnoLin.ViewModel
             {
                 if (ServerQty.TryGetValue(item.DetailsID, out float Qty) && Qty != item.Qty)
                 {
-                    _ = APIServices.UpdateQty(item.ID, item.Qty);
+                    _ = APIServices.UpdateQty(item.DetailsID, item.Qty);
                 }
                 ServerQty[item.DetailsID] = item.Qty;
             }
-            Total = Products.Sum(item => item.Price * item.Qty);
+            Total = Products.Where(item => item.IsAvailable).Sum(item => item.Price * item.Qty);
             OnPropertyChanged("ProductIsVisible");
             OnPropertyChanged("CartISEmpty");
         }

@@ -31,7 +31,7 @@ namespace WelnoLin.ViewModel
             {
                 OldTotal = Total + ShippingCost;
                 FinalTotal = Total - (Total * (Convert.ToSingle(Discount.Val) / 100));
-                DiscountAmount = Discount.Val;
+                DiscountAmount = Convert.ToSingle(Total * Discount.Val / 100);
             }
             else
             {
@@ -258,7 +258,7 @@ namespace WelnoLin.ViewModel
             Note = "";
             Products = new ObservableCollection<ProductCM>();
             Addresses = new ObservableCollection<UserAddress>();
-            CheckCodeCommand = new Command(CheckCode);
+            CheckCodeCommand = new Command(() => _ = CheckCode());
             PlaceOrderCommand = new Command(PlaceOrder);
             AddAddressCommand = new Command(AddAddress);
             CodeCheckedIsVisible = false;
@@ -283,7 +283,7 @@ namespace WelnoLin.ViewModel
         public Discount Discount { get; set; }
 
 
-        private async void CheckCode()
+        private async Task CheckCode()
         {
             if (string.IsNullOrWhiteSpace(Code)) return;
             var Result = await Services.APIServices.CheckCode(Code);
@@ -333,7 +333,7 @@ namespace WelnoLin.ViewModel
         {
             if (!ISCodeCheck && Code != "")
             {
-                CheckCode();
+                await CheckCode();
                 if (DiscountID == Guid.Empty)
                     return;
 
@@ -343,9 +343,9 @@ namespace WelnoLin.ViewModel
                 App.Current.MainPage.ShowPopup(new Popups.Views.MessageBox(Languages.AppResources.PlzSelectAddress, "error.png"));
                 return;
             }
-            var Result = await Services.APIServices.PlaceOrder(SelectedAddres.ID, DiscountID, TimeSpan.Zero, "0", Note);
+            var Result = await Services.APIServices.PlaceOrder(SelectedAddres.ID, DiscountID, DeliveryTime ?? TimeSpan.Zero, "0", Note);
             Helpers.PopupsHelper.Loading.Dismiss(null);
-            switch (Result.Code)
+            switch (Result?.Code)
             {
                 case OrderResultList.CartIsEmpty:
                     App.Current.MainPage.ShowPopup(new Popups.Views.MessageBox(Languages.AppResources.CartIsEmpty, "error.png"));
@@ -369,7 +369,7 @@ namespace WelnoLin.ViewModel
                     App.Current.MainPage.ShowPopup(new Popups.Views.MessageBox(Languages.AppResources.DiscountCodeExpiryDate, "error.png"));
                     break;
                 case OrderResultList.MinOrder:
-                     App.Current.MainPage.ShowPopup(new Popups.Views.MessageBox(Languages.AppResources.YouAreUnderTheLimit + " " + HomePageViewModel.Instance.WebSetting.HeightOrder.ToString(), "error.png"));
+                     App.Current.MainPage.ShowPopup(new Popups.Views.MessageBox(Languages.AppResources.YouAreUnderTheLimit + " " + HomePageViewModel.Instance.WebSetting.MinOrder.ToString(), "error.png"));
                     break;
                 case OrderResultList.HeightOrder:
                      App.Current.MainPage.ShowPopup(new Popups.Views.MessageBox(Languages.AppResources.YouAreAboveTheLimit + " " + HomePageViewModel.Instance.WebSetting.HeightOrder.ToString(), "error.png"));

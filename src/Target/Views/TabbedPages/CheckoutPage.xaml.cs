@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using WelnoLin.CustomControl;
 using WelnoLin.DependencyServices;
 using WelnoLin.Helpers;
@@ -32,6 +33,7 @@ namespace WelnoLin.Views.TabbedPages
             ViewModel = new CheckoutPageViewModel();
             BindingContext = ViewModel;
             OrderList.ItemTemplate = CreateOrderItemTemplate();
+            DeliveryPicker.ItemsSource = Enumerable.Range(1, 23).Select(h => (TimeSpan?)TimeSpan.FromHours(h)).ToList();
         }
 
         protected override async void OnAppearing()
