@@ -258,7 +258,7 @@ namespace WelnoLin.ViewModel
             Note = "";
             Products = new ObservableCollection<ProductCM>();
             Addresses = new ObservableCollection<UserAddress>();
-            CheckCodeCommand = new Command(() => _ = CheckCode());
+            CheckCodeCommand = new Command(async () => await CheckCode());
             PlaceOrderCommand = new Command(PlaceOrder);
             AddAddressCommand = new Command(AddAddress);
             CodeCheckedIsVisible = false;
