@@ -49,7 +49,7 @@ namespace WelnoLin.Views.Pages
                 Label NameProduct = new Label();
                 NameProduct.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
                 NameProduct.FontSize = 15;
-                NameProduct.SetBinding(Label.TextProperty, new Binding("Name"));
+                NameProduct.SetBinding(Label.TextProperty, new Binding("DisplayName"));
                 NameProduct.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
 
                 stackLayout2.Children.Add(NameProduct);
@@ -60,7 +60,7 @@ namespace WelnoLin.Views.Pages
                 ProductUnitRate.FontSize = 12;
                 ProductUnitRate.SetDynamicResource(Label.TextColorProperty, "DescLabelColor");
                 Span unitSpan = new Span();
-                unitSpan.SetBinding(Span.TextProperty, new Binding("ProductUnit"));
+                unitSpan.SetBinding(Span.TextProperty, new Binding("DisplayProductUnit"));
                 Span qtySpan = new Span();
                 qtySpan.SetBinding(Span.TextProperty, new Binding("Qty"));
                 ProductUnitRate.FormattedText = new FormattedString { Spans = { unitSpan, new Span { Text = " X " }, qtySpan } };

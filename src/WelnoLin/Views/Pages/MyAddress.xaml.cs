@@ -94,6 +94,7 @@ namespace WelnoLin.Views.Pages
             if (AAPage.ViewModel.Address != null)
             {
                 ViewModel.Addresses.Add(AAPage.ViewModel.Address);
+                ViewModel.MainState = Xamarin.CommunityToolkit.UI.Views.LayoutState.None;
             }
         }
     }

@@ -28,6 +28,9 @@ namespace WelnoLin.Views.Pages
 
             switch (order.Status)
             {
+                case "0":
+                    sp.Step = 1;
+                    break;
                 case "1":
                     sp.Step = 2;
                     break;
