@@ -33,6 +33,13 @@ namespace Plugin.FirebasePushNotification
 
         public Task<string> GetTokenAsync() => Task.FromResult(Token);
 
+        /// <summary>The app's process ends (the host puts the phone away): its handlers go with it.</summary>
+        public void Reset()
+        {
+            OnTokenRefresh = null;
+            OnNotificationReceived = null;
+        }
+
         /// <summary>A notification arrives while the app runs.</summary>
         public void Receive(string title, string body)
             => OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(new Dictionary<string, object> { ["title"] = title, ["body"] = body }));

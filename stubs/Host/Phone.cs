@@ -152,6 +152,7 @@ namespace Host
                         a.Answer(false);
                     foreach (var p in Popup.OpenPopups.ToList())
                         p.Dismiss(null);
+                    Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.Reset();
                     Application.Current = null;
                     Application.SyncContext = null;
                 });

@@ -279,11 +279,13 @@ namespace WelnoLin.ViewModel
         {
 
             RegisterViewIsVisible = true;
+            IsVisibleResend = true;
             LableText = AppResources.Signup;
             RegisterCommand = new Command(Register);
             BackToRegister = new Command(Back);
             ConfirmCommand = new Command(Confirm);
             LogoutCommand = new Command(Logout);
+            ReSendCommand = new Command(ReSend);
             SPage = page;
             BarthDay = DateTime.Now;
             Pass = "";
@@ -348,7 +350,6 @@ namespace WelnoLin.ViewModel
                 if (await APIServices.Register(PhoneNumber.Replace(" ", ""), FirstName, LastName, Pass, BarthDay, true, "", "app@example.com"))
                 {
                     Helpers.PopupsHelper.Loading.Dismiss(null);
-                    BC = Color.Red;
                     ConfirmationCode = "";
                     await SPage.RegisterScrollView.FadeTo(0, 100);
                     RegisterViewIsVisible = false;
@@ -419,10 +420,6 @@ namespace WelnoLin.ViewModel
                 BC6 = Color.Red;
                 return false;
             }
-            else
-            {
-                BC6 = Color.White;
-            }
 
 
 
@@ -481,7 +478,7 @@ namespace WelnoLin.ViewModel
             await SPage.ConfirmScrollView.FadeTo(0, 100);
             RegisterViewIsVisible = true;
             SPage.RegisterScrollView.Opacity = 0;
-            LableText = AppResources.ConfirmPhoneNumber;
+            LableText = AppResources.Signup;
             await SPage.RegisterScrollView.FadeTo(1, 100);
         }
 
