@@ -99,7 +99,7 @@ namespace WelnoLin.ViewModel
 
             IsBusy = true;
             await Task.Delay(500);
-            if (await APIServices.UpdateProfile(FirstName, LastName, "user@mail.example",BirthDay))
+            if (await APIServices.UpdateProfile(FirstName, LastName, Settings.Email,BirthDay))
             {
                 await Application.Current.MainPage.Navigation.PopAsync();
             }
