@@ -45,6 +45,7 @@ namespace WelnoLin.ViewModel
             ISLoad = homePageViewModel.ISLoad;
             BestSellProducts = homePageViewModel.BestSellProducts;
             FavProducts = homePageViewModel.FavProducts;
+            LastViews = homePageViewModel.LastViews;
             WebSetting = homePageViewModel.WebSetting;
             Sliders = homePageViewModel.Sliders;
             MobileSliders = homePageViewModel.MobileSliders;
@@ -336,6 +337,7 @@ namespace WelnoLin.ViewModel
                 s.Sliders = new ObservableCollection<WebSlider>(Result.Sliders);
                 Sliders = s.Sliders;
                 s.ISLoad = true;
+                s.LastViews = LastViews;
                 Preferences.Set("HomePageViewModel", JsonConvert.SerializeObject(s));
 
                 if (!ISLoad) 

@@ -106,11 +106,12 @@ namespace Host
                     case "enter": Enter(rest); break;
                     case "pick": Pick(Head(ref rest), rest); break;
                     case "back": Back(); break;
+                    case "scroll": Scroll(rest); break;
                     case "map": Map(Number(Head(ref rest)), Number(rest)); break;
                     case "push": Push(Head(ref rest), rest); break;
                     case "alert" when rest == "yes" || rest == "no": Alert(rest == "yes"); break;
                     case "quit": break;
-                    default: Console.WriteLine("[error] commands: show, tap <name|text|#n>, type <name|#n> <text>, enter <name|#n>, pick <name|#n> <item>, back, map <lat> <lon>, push <title> <body>, alert yes|no, quit"); break;
+                    default: Console.WriteLine("[error] commands: show, tap <name|text|#n>, type <name|#n> <text>, enter <name|#n>, pick <name|#n> <item>, back, scroll <list>, map <lat> <lon>, push <title> <body>, alert yes|no, quit"); break;
                 }
             }
             catch (PhoneException e)

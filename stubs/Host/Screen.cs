@@ -160,6 +160,8 @@ namespace Host
                     sb.Append(" text=\"").Append(t2[0]).Append("\" placeholder=\"").Append(t2[1]).Append('"');
                     if (e is Entry en && en.IsPassword)
                         sb.Append(" (password)");
+                    if (e is AutoSuggestBox asb && asb.ItemsSource != null && asb.ItemsSource.Count > 0)
+                        sb.Append(" suggestions=[").Append(string.Join(", ", asb.ItemsSource.Cast<object>())).Append(']');
                     break;
                 case Picker p:
                     var items = p.ItemsSource != null ? p.ItemsSource.Cast<object>().Select(p.GetDisplayText) : p.Items;
@@ -368,6 +370,15 @@ namespace Host
                 top.Navigation.PopModalAsync();
             else
                 Console.WriteLine("[back] nothing handled it: the phone leaves the app");
+        });
+
+        /// <summary>Scrolls a list to its end: each of its items appears in turn (ListView.ItemAppearing).</summary>
+        public void Scroll(string target) => Act(() =>
+        {
+            if (!(Find(target) is ListView lv))
+                throw new PhoneException($"{target} is not a list");
+            foreach (var item in (lv.ItemsSource ?? new object[0]).Cast<object>().ToList())
+                lv.SendItemAppearing(item);
         });
 
         /// <summary>Answers the oldest pending DisplayAlert (yes = accept).</summary>

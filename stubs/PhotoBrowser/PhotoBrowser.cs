@@ -1,4 +1,4 @@
-// Stands in for Stormlion.PhotoBrowser: a full-screen gallery of photos; Show prints "[gallery] <n> photos".
+// Stands in for Stormlion.PhotoBrowser: a full-screen gallery of photos; Show prints "[gallery] <n> photos, from <title of the start photo>".
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -11,7 +11,8 @@ namespace Stormlion.PhotoBrowser
         public int StartIndex { get; set; }
         public Color BackgroundColor { get; set; }
 
-        public void Show() => Console.WriteLine($"[gallery] {Photos?.Count ?? 0} photos");
+        public void Show() => Console.WriteLine($"[gallery] {Photos?.Count ?? 0} photos"
+            + (StartIndex >= 0 && StartIndex < (Photos?.Count ?? 0) ? ", from " + Photos[StartIndex].Title : ""));
     }
 
     public class Photo

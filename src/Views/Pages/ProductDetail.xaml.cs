@@ -222,7 +222,7 @@ namespace WelnoLin.Views.Pages
                 }
                 else
                 {
-                    HomePageViewModel.Instance.FavProducts.Remove(_products);
+                    HomePageViewModel.Instance.FavProducts.Remove(HomePageViewModel.Instance.FavProducts.FirstOrDefault(item => item.Prod.ID == _products.Prod.ID));
                 }
                 _products.Prod.ISFav = e;
                 Preferences.Set("HomePageViewModel", JsonConvert.SerializeObject(HomePageViewModel.Instance));

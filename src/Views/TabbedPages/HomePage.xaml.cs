@@ -240,7 +240,7 @@ namespace WelnoLin.Views.TabbedPages
 
             if (Command.Product != null)
             {
-                await Navigation.PushAsync(new ProductDetail(Command.Product));
+                await Navigation.PushModalAsync(new ProductDetail(Command.Product));
             }
 
             if (Command.Category != null)

@@ -16,7 +16,7 @@ namespace WelnoLin.ViewModel
 {
     public class FullProductsListPageViewModel : BaseVm
     {
-        private List<int> PagesLoaded = new List<int>();
+        private List<int> PagesLoaded = new List<int> { 0 };
 
         private string _SearchText;
         public string SearchText
@@ -234,6 +234,7 @@ namespace WelnoLin.ViewModel
                 Products.Clear();
             
             SearchModel.ProductPage = 0;
+            PagesLoaded = new List<int> { 0 };
             SearchModel.KeyWords = SearchText.Split(' ').ToList();
             var Result = await APIServices.Search(SearchModel, false);
             if (Result != null)

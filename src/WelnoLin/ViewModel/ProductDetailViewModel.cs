@@ -65,7 +65,7 @@ namespace WelnoLin.ViewModel
                     _FloatQty = SelectedProductUnit.Max;
                 }
                 else
-                    _FloatQty = value;
+                    _FloatQty = (float)Math.Round(value, 1);
                 if (_FloatQty == 0)
                 {
                     _FloatQty = 0.1f;
