@@ -30,6 +30,8 @@ namespace Host
             _out = new OutputTee(echo ? _consoleBefore : null);
             Console.SetOut(_out);
             _ui.Crashed = e => Console.WriteLine("[crash] " + e);
+            HttpWatch.Start();
+            HttpWatch.Ended = _ui.Touch;
         }
 
         /// <summary>Plays the device: URLs, Preferences file, platform services, then creates and starts the app and settles.</summary>

@@ -47,6 +47,16 @@ namespace Host
                 Invoke(() => d(state));
         }
 
+        /// <summary>Something outside the UI thread happened (an HTTP answer came): idle time starts anew.</summary>
+        public void Touch()
+        {
+            lock (_gate)
+            {
+                _lastActivity = DateTime.UtcNow;
+                Monitor.PulseAll(_gate);
+            }
+        }
+
         public override void OperationStarted()
         {
             lock (_gate)
@@ -138,7 +148,7 @@ namespace Host
                     var now = DateTime.UtcNow;
                     if (now - start >= cap)
                         return;
-                    if (_queue.Count == 0 && !_busy)
+                    if (_queue.Count == 0 && !_busy && HttpWatch.InFlight <= 0)
                     {
                         var idle = now - _lastActivity;
                         if (idle >= (_outstanding <= 0 || userTurn() ? grace : quiet))
