@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -29,7 +28,7 @@ namespace WelnoLin.Tests
                 var screen = shop.Show();
                 Assert.Contains("Liter X 2", screen);
                 Assert.Contains("Label \"8,000 SP\"", screen);
-                Eventually(() => Customer(shop).Cart.Single().Qty == 2f);
+                Assert.Equal(2f, Customer(shop).Cart.Single().Qty);
 
                 p.Tap("Cow milk");
                 Assert.Contains("[page] ProductDetail", shop.Show());
@@ -54,7 +53,7 @@ namespace WelnoLin.Tests
                 p.Tap(At(shop, Plus, 0));
                 p.Tap(At(shop, Minus, 1));
                 p.Tap(At(shop, Plus, 2));
-                Eventually(() => Customer(shop).Cart.Select(l => l.Qty).SequenceEqual(new[] { 2f, 1f, 2f, 1f }));
+                Assert.Equal(new[] { 2f, 1f, 2f, 1f }, Customer(shop).Cart.Select(l => l.Qty));
                 var screen = shop.Show();
                 Assert.Contains("Piece X 2", screen);
                 Assert.Contains("Out of stock", screen);
@@ -217,16 +216,6 @@ namespace WelnoLin.Tests
         /// <summary>The #n of the index-th element on the screen whose line holds <paramref name="text"/> (the unnamed + and − icons).</summary>
         static string At(Shop shop, string text, int index = 0) =>
             shop.Show().Split('\n').Where(l => l.Contains(text)).Select(l => l.Trim().Split(' ')[0]).ElementAt(index);
-
-        /// <summary>Waits (up to 5 s) until the server holds what the app sends without awaiting the answer (UpdateQty).</summary>
-        static void Eventually(Func<bool> holds)
-        {
-            for (int i = 0; i < 50 && !holds(); i++)
-            {
-                Thread.Sleep(100);
-            }
-            Assert.True(holds());
-        }
 
         static ShopServer.ShopData Data(Shop shop) => shop.Server.Services.GetRequiredService<ShopServer.Shop>().Data;
 
