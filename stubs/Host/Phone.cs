@@ -4,8 +4,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using WelnoLin.DependencyServices;
+using WelnoLin.Services;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -65,14 +65,8 @@ namespace Host
         /// <summary>APIServices.APIUrl from --api, and the map URL as scheme://host:port/app/map.json beside it.</summary>
         static void SetApiUrls(string apiUrl)
         {
-            // TODO(issue 4): plain assignments once Helper/APIServices.cs is in the build:
-            //   APIServices.APIUrl = apiUrl; APIServices.MapUrl = <map url>;
-            var api = System.Type.GetType("WelnoLin.Services.APIServices, WelnoLin");
-            if (api == null)
-                return;
-            var mapUrl = new Uri(apiUrl).GetLeftPart(UriPartial.Authority) + "/app/map.json";
-            api.GetProperty("APIUrl", BindingFlags.Public | BindingFlags.Static).SetValue(null, apiUrl);
-            api.GetProperty("MapUrl", BindingFlags.Public | BindingFlags.Static)?.SetValue(null, mapUrl);
+            APIServices.APIUrl = apiUrl;
+            APIServices.MapUrl = new Uri(apiUrl).GetLeftPart(UriPartial.Authority) + "/app/map.json";
         }
 
         void PrintAlert(PendingAlert alert) => Console.WriteLine("[alert] " + alert);

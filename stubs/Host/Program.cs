@@ -23,15 +23,8 @@ namespace Host
                     return 2;
                 }
             }
-            // TODO(issue 4): `() => new WelnoLin.App()` once App.xaml.cs compiles; found by name until then.
-            var appType = Type.GetType("WelnoLin.App, WelnoLin");
-            if (appType == null)
-            {
-                Console.Error.WriteLine("WelnoLin.App is not in the build yet (issue 4): nothing to start.");
-                return 1;
-            }
             var stdout = Console.Out;
-            using (var phone = Phone.Start(() => (Xamarin.Forms.Application)Activator.CreateInstance(appType), api, data))
+            using (var phone = Phone.Start(() => new WelnoLin.App(), api, data))
             {
                 stdout.Write(phone.TakeOutput());
                 string line;
