@@ -21,9 +21,8 @@ namespace dotMorten.Xamarin.Forms
         public event EventHandler<AutoSuggestBoxTextChangedEventArgs> TextChanged;
         public event EventHandler<AutoSuggestBoxQuerySubmittedEventArgs> QuerySubmitted;
 
-        /// <summary>The user submits the query (the typed Text unless another one is given).</summary>
-        public void SubmitQuery(string queryText = null)
-            => QuerySubmitted?.Invoke(this, new AutoSuggestBoxQuerySubmittedEventArgs(queryText ?? Text));
+        /// <summary>The user submits the typed query.</summary>
+        public void SubmitQuery() => QuerySubmitted?.Invoke(this, new AutoSuggestBoxQuerySubmittedEventArgs());
     }
 
     public class AutoSuggestBoxTextChangedEventArgs : EventArgs
@@ -32,7 +31,5 @@ namespace dotMorten.Xamarin.Forms
 
     public class AutoSuggestBoxQuerySubmittedEventArgs : EventArgs
     {
-        public AutoSuggestBoxQuerySubmittedEventArgs(string queryText) { QueryText = queryText; }
-        public string QueryText { get; }
     }
 }

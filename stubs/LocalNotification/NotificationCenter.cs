@@ -1,7 +1,6 @@
 // Stands in for Plugin.LocalNotification: what the app's Notifications.Show needs to put a local notification on the
-// phone, which prints it as "[notification] <title>: <body>" and keeps it in Shown.
+// phone, which prints it as "[notification] <title>: <body>".
 using System;
-using System.Collections.Generic;
 
 namespace Plugin.LocalNotification
 {
@@ -13,14 +12,8 @@ namespace Plugin.LocalNotification
 
     public static class NotificationCenter
     {
-        static readonly List<NotificationRequest> shown = new List<NotificationRequest>();
-
-        /// <summary>The notifications shown so far, oldest first.</summary>
-        public static IReadOnlyList<NotificationRequest> Shown => shown;
-
         public static void Show(NotificationRequest request)
         {
-            shown.Add(request);
             Console.WriteLine($"[notification] {request.Title}: {request.Description}");
         }
     }

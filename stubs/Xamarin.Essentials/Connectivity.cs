@@ -1,4 +1,4 @@
-// Stands in for Xamarin.Essentials.Connectivity: the network state, Internet unless the host says otherwise.
+// Stands in for Xamarin.Essentials.Connectivity: the network state: Internet.
 namespace Xamarin.Essentials
 {
     public enum NetworkAccess
@@ -9,6 +9,6 @@ namespace Xamarin.Essentials
 
     public static class Connectivity
     {
-        public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet;
+        public static NetworkAccess NetworkAccess { get; } = NetworkAccess.Internet;
     }
 }

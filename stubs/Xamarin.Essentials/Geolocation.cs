@@ -19,8 +19,6 @@ namespace Xamarin.Essentials
     {
         public static Location Current { get; set; }
 
-        public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Current);
-
         public static Task<Location> GetLocationAsync() => Task.FromResult(Current);
     }
 }

@@ -29,21 +29,6 @@ namespace Xamarin.Essentials
             }
         }
 
-        public static bool ContainsKey(string key)
-        {
-            lock (gate)
-                return values.ContainsKey(key);
-        }
-
-        public static void Remove(string key)
-        {
-            lock (gate)
-            {
-                values.Remove(key);
-                Save();
-            }
-        }
-
         public static void Clear()
         {
             lock (gate)

@@ -1,8 +1,8 @@
-// Stands in for Xamarin.Essentials.VersionTracking: the app version sent with each request, settable by the host.
+// Stands in for Xamarin.Essentials.VersionTracking: the app version sent with each request.
 namespace Xamarin.Essentials
 {
     public static class VersionTracking
     {
-        public static string CurrentVersion { get; set; } = "1.0";
+        public static string CurrentVersion { get; } = "1.0";
     }
 }
