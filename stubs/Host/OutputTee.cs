@@ -1,5 +1,5 @@
 // Stand-in for the phone's screen log: everything written to Console (toasts, alerts, popups, the app's own
-// prints) is kept in a buffer the driver hands out, and optionally echoed to the real console.
+// prints) is kept in a buffer the driver hands out.
 using System.IO;
 using System.Text;
 
@@ -8,13 +8,6 @@ namespace Host
     public sealed class OutputTee : TextWriter
     {
         readonly StringBuilder _buffer = new StringBuilder();
-        readonly TextWriter _echo;
-
-        public OutputTee(TextWriter echo)
-        {
-            _echo = echo;
-        }
-
         public override Encoding Encoding => Encoding.UTF8;
 
         public override void Write(char value)
@@ -22,7 +15,6 @@ namespace Host
             lock (_buffer)
             {
                 _buffer.Append(value);
-                _echo?.Write(value);
             }
         }
 
@@ -31,11 +23,8 @@ namespace Host
             lock (_buffer)
             {
                 _buffer.Append(value);
-                _echo?.Write(value);
             }
         }
-
-        public override void Flush() => _echo?.Flush();
 
         /// <summary>What was written since the last call, and clears it.</summary>
         public string Take()

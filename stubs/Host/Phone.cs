@@ -24,10 +24,10 @@ namespace Host
 
         public Application App { get; private set; }
 
-        Phone(bool echo)
+        Phone()
         {
             _consoleBefore = Console.Out;
-            _out = new OutputTee(echo ? _consoleBefore : null);
+            _out = new OutputTee();
             Console.SetOut(_out);
             _ui.Crashed = e => Console.WriteLine("[crash] " + e);
             HttpWatch.Start();
@@ -35,9 +35,9 @@ namespace Host
         }
 
         /// <summary>Plays the device: URLs, Preferences file, platform services, then creates and starts the app and settles.</summary>
-        public static Phone Start(Func<Application> createApp, string apiUrl, string dataDir, bool echo = false)
+        public static Phone Start(Func<Application> createApp, string apiUrl, string dataDir)
         {
-            var phone = new Phone(echo);
+            var phone = new Phone();
             try
             {
                 Directory.CreateDirectory(dataDir);

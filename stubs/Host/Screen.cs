@@ -105,7 +105,7 @@ namespace Host
             if (e is Label l && l.FormattedText != null)
                 kids.AddRange(l.FormattedText.Spans);
             if (e is SwipeView sv)
-                foreach (var items in new[] { sv.LeftItems, sv.RightItems, sv.TopItems, sv.BottomItems })
+                foreach (var items in new[] { sv.LeftItems, sv.RightItems })
                     kids.AddRange((items ?? Enumerable.Empty<ISwipeItem>()).OfType<Element>());
             return kids;
         }
@@ -290,11 +290,6 @@ namespace Host
                     lv.SendItemTapped(child.BindingContext);
                     return;
                 }
-                if (x is CollectionView cv && child != null && cv.SelectionMode != SelectionMode.None)
-                {
-                    cv.SelectedItem = child.BindingContext;
-                    return;
-                }
             }
             throw new PhoneException($"nothing happens on a tap at {Describe(e)}");
         }
@@ -320,7 +315,7 @@ namespace Host
             }
         });
 
-        /// <summary>Chooses an item by its display text: in a Picker (SelectedIndex), a ListView (item tap) or a CollectionView (SelectedItem).</summary>
+        /// <summary>Chooses an item by its display text: in a Picker (SelectedIndex) or a ListView (item tap).</summary>
         public void Pick(string target, string item) => Act(() =>
         {
             var e = Find(target);
@@ -331,16 +326,11 @@ namespace Host
                         ? Match(p.ItemsSource.Cast<object>().ToList(), p.GetDisplayText, item)
                         : Match(p.Items.Cast<object>().ToList(), x => (string)x, item);
                     return;
-                case ItemsView list when list is ListView || list is CollectionView:
-                    var views = list.ItemViews.ToList();
+                case ListView lv:
+                    var views = lv.ItemViews.ToList();
                     var chosen = views[Match(views.Cast<object>().ToList(), v => string.Join(" ", Walk((Element)v).SelectMany(x => Texts(x.Element)).Where(t => t != null)), item)];
-                    if (list is ListView lv)
-                    {
-                        (chosen as Cell)?.SendTapped();
-                        lv.SendItemTapped(chosen.BindingContext);
-                    }
-                    else
-                        ((CollectionView)list).SelectedItem = chosen.BindingContext;
+                    (chosen as Cell)?.SendTapped();
+                    lv.SendItemTapped(chosen.BindingContext);
                     return;
             }
             throw new PhoneException($"cannot pick in {Describe(e)}");

@@ -39,14 +39,6 @@ namespace Host
             }
         }
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (IsUiThread)
-                d(state);
-            else
-                Invoke(() => d(state));
-        }
-
         /// <summary>Something outside the UI thread happened (an HTTP answer came): idle time starts anew.</summary>
         public void Touch()
         {
