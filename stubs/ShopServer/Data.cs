@@ -29,24 +29,18 @@ namespace ShopServer
 
     public class Setting
     {
-        public int ID { get; set; }
         public string Facebook { get; set; }
         public string Insta { get; set; }
-        public string Email { get; set; }
-        public string Whatsapp { get; set; }
         public string CallCenter { get; set; }
         public TimeSpan Open { get; set; }
         public TimeSpan Close { get; set; }
         public float MinOrder { get; set; }
         public float HeightOrder { get; set; }
-        public string Welcome { get; set; }
         public int PriceOfKM { get; set; }
         public string AndroidURL { get; set; }
         public string IOSURL { get; set; }
         public string Version { get; set; }
         public string VersionIOS { get; set; }
-        public bool UpToDateRequired { get; set; }
-        public bool UpToDateRequiredIOS { get; set; }
     }
 
     public class Position
@@ -151,9 +145,6 @@ namespace ShopServer
         public Guid ID { get; set; }
         public string UserID { get; set; }
         public DateTime ExpiryDate { get; set; }
-        public DateTime CreateDate { get; set; }
-        public string CreatorID { get; set; }
-        public string Note { get; set; }
         public short Type { get; set; }
         public int Val { get; set; }
         public bool Used { get; set; }
@@ -243,17 +234,14 @@ namespace ShopServer
         public int DayNumber { get; set; }
         public long Number { get; set; }
         public string UserID { get; set; }
-        public TimeSpan ExpectedTime { get; set; }
         public TimeSpan RequestedTime { get; set; }
         public DateTime DelivredTime { get; set; }
         public DateTime Date { get; set; }
         public string Status { get; set; }
         public string Type { get; set; }
-        public Guid UserAddressID { get; set; }
         public float DeliveryCost { get; set; }
         public float Total { get; set; }
         public Guid DiscountID { get; set; }
-        public string DeilveryID { get; set; }
         public string Note { get; set; }
         public string RejectNote { get; set; }
         public short Rate { get; set; }

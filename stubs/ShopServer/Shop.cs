@@ -129,7 +129,6 @@ namespace ShopServer
                     order.ID = Id(8, n + 1, k);
                     order.UserID = user.Id;
                     order.UserAddress ??= user.Addresses.FirstOrDefault();
-                    order.UserAddressID = order.UserAddress?.ID ?? Guid.Empty;
                     order.DeliveryCost = (float)Distance(order.UserAddress);
                     order.Total = order.Products.Sum(l => l.Price * l.Qty);
                     for (int j = 0; j < order.Products.Count; j++)
@@ -545,7 +544,7 @@ namespace ShopServer
             var order = new Order
             {
                 ID = Guid.NewGuid(), Number = all.Select(o => o.Number).DefaultIfEmpty(1000).Max() + 1, DayNumber = all.Count(o => o.Date.Date == DateTime.Today) + 1,
-                UserID = u.Id, RequestedTime = m.Time, Date = DateTime.Now, Status = "0", Type = m.type ?? "0", UserAddressID = address.ID, UserAddress = address,
+                UserID = u.Id, RequestedTime = m.Time, Date = DateTime.Now, Status = "0", Type = m.type ?? "0", UserAddress = address,
                 DeliveryCost = (float)Distance(address), Total = total, DiscountID = discount?.ID ?? Guid.Empty, Note = m.Note, Products = lines,
             };
             u.Orders.Add(order);
