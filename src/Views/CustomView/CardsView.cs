@@ -20,17 +20,12 @@ namespace WelnoLin.Views.CustomView
 
         private View CurrentView;
 
+        // the swipe processors shape a finger's drag, which nothing here plays: they are taken and not kept
         public CardsView(BaseCarouselFrontViewProcessor frontViewProcessor, BaseCarouselBackViewProcessor backViewProcessor)
         {
-            FrontViewProcessor = frontViewProcessor;
-            BackViewProcessor = backViewProcessor;
         }
 
         public event CardsViewItemAppearedHandler ItemAppeared;
-
-        public BaseCarouselFrontViewProcessor FrontViewProcessor { get; }
-
-        public BaseCarouselBackViewProcessor BackViewProcessor { get; }
 
         public IList ItemsSource
         {
