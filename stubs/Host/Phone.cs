@@ -22,8 +22,6 @@ namespace Host
         readonly OutputTee _out;
         readonly TextWriter _consoleBefore;
 
-        public Application App { get; private set; }
-
         Phone()
         {
             _consoleBefore = Console.Out;
@@ -46,11 +44,7 @@ namespace Host
                 DependencyService.RegisterSingleton<Toast>(new PhoneToast());
                 DependencyService.RegisterSingleton<IEnvironment>(new PhoneEnvironment());
                 Page.AlertShown += phone.PrintAlert;
-                phone._ui.Invoke(() =>
-                {
-                    phone.App = createApp();
-                    phone.App.SendStart();
-                });
+                phone._ui.Invoke(() => createApp().SendStart());
                 phone.Settle();
                 phone._ui.Invoke(phone.ReportPopups);
                 return phone;

@@ -46,7 +46,7 @@ namespace ShopServer
                 ["UpdateFav"] = (u, m, i) => UpdateFav(u, (long)m[0], (bool)m[1]),
                 ["AddToCart2"] = (u, m, i) => AddToCart(u, In<AddProductModel>(m)),
                 ["GetCart"] = (u, m, i) => new { Products = u.Cart.Select(Line).ToList(), Addresses = Addresses(u), Limit = Data.Setting.MinOrder, LimitMax = Data.Setting.HeightOrder },
-                ["UpdateQty"] = (u, m, i) => UpdateQty(u, m[0], (float)m[1]),
+                ["UpdateQty"] = (u, m, i) => UpdateQty(u, In<Guid>(m[0]), (float)m[1]),
                 ["DeleteProduct"] = (u, m, i) => u.Cart.RemoveAll(l => l.DetailsID == In<Guid>(m)) > 0 ? "1" : Reply.Fail("0"),
                 ["GetAddresses"] = (u, m, i) => Addresses(u),
                 ["AddAddress"] = (u, m, i) => AddAddress(u, In<UserAddress>(m)),
@@ -154,7 +154,7 @@ namespace ShopServer
 
         object Register(JToken m)
         {
-            string phone = (string)m["PhoneNumber"] ?? (string)m["UserName"], password = (string)m["PasswordHash"];
+            string phone = (string)m["PhoneNumber"], password = (string)m["PasswordHash"];
             if (string.IsNullOrWhiteSpace(phone))
             {
                 return Reply.Fail("InvalidUserName");
@@ -368,10 +368,10 @@ namespace ShopServer
             return new { line.DetailsID, Status = "Success" };
         }
 
-        // ID is the line's DetailsID, or a product id (its first line).
-        object UpdateQty(User u, JToken id, float qty)
+        // ID is the line's DetailsID.
+        object UpdateQty(User u, Guid id, float qty)
         {
-            var line = Guid.TryParse((string)id, out var detailsId) ? u.Cart.Find(l => l.DetailsID == detailsId) : u.Cart.Find(l => l.ProductID == (long)id);
+            var line = u.Cart.Find(l => l.DetailsID == id);
             if (line == null)
             {
                 return Reply.Fail("NotFound");
