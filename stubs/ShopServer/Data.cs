@@ -90,7 +90,6 @@ namespace ShopServer
         public Guid ID { get; set; }
         public string Name { get; set; }
         public string NameEn { get; set; }
-        public string Type { get; set; }
         public List<AttrDetail> Details { get; set; } = new();
     }
 
@@ -238,7 +237,6 @@ namespace ShopServer
         public DateTime DelivredTime { get; set; }
         public DateTime Date { get; set; }
         public string Status { get; set; }
-        public string Type { get; set; }
         public float DeliveryCost { get; set; }
         public float Total { get; set; }
         public Guid DiscountID { get; set; }

@@ -269,14 +269,14 @@ namespace ShopServer
             {
                 Prod = new
                 {
-                    owner.ID, owner.Name, owner.NameEn, owner.CategoryID, CategoryName = category?.Name, CategoryNameEn = category?.NameEn,
+                    owner.ID, owner.Name, owner.NameEn, CategoryName = category?.Name, CategoryNameEn = category?.NameEn,
                     img = owner.Img, Price = owner.Units.FirstOrDefault()?.Price ?? 0, owner.isArt,
                     ISFav = user != null && user.Favs.Contains(owner.ID), BaseAttr = owner.BaseAttr ?? new BaseAttr(),
                 },
                 Attrs = group.SelectMany(g => g.Attrs.Select(a => new
                 {
-                    a.ID, a.Name, a.NameEn, ProdID = g.ID, a.Type,
-                    Details = a.Details.Select(d => new { d.ID, d.Name, d.NameEn, AttrID = a.ID, d.Price, d.Img }),
+                    a.ID, a.Name, a.NameEn, ProdID = g.ID,
+                    Details = a.Details.Select(d => new { d.ID, d.Name, d.NameEn, d.Price, d.Img }),
                 })),
                 Units = group.SelectMany(g => g.Units.Select(u => new { u.ID, u.Name, u.NameEn, prodID = g.ID, u.Price, Max = Max(u) })),
                 IsVisible = true,
@@ -544,7 +544,7 @@ namespace ShopServer
             var order = new Order
             {
                 ID = Guid.NewGuid(), Number = all.Select(o => o.Number).DefaultIfEmpty(1000).Max() + 1, DayNumber = all.Count(o => o.Date.Date == DateTime.Today) + 1,
-                UserID = u.Id, RequestedTime = m.Time, Date = DateTime.Now, Status = "0", Type = m.type ?? "0", UserAddress = address,
+                UserID = u.Id, RequestedTime = m.Time, Date = DateTime.Now, Status = "0", UserAddress = address,
                 DeliveryCost = (float)Distance(address), Total = total, DiscountID = discount?.ID ?? Guid.Empty, Note = m.Note, Products = lines,
             };
             u.Orders.Add(order);
@@ -632,7 +632,6 @@ namespace ShopServer
         public Guid AddressID { get; set; }
         public Guid DiscountID { get; set; }
         public TimeSpan Time { get; set; }
-        public string type { get; set; }
         public string Note { get; set; }
     }
 
