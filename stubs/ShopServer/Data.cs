@@ -158,9 +158,7 @@ namespace ShopServer
         public string FirstName { get; set; }
         public string LastNmae { get; set; }
         public string Email { get; set; }
-        public string Address { get; set; }
         public DateTime BirthDay { get; set; }
-        public bool Gender { get; set; }
         public bool PhoneNumberConfirmed { get; set; }
         public List<long> Favs { get; set; } = new();
         public List<string> UsedCodes { get; set; } = new();

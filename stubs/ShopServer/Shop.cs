@@ -142,7 +142,7 @@ namespace ShopServer
 
         // ---- accounts
 
-        object UserModel(User u) => new { u.Id, u.Email, u.FirstName, u.LastNmae, UserName = u.PhoneNumber, u.PhoneNumber, u.Address, u.BirthDay, u.PhoneNumberConfirmed, u.Gender };
+        object UserModel(User u) => new { u.Id, u.Email, u.FirstName, u.LastNmae, u.BirthDay, u.PhoneNumberConfirmed };
 
         string NewCode() => random.Next(1000, 10000).ToString();
 
@@ -170,8 +170,7 @@ namespace ShopServer
             var user = new User
             {
                 Id = Guid.NewGuid().ToString(), PhoneNumber = phone, Password = password, SmsCode = NewCode(),
-                FirstName = (string)m["FirstName"], LastNmae = (string)m["LastNmae"], Email = (string)m["Email"], Address = (string)m["Address"],
-                BirthDay = (DateTime?)m["BirthDay"] ?? default, Gender = (bool?)m["Gender"] ?? false,
+                FirstName = (string)m["FirstName"], LastNmae = (string)m["LastNmae"], Email = (string)m["Email"], BirthDay = (DateTime)m["BirthDay"],
             };
             Data.Users.Add(user);
             SendSms(phone, user.SmsCode);
