@@ -29,7 +29,6 @@ namespace Xamarin.Forms
 
         public string ClassId { get => (string)GetValue(ClassIdProperty); set => SetValue(ClassIdProperty, value); }
         public string StyleId { get; set; }
-        public string AutomationId { get; set; }
 
         public Element Parent
         {
@@ -88,13 +87,6 @@ namespace Xamarin.Forms
             s.From = from;
             if (TryFindResource(key, out var v))
                 SetValueCore(property, v, from);
-        }
-
-        public void RemoveDynamicResource(BindableProperty property)
-        {
-            var s = GetSlot(property, false);
-            if (s != null)
-                s.DynamicKey = null;
         }
 
         /// <summary>Looks a key up from this element through its parents to Application.Current.Resources.</summary>
@@ -165,12 +157,10 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create("HeightRequest", typeof(double), typeof(VisualElement), -1.0);
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create("WidthRequest", typeof(double), typeof(VisualElement), -1.0);
         public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create("MinimumWidthRequest", typeof(double), typeof(VisualElement), -1.0);
-        public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create("MinimumHeightRequest", typeof(double), typeof(VisualElement), -1.0);
         public static readonly BindableProperty StyleProperty = BindableProperty.Create("Style", typeof(Style), typeof(VisualElement), null,
             propertyChanged: (b, o, n) => { ((Style)o)?.Unapply(b); ((Style)n)?.Apply(b); });
         public static readonly BindableProperty VisualProperty = BindableProperty.Create("Visual", typeof(IVisual), typeof(VisualElement), VisualMarker.MatchParent);
         public static readonly BindableProperty FlowDirectionProperty = BindableProperty.Create("FlowDirection", typeof(FlowDirection), typeof(VisualElement), FlowDirection.MatchParent);
-        public static readonly BindableProperty InputTransparentProperty = BindableProperty.Create("InputTransparent", typeof(bool), typeof(VisualElement), false);
 
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
         public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
@@ -183,15 +173,12 @@ namespace Xamarin.Forms
         public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
         public double WidthRequest { get => (double)GetValue(WidthRequestProperty); set => SetValue(WidthRequestProperty, value); }
         public double MinimumWidthRequest { get => (double)GetValue(MinimumWidthRequestProperty); set => SetValue(MinimumWidthRequestProperty, value); }
-        public double MinimumHeightRequest { get => (double)GetValue(MinimumHeightRequestProperty); set => SetValue(MinimumHeightRequestProperty, value); }
         public Style Style { get => (Style)GetValue(StyleProperty); set => SetValue(StyleProperty, value); }
         public IVisual Visual { get => (IVisual)GetValue(VisualProperty); set => SetValue(VisualProperty, value); }
         public FlowDirection FlowDirection { get => (FlowDirection)GetValue(FlowDirectionProperty); set => SetValue(FlowDirectionProperty, value); }
-        public bool InputTransparent { get => (bool)GetValue(InputTransparentProperty); set => SetValue(InputTransparentProperty, value); }
         public double Width => WidthRequest;
         public double Height => HeightRequest;
         public double X => 0;
-        public double Y => 0;
 
         ResourceDictionary _resources;
         internal ResourceDictionary ResourcesIfAny => _resources;
@@ -220,22 +207,13 @@ namespace Xamarin.Forms
         IList<TriggerBase> _triggers;
         public IList<TriggerBase> Triggers => _triggers ?? (_triggers = new ElementCollection<TriggerBase>(t => t.AttachTo(this), t => t.DetachFrom(this)));
 
-        IList<Behavior> _behaviors;
-        public IList<Behavior> Behaviors => _behaviors ?? (_behaviors = new ElementCollection<Behavior>(b => b.AttachTo(this), b => b.DetachFrom(this)));
-
         public bool IsFocused { get; private set; }
         public event EventHandler<FocusEventArgs> Focused;
-        public event EventHandler<FocusEventArgs> Unfocused;
         public bool Focus()
         {
             IsFocused = true;
             Focused?.Invoke(this, new FocusEventArgs(this, true));
             return true;
-        }
-        public void Unfocus()
-        {
-            IsFocused = false;
-            Unfocused?.Invoke(this, new FocusEventArgs(this, false));
         }
     }
 
@@ -269,10 +247,8 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(TapGestureRecognizer), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(TapGestureRecognizer), null);
-        public static readonly BindableProperty NumberOfTapsRequiredProperty = BindableProperty.Create("NumberOfTapsRequired", typeof(int), typeof(TapGestureRecognizer), 1);
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public int NumberOfTapsRequired { get => (int)GetValue(NumberOfTapsRequiredProperty); set => SetValue(NumberOfTapsRequiredProperty, value); }
         public event EventHandler Tapped;
 
         /// <summary>Host hook: a tap on <paramref name="sender"/> (runs Command with CommandParameter, then Tapped).</summary>
@@ -298,36 +274,11 @@ namespace Xamarin.Forms
         public SwipeDirection Direction { get => (SwipeDirection)GetValue(DirectionProperty); set => SetValue(DirectionProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public event EventHandler<SwipedEventArgs> Swiped;
-
-        /// <summary>Host hook: a swipe on <paramref name="sender"/>.</summary>
-        public void SendSwiped(View sender, SwipeDirection direction)
-        {
-            Command?.Execute(null);
-            Swiped?.Invoke(sender, new SwipedEventArgs(null, direction));
-        }
     }
 
     public class SwipedEventArgs : EventArgs
     {
-        public SwipedEventArgs(object parameter, SwipeDirection direction) { Parameter = parameter; Direction = direction; }
-        public object Parameter { get; }
         public SwipeDirection Direction { get; }
-    }
-
-    public abstract class Behavior : BindableObject
-    {
-        internal void AttachTo(BindableObject b) => OnAttachedTo(b);
-        internal void DetachFrom(BindableObject b) => OnDetachingFrom(b);
-        protected virtual void OnAttachedTo(BindableObject bindable) { }
-        protected virtual void OnDetachingFrom(BindableObject bindable) { }
-    }
-
-    public abstract class Behavior<T> : Behavior where T : BindableObject
-    {
-        protected override void OnAttachedTo(BindableObject bindable) => OnAttachedTo((T)bindable);
-        protected override void OnDetachingFrom(BindableObject bindable) => OnDetachingFrom((T)bindable);
-        protected virtual void OnAttachedTo(T bindable) { }
-        protected virtual void OnDetachingFrom(T bindable) { }
     }
 
     public static class NameScopeExtensions
@@ -350,8 +301,6 @@ namespace Xamarin.Forms
         public Style([Parameter("TargetType")] Type targetType) { TargetType = targetType; }
         public Type TargetType { get; }
         public Style BasedOn { get; set; }
-        public bool ApplyToDerivedTypes { get; set; }
-        public bool CanCascade { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
 
         internal void Apply(BindableObject target)
@@ -491,8 +440,6 @@ namespace Xamarin.Forms
         void RaiseChanged() => Changed?.Invoke();
 
         public ICollection<ResourceDictionary> MergedDictionaries => _merged;
-        public ICollection<string> Keys => _own.Keys;
-        public int Count => _own.Count;
 
         public object this[string key]
         {
@@ -508,9 +455,6 @@ namespace Xamarin.Forms
         public void Add(string key, object value) { _own.Add(key, value); RaiseChanged(); }
         public void Add(Style implicitStyle) => Add(implicitStyle.TargetType.FullName, implicitStyle);
         public void Add(ResourceDictionary mergedResourceDictionary) => _merged.Add(mergedResourceDictionary);
-        public bool Remove(string key) { var r = _own.Remove(key); RaiseChanged(); return r; }
-        public void Clear() { _own.Clear(); RaiseChanged(); }
-        public bool ContainsKey(string key) => _own.ContainsKey(key);
 
         public bool TryGetValue(string key, out object value)
         {
@@ -534,7 +478,6 @@ namespace Xamarin.Forms.Internals
     {
         object FindByName(string name);
         void RegisterName(string name, object scopedElement);
-        void UnregisterName(string name);
     }
 
     public class NameScope : INameScope
@@ -549,7 +492,6 @@ namespace Xamarin.Forms.Internals
                 throw new ArgumentException($"An element with the name \"{name}\" already exists in this NameScope");
             _names[name] = scopedElement;
         }
-        public void UnregisterName(string name) => _names.Remove(name);
         public static INameScope GetNameScope(BindableObject bindable) => (INameScope)bindable.GetValue(NameScopeProperty);
         public static void SetNameScope(BindableObject bindable, INameScope value) => bindable.SetValue(NameScopeProperty, value);
     }

@@ -152,19 +152,10 @@ namespace Xamarin.Forms
         public override IEnumerable<Element> LogicalChildren => Tracker.Views.ToList();
 
         public event EventHandler<ItemsViewScrolledEventArgs> Scrolled;
-        public event EventHandler RemainingItemsThresholdReached;
-        public int RemainingItemsThreshold { get; set; } = -1;
-        public void SendRemainingItemsThresholdReached() => RemainingItemsThresholdReached?.Invoke(this, EventArgs.Empty);
-        public void ScrollTo(object item, object group = null, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-            => Scrolled?.Invoke(this, new ItemsViewScrolledEventArgs());
-        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-            => Scrolled?.Invoke(this, new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = index });
     }
 
     public class ItemsViewScrolledEventArgs : EventArgs
     {
-        public double VerticalOffset { get; set; }
-        public int FirstVisibleItemIndex { get; set; }
     }
 
     public interface IItemsLayout { }
@@ -174,7 +165,6 @@ namespace Xamarin.Forms
     {
         public LinearItemsLayout(ItemsLayoutOrientation orientation) { Orientation = orientation; }
         public ItemsLayoutOrientation Orientation { get; }
-        public double ItemSpacing { get; set; }
         public static readonly IItemsLayout Vertical = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
         public static readonly IItemsLayout Horizontal = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
     }
@@ -182,8 +172,6 @@ namespace Xamarin.Forms
     public class GridItemsLayout : LinearItemsLayout
     {
         public GridItemsLayout(ItemsLayoutOrientation orientation) : base(orientation) { }
-        public GridItemsLayout(int span, ItemsLayoutOrientation orientation) : base(orientation) { Span = span; }
-        public int Span { get; set; } = 1;
     }
 
     public enum ItemsLayoutOrientation { Vertical, Horizontal }
@@ -220,14 +208,12 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((CollectionView)b).SelectedItemChanged(o, n));
         public static readonly BindableProperty SelectionChangedCommandProperty = BindableProperty.Create("SelectionChangedCommand", typeof(ICommand), typeof(CollectionView), null);
         public static readonly BindableProperty ItemsLayoutProperty = BindableProperty.Create("ItemsLayout", typeof(IItemsLayout), typeof(CollectionView), LinearItemsLayout.Vertical);
-        public static readonly BindableProperty EmptyViewProperty = BindableProperty.Create("EmptyView", typeof(object), typeof(CollectionView), null);
 
         public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public ICommand SelectionChangedCommand { get => (ICommand)GetValue(SelectionChangedCommandProperty); set => SetValue(SelectionChangedCommandProperty, value); }
         [TypeConverter(typeof(ItemsLayoutTypeConverter))]
         public IItemsLayout ItemsLayout { get => (IItemsLayout)GetValue(ItemsLayoutProperty); set => SetValue(ItemsLayoutProperty, value); }
-        public object EmptyView { get => GetValue(EmptyViewProperty); set => SetValue(EmptyViewProperty, value); }
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
         void SelectedItemChanged(object o, object n)
@@ -266,16 +252,12 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create("HasUnevenRows", typeof(bool), typeof(ListView), false);
         public static readonly BindableProperty RowHeightProperty = BindableProperty.Create("RowHeight", typeof(int), typeof(ListView), -1);
         public static readonly BindableProperty SeparatorVisibilityProperty = BindableProperty.Create("SeparatorVisibility", typeof(SeparatorVisibility), typeof(ListView), SeparatorVisibility.Default);
-        public static readonly BindableProperty SeparatorColorProperty = BindableProperty.Create("SeparatorColor", typeof(Color), typeof(ListView), Color.Default);
         public static readonly BindableProperty IsPullToRefreshEnabledProperty = BindableProperty.Create("IsPullToRefreshEnabled", typeof(bool), typeof(ListView), false);
         public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create("IsRefreshing", typeof(bool), typeof(ListView), false, BindingMode.TwoWay);
-        public static readonly BindableProperty RefreshCommandProperty = BindableProperty.Create("RefreshCommand", typeof(ICommand), typeof(ListView), null);
         public static readonly BindableProperty HeaderProperty = BindableProperty.Create("Header", typeof(object), typeof(ListView), null);
         public static readonly BindableProperty FooterProperty = BindableProperty.Create("Footer", typeof(object), typeof(ListView), null);
         public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create("VerticalScrollBarVisibility", typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
         public new event EventHandler<ScrolledEventArgs> Scrolled;
-        /// <summary>Host hook: the list was scrolled to the given vertical offset.</summary>
-        public void SendScrolled(double y) => Scrolled?.Invoke(this, new ScrolledEventArgs(0, y));
         public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create("HorizontalScrollBarVisibility", typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
 
         public ListView() { }
@@ -285,10 +267,8 @@ namespace Xamarin.Forms
         public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
         public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
         public SeparatorVisibility SeparatorVisibility { get => (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); set => SetValue(SeparatorVisibilityProperty, value); }
-        public Color SeparatorColor { get => (Color)GetValue(SeparatorColorProperty); set => SetValue(SeparatorColorProperty, value); }
         public bool IsPullToRefreshEnabled { get => (bool)GetValue(IsPullToRefreshEnabledProperty); set => SetValue(IsPullToRefreshEnabledProperty, value); }
         public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
-        public ICommand RefreshCommand { get => (ICommand)GetValue(RefreshCommandProperty); set => SetValue(RefreshCommandProperty, value); }
         public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
         public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
@@ -322,16 +302,6 @@ namespace Xamarin.Forms
 
         /// <summary>Host hook: an item scrolled into view.</summary>
         public void SendItemAppearing(object item) => ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item, IndexOf(item)));
-
-        /// <summary>Host hook: pull to refresh.</summary>
-        public void BeginRefresh()
-        {
-            IsRefreshing = true;
-            RefreshCommand?.Execute(null);
-            Refreshing?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void EndRefresh() => IsRefreshing = false;
     }
 
     /// <summary>ItemsSource/ItemTemplate attached to any Layout&lt;View&gt;: children follow the source.</summary>
@@ -410,7 +380,6 @@ namespace Xamarin.Forms
     {
         readonly ElementCollection<ISwipeItem> _items;
         public SwipeItems() { _items = new ElementCollection<ISwipeItem>(i => Adopt(i as Element), i => Disown(i as Element)); }
-        public SwipeItems(IEnumerable<ISwipeItem> items) : this() { foreach (var i in items) Add(i); }
         public SwipeMode Mode { get; set; }
         public SwipeBehaviorOnInvoked SwipeBehaviorOnInvoked { get; set; }
         public ISwipeItem this[int index] { get => _items[index]; set => _items[index] = value; }
@@ -447,9 +416,5 @@ namespace Xamarin.Forms
         public SwipeItems RightItems { get => (SwipeItems)GetValue(RightItemsProperty); set => SetValue(RightItemsProperty, value); }
         public SwipeItems TopItems { get => (SwipeItems)GetValue(TopItemsProperty); set => SetValue(TopItemsProperty, value); }
         public SwipeItems BottomItems { get => (SwipeItems)GetValue(BottomItemsProperty); set => SetValue(BottomItemsProperty, value); }
-        public void Open(OpenSwipeItem openSwipeItem) { }
-        public void Close() { }
     }
-
-    public enum OpenSwipeItem { LeftItems, TopItems, RightItems, BottomItems }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Shapes (Shape, Ellipse, Rectangle) and Brush/SolidColorBrush with the implicit Color → Brush.
+// Stand-in for Xamarin.Forms.Shapes (Shape, Ellipse) and Brush/SolidColorBrush with the implicit Color → Brush.
 namespace Xamarin.Forms
 {
     public abstract class Brush : Element
@@ -22,13 +22,8 @@ namespace Xamarin.Forms.Shapes
     public abstract class Shape : View
     {
         public static readonly BindableProperty FillProperty = BindableProperty.Create("Fill", typeof(Brush), typeof(Shape), null);
-        public static readonly BindableProperty StrokeProperty = BindableProperty.Create("Stroke", typeof(Brush), typeof(Shape), null);
-        public static readonly BindableProperty StrokeThicknessProperty = BindableProperty.Create("StrokeThickness", typeof(double), typeof(Shape), 1.0);
         public Brush Fill { get => (Brush)GetValue(FillProperty); set => SetValue(FillProperty, value); }
-        public Brush Stroke { get => (Brush)GetValue(StrokeProperty); set => SetValue(StrokeProperty, value); }
-        public double StrokeThickness { get => (double)GetValue(StrokeThicknessProperty); set => SetValue(StrokeThicknessProperty, value); }
     }
 
     public sealed class Ellipse : Shape { }
-    public sealed class Rectangle : Shape { }
 }
