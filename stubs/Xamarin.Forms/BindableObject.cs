@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace Xamarin.Forms
 {
-    public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource, OneTime }
+    public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource }
 
     public sealed class BindableProperty
     {
@@ -234,12 +234,6 @@ namespace Xamarin.Forms
 
         protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null)
             => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
-
-        public void UnapplyBindings()
-        {
-            foreach (var s in _slots.Values)
-                s.Binding?.Detach();
-        }
     }
 
     public static class BindableObjectExtensions

@@ -2,7 +2,7 @@
 // plus the event-args types the app's handlers name.
 //
 // Host hooks:
-//   Application.SendStart() / SendSleep() / SendResume()   start the app (OnStart, then the top page appears) ...
+//   Application.SendStart()                                   start the app (OnStart, then the top page appears) ...
 //   Application.TopPage, Application.ModalStack               page on top (last modal, else MainPage); modal pages
 //   Application.SyncContext                                   UI SynchronizationContext captured by new Application()
 //   Element.LogicalChildren, Element.Descendants()            visible tree walk (NavigationPage/TabbedPage give
@@ -10,13 +10,12 @@
 //   ItemsView.ItemViews                                       element built per item (Cell or View), in item order
 //   Button.SendClicked()                                      Command(CommandParameter), then Clicked
 //   TapGestureRecognizer.SendTapped(View sender)              Command(CommandParameter), then Tapped(sender)
-//   SwipeGestureRecognizer.SendSwiped(View, SwipeDirection)
 //   InputView (Entry/Editor).Text = "..."                     raises TextChanged, pushes TwoWay bindings
 //   InputView.SendCompleted()                                 Completed
 //   Picker.SelectedItem / SelectedIndex, Picker.GetDisplayText(item)
 //   CollectionView.SelectedItem = item                        raises SelectionChanged
-//   ListView.SendItemTapped(item), SendItemAppearing(item), BeginRefresh()
-//   SwipeItem.SendInvoked(), SwipeItemView.SendInvoked(), ToolbarItem.SendClicked(), Cell.SendTapped()
+//   ListView.SendItemTapped(item), SendItemAppearing(item)
+//   SwipeItem.SendInvoked(), SwipeItemView.SendInvoked(), Cell.SendTapped()
 //   Page.SendBackButtonPressed()                              false = not handled (host may close the app)
 //   Page.SendAppearing()/SendDisappearing(), Page.IsAppeared
 //   Page.PendingAlerts, Page.AlertShown, PendingAlert.Answer(bool)   DisplayAlert waits for the host's answer
@@ -25,22 +24,11 @@ using System;
 
 namespace Xamarin.Forms
 {
-    public class ElementEventArgs : EventArgs
-    {
-        public ElementEventArgs(Element element) { Element = element; }
-        public Element Element { get; }
-    }
+    public class ElementEventArgs : EventArgs { }
 
-    public class DragStartingEventArgs : EventArgs
-    {
-        public bool Cancel { get; set; }
-        public bool Handled { get; set; }
-    }
+    public class DragStartingEventArgs : EventArgs { }
 
-    public class DropEventArgs : EventArgs
-    {
-        public bool Handled { get; set; }
-    }
+    public class DropEventArgs : EventArgs { }
 
     public class DropCompletedEventArgs : EventArgs { }
 }

@@ -261,7 +261,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create("HorizontalScrollBarVisibility", typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
 
         public ListView() { }
-        public ListView(ListViewCachingStrategy cachingStrategy) { }
 
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }

@@ -87,7 +87,6 @@ namespace Xamarin.Forms
 
         protected virtual void OnStart() { }
         protected virtual void OnSleep() { }
-        protected virtual void OnResume() { }
 
         /// <summary>Host hook: start the app (OnStart, then the main page appears).</summary>
         public void SendStart()
@@ -97,19 +96,6 @@ namespace Xamarin.Forms
             TopPage?.SendAppearing();
         }
 
-        /// <summary>Host hook: the app goes to the background.</summary>
-        public void SendSleep()
-        {
-            TopPage?.SendDisappearing();
-            OnSleep();
-        }
-
-        /// <summary>Host hook: the app comes back.</summary>
-        public void SendResume()
-        {
-            OnResume();
-            TopPage?.SendAppearing();
-        }
 
         internal Task PushModal(Page page)
         {
@@ -140,20 +126,11 @@ namespace Xamarin.Forms
 
     public interface INavigation
     {
-        IReadOnlyList<Page> NavigationStack { get; }
-        IReadOnlyList<Page> ModalStack { get; }
         Task PushAsync(Page page);
-        Task PushAsync(Page page, bool animated);
         Task<Page> PopAsync();
-        Task<Page> PopAsync(bool animated);
         Task PopToRootAsync();
-        Task PopToRootAsync(bool animated);
         Task PushModalAsync(Page page);
-        Task PushModalAsync(Page page, bool animated);
         Task<Page> PopModalAsync();
-        Task<Page> PopModalAsync(bool animated);
-        void InsertPageBefore(Page page, Page before);
-        void RemovePage(Page page);
     }
 
     /// <summary>A page's Navigation: stack operations go to the nearest NavigationPage, modal ones to the Application.</summary>
@@ -176,20 +153,11 @@ namespace Xamarin.Forms
         NavigationPage NavOrThrow => Nav ?? throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
         Application App => Application.Current;
 
-        public IReadOnlyList<Page> NavigationStack => Nav?.Stack ?? (IReadOnlyList<Page>)new Page[0];
-        public IReadOnlyList<Page> ModalStack => App?.ModalStack ?? new Page[0];
         public Task PushAsync(Page page) => NavOrThrow.PushAsync(page);
-        public Task PushAsync(Page page, bool animated) => NavOrThrow.PushAsync(page);
         public Task<Page> PopAsync() => NavOrThrow.PopAsync();
-        public Task<Page> PopAsync(bool animated) => NavOrThrow.PopAsync();
         public Task PopToRootAsync() => NavOrThrow.PopToRootAsync();
-        public Task PopToRootAsync(bool animated) => NavOrThrow.PopToRootAsync();
         public Task PushModalAsync(Page page) => App.PushModal(page);
-        public Task PushModalAsync(Page page, bool animated) => App.PushModal(page);
         public Task<Page> PopModalAsync() => App.PopModal();
-        public Task<Page> PopModalAsync(bool animated) => App.PopModal();
-        public void InsertPageBefore(Page page, Page before) => NavOrThrow.InsertPageBefore(page, before);
-        public void RemovePage(Page page) => NavOrThrow.RemovePage(page);
     }
 
     /// <summary>A DisplayAlert waiting for the host's answer.</summary>
@@ -220,7 +188,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create("IconImageSource", typeof(ImageSource), typeof(Page), null);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(Page), default(Thickness));
         public static readonly BindableProperty IsBusyProperty = BindableProperty.Create("IsBusy", typeof(bool), typeof(Page), false);
-        public static readonly BindableProperty BackgroundImageSourceProperty = BindableProperty.Create("BackgroundImageSource", typeof(ImageSource), typeof(Page), null);
 
         internal static readonly List<PendingAlert> PendingAlertsList = new List<PendingAlert>();
 
@@ -236,9 +203,7 @@ namespace Xamarin.Forms
         public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
-        public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
         public new INavigation Navigation => _navigation ?? (_navigation = new PageNavigation(this));
-        public IList<ToolbarItem> ToolbarItems { get; } = new List<ToolbarItem>();
 
         /// <summary>True while the page is shown (between Appearing and Disappearing).</summary>
         public bool IsAppeared { get; private set; }
@@ -286,7 +251,6 @@ namespace Xamarin.Forms
 
         public Task DisplayAlert(string title, string message, string cancel) => ShowAlert(title, message, null, cancel);
         public Task<bool> DisplayAlert(string title, string message, string accept, string cancel) => ShowAlert(title, message, accept, cancel);
-        public Task<bool> DisplayAlert(string title, string message, string accept, string cancel, FlowDirection flowDirection) => ShowAlert(title, message, accept, cancel);
 
         Task<bool> ShowAlert(string title, string message, string accept, string cancel)
         {
@@ -304,7 +268,6 @@ namespace Xamarin.Forms
         public ImageSource IconImageSource { get; set; }
         public System.Windows.Input.ICommand Command { get; set; }
         public event EventHandler Clicked;
-        public void SendClicked() { Command?.Execute(null); Clicked?.Invoke(this, EventArgs.Empty); }
     }
 
     [ContentProperty("Content")]
@@ -325,7 +288,6 @@ namespace Xamarin.Forms
     public class NavigationPage : Page
     {
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
-        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
         public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create("BarBackgroundColor", typeof(Color), typeof(NavigationPage), Color.Default);
         public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create("BarTextColor", typeof(Color), typeof(NavigationPage), Color.Default);
 
@@ -336,16 +298,12 @@ namespace Xamarin.Forms
 
         public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-        public static bool GetHasBackButton(BindableObject page) => (bool)page.GetValue(HasBackButtonProperty);
-        public static void SetHasBackButton(BindableObject page, bool value) => page.SetValue(HasBackButtonProperty, value);
 
         public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
         public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
 
-        internal IReadOnlyList<Page> Stack => _stack;
         public Page CurrentPage => _stack.LastOrDefault();
         public Page RootPage => _stack.FirstOrDefault();
-        public int StackDepth => _stack.Count;
         internal override Page VisibleChild => CurrentPage;
         public override IEnumerable<Element> LogicalChildren => new Element[] { CurrentPage }.Where(p => p != null).ToList();
 
@@ -407,24 +365,6 @@ namespace Xamarin.Forms
                 CurrentPage.SendAppearing();
             PoppedToRoot?.Invoke(this, new NavigationEventArgs(CurrentPage));
             return Task.CompletedTask;
-        }
-
-        internal void InsertPageBefore(Page page, Page before)
-        {
-            _stack.Insert(_stack.IndexOf(before), page);
-            page.Parent = this;
-        }
-
-        internal void RemovePage(Page page)
-        {
-            if (page == CurrentPage)
-            {
-                PopAsync();
-                return;
-            }
-            _stack.Remove(page);
-            if (page.Parent == this)
-                page.Parent = null;
         }
 
         protected override bool OnBackButtonPressed()

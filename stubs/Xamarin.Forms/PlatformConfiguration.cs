@@ -36,7 +36,7 @@ namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
     using FormsElement = Xamarin.Forms.VisualElement;
     using FormsPage = Xamarin.Forms.Page;
 
-    public enum UIStatusBarAnimation { None, Slide, Fade }
+    public enum UIStatusBarAnimation { None, Fade }
 
     public static class Page
     {

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms Device, DependencyService, MessagingCenter, OnPlatform/OnIdiom, Command,
+// Stand-in for Xamarin.Forms Device, DependencyService, MessagingCenter, OnIdiom, Command,
 // animations (finish at once with final values) and the attributes XAML reads (ContentProperty, Parameter).
 using System;
 using System.Collections.Generic;
@@ -26,12 +26,10 @@ namespace Xamarin.Forms
     {
         public const string iOS = "iOS";
         public const string Android = "Android";
-        public const string UWP = "UWP";
 
         public static string RuntimePlatform { get; set; } = Android;
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
         public static FlowDirection FlowDirection { get; set; } = FlowDirection.LeftToRight;
-        public static bool IsInvokeRequired => Application.SyncContext != null && System.Threading.SynchronizationContext.Current != Application.SyncContext;
 
         public static void SetFlags(IReadOnlyList<string> flags) { }
 
@@ -45,17 +43,6 @@ namespace Xamarin.Forms
                 ctx.Post(_ => action(), null);
         }
 
-        public static Task InvokeOnMainThreadAsync(Action action)
-        {
-            var tcs = new TaskCompletionSource<bool>();
-            BeginInvokeOnMainThread(() =>
-            {
-                try { action(); tcs.SetResult(true); }
-                catch (Exception e) { tcs.SetException(e); }
-            });
-            return tcs.Task;
-        }
-
         /// <summary>Runs the callback on the UI context after each interval while it returns true.</summary>
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
@@ -65,11 +52,7 @@ namespace Xamarin.Forms
                     StartTimer(interval, callback);
             }));
         }
-
-        public static double GetNamedSize(NamedSize size, Type targetElementType) => size == NamedSize.Large ? 22 : size == NamedSize.Small ? 12 : 16;
     }
-
-    public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
 
     public static class DependencyService
     {
@@ -163,28 +146,6 @@ namespace Xamarin.Forms
         }
     }
 
-    public class On
-    {
-        public IList<string> Platform { get; set; } = new List<string>();
-        public object Value { get; set; }
-    }
-
-    [ContentProperty("Platforms")]
-    public class OnPlatform<T>
-    {
-        bool _hasDefault;
-        T _default;
-        public T Default { get => _default; set { _hasDefault = true; _default = value; } }
-        public IList<On> Platforms { get; } = new List<On>();
-
-        public static implicit operator T(OnPlatform<T> onPlatform)
-        {
-            foreach (var on in onPlatform.Platforms)
-                if (on.Platform.Contains(Device.RuntimePlatform))
-                    return (T)Conv.To(on.Value, typeof(T));
-            return onPlatform._hasDefault ? onPlatform._default : default(T);
-        }
-    }
 
     public class OnIdiom<T>
     {
@@ -224,7 +185,6 @@ namespace Xamarin.Forms
         public event EventHandler CanExecuteChanged;
         public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
         public void Execute(object parameter) => _execute(parameter);
-        public void ChangeCanExecute() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public sealed class Command<T> : Command
@@ -236,21 +196,8 @@ namespace Xamarin.Forms
 
     public class Easing
     {
-        readonly Func<double, double> _f;
-        public Easing(Func<double, double> easingFunc) { _f = easingFunc; }
-        public double Ease(double v) => _f(v);
+        public Easing(Func<double, double> easingFunc) { }
         public static readonly Easing Linear = new Easing(x => x);
-        public static readonly Easing SinIn = new Easing(x => 1 - Math.Cos(x * Math.PI / 2));
-        public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI / 2));
-        public static readonly Easing SinInOut = new Easing(x => -Math.Cos(Math.PI * x) / 2 + .5);
-        public static readonly Easing CubicIn = new Easing(x => x * x * x);
-        public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1, 3) + 1);
-        public static readonly Easing CubicInOut = new Easing(x => x < .5 ? 4 * x * x * x : Math.Pow(2 * x - 2, 3) / 2 + 1);
-        public static readonly Easing BounceIn = new Easing(x => x);
-        public static readonly Easing BounceOut = new Easing(x => x);
-        public static readonly Easing SpringIn = new Easing(x => x);
-        public static readonly Easing SpringOut = new Easing(x => x);
-        public static implicit operator Easing(Func<double, double> func) => new Easing(func);
     }
 
     public interface IAnimatable
@@ -277,17 +224,11 @@ namespace Xamarin.Forms
         }
 
         public void Add(double beginAt, double finishAt, Animation animation) => _children.Add(animation);
-        public Animation Insert(double beginAt, double finishAt, Animation animation) { Add(beginAt, finishAt, animation); return this; }
-        public Animation WithConcurrent(Animation animation, double beginAt = 0, double finishAt = 1) { _children.Add(animation); return this; }
         public Animation WithConcurrent(Action<double> callback, double start = 0, double end = 1, Easing easing = null, double beginAt = 0, double finishAt = 1)
         {
             _children.Add(new Animation(callback, start, end, easing));
             return this;
         }
-
-        public void Commit(IAnimatable owner, string name, uint rate = 16, uint length = 250, Easing easing = null,
-            Action<double, bool> finished = null, Func<bool> repeat = null)
-            => owner.Animate(name, this, rate, length, easing, finished, repeat);
 
         internal void RunToEnd()
         {
@@ -309,20 +250,6 @@ namespace Xamarin.Forms
             animation.RunToEnd();
             finished?.Invoke(1, false);
         }
-
-        public static void Animate(this IAnimatable self, string name, Action<double> callback, double start, double end, uint rate = 16, uint length = 250,
-            Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
-        {
-            callback(end);
-            finished?.Invoke(end, false);
-        }
-
-        public static void Animate(this IAnimatable self, string name, Action<double> callback, uint rate = 16, uint length = 250, Easing easing = null,
-            Action<double, bool> finished = null, Func<bool> repeat = null)
-            => self.Animate(name, callback, 0, 1, rate, length, easing, finished, repeat);
-
-        public static bool AbortAnimation(this IAnimatable self, string handle) => false;
-        public static bool AnimationIsRunning(this IAnimatable self, string handle) => false;
     }
 
     /// <summary>View animations: each sets its final value at once and returns a completed task (false = not cancelled).</summary>
@@ -332,15 +259,11 @@ namespace Xamarin.Forms
 
         public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, Easing easing = null) { view.Opacity = opacity; return Done; }
         public static Task<bool> ScaleTo(this VisualElement view, double scale, uint length = 250, Easing easing = null) { view.Scale = scale; return Done; }
-        public static Task<bool> RelScaleTo(this VisualElement view, double dscale, uint length = 250, Easing easing = null) { view.Scale += dscale; return Done; }
-        public static Task<bool> RotateTo(this VisualElement view, double rotation, uint length = 250, Easing easing = null) { view.Rotation = rotation; return Done; }
-        public static Task<bool> RelRotateTo(this VisualElement view, double drotation, uint length = 250, Easing easing = null) { view.Rotation += drotation; return Done; }
         public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, Easing easing = null)
         {
             view.TranslationX = x;
             view.TranslationY = y;
             return Done;
         }
-        public static void CancelAnimations(this VisualElement view) { }
     }
 }

@@ -10,25 +10,24 @@ using Newtonsoft.Json;
 namespace Xamarin.Forms
 {
     public enum Aspect { AspectFit, AspectFill, Fill }
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
+    public enum LineBreakMode { WordWrap, CharacterWrap, TailTruncation }
     public enum TextAlignment { Start, Center, End }
-    [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
+    [Flags] public enum FontAttributes { None = 0, Bold = 1 }
     [Flags] public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
     public enum StackOrientation { Vertical, Horizontal }
-    public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }
-    public enum ScrollBarVisibility { Default, Always, Never }
+    public enum ScrollOrientation { Vertical, Horizontal }
+    public enum ScrollBarVisibility { Default, Never }
     public enum ClearButtonVisibility { Never, WhileEditing }
-    [Flags] public enum SwipeDirection { Right = 1, Left = 2, Up = 4, Down = 8 }
+    [Flags] public enum SwipeDirection { Down = 8 }
     public enum SeparatorVisibility { Default, None }
-    public enum ScrollToPosition { MakeVisible, Start, Center, End }
+    public enum ScrollToPosition { Start, Center, End }
     public enum GridUnitType { Absolute, Star, Auto }
     public enum FlowDirection { MatchParent, LeftToRight, RightToLeft }
-    public enum SelectionMode { None, Single, Multiple }
-    public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
-    public enum SwipeMode { Reveal, Execute }
-    public enum SwipeBehaviorOnInvoked { Auto, Close, RemainOpen }
+    public enum SelectionMode { None }
+    public enum TargetIdiom { Phone, Tablet, Desktop, TV, Watch }
+    public enum SwipeMode { Execute }
+    public enum SwipeBehaviorOnInvoked { Auto, RemainOpen }
     public enum LayoutAlignment { Start, Center, End, Fill }
-    public enum ListViewCachingStrategy { RetainElement, RecycleElement }
 
     [JsonObject(MemberSerialization.OptIn)]
     public struct Color
@@ -46,8 +45,6 @@ namespace Xamarin.Forms
         public bool IsDefault => R < 0;
         public static readonly Color Default = new Color(-1, -1, -1, -1);
         public static Color FromRgb(int r, int g, int b) => new Color(r / 255.0, g / 255.0, b / 255.0);
-        public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
-        public static Color FromRgb(double r, double g, double b) => new Color(r, g, b);
 
         public static Color FromHex(string hex)
         {
@@ -69,14 +66,9 @@ namespace Xamarin.Forms
         public static readonly Color Red = FromHex("#FF0000");
         public static readonly Color Green = FromHex("#008000");
         public static readonly Color Blue = FromHex("#0000FF");
-        public static readonly Color Yellow = FromHex("#FFFF00");
-        public static readonly Color Orange = FromHex("#FFA500");
         public static readonly Color Gray = FromHex("#808080");
         public static readonly Color LightGray = FromHex("#D3D3D3");
         public static readonly Color DarkGray = FromHex("#A9A9A9");
-        public static readonly Color Silver = FromHex("#C0C0C0");
-        public static readonly Color WhiteSmoke = FromHex("#F5F5F5");
-        public static readonly Color Accent = FromHex("#3498DB");
 
         public override bool Equals(object obj) => obj is Color c && c.R == R && c.G == G && c.B == B && c.A == A;
         public override int GetHashCode() => (R, G, B, A).GetHashCode();
@@ -178,12 +170,10 @@ namespace Xamarin.Forms
         public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
         public bool IsAuto => GridUnitType == GridUnitType.Auto;
         public bool IsStar => GridUnitType == GridUnitType.Star;
         public static readonly GridLength Auto = new GridLength(1, GridUnitType.Auto);
         public static readonly GridLength Star = new GridLength(1, GridUnitType.Star);
-        public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
         public override string ToString() => IsAuto ? "Auto" : IsStar ? Value + "*" : Value.ToString(CultureInfo.InvariantCulture);
 
         internal static GridLength Parse(string s)
@@ -202,7 +192,6 @@ namespace Xamarin.Forms
         public Size(double width, double height) { Width = width; Height = height; }
         public double Width { get; set; }
         public double Height { get; set; }
-        public static readonly Size Zero = new Size(0, 0);
 
         internal static Size Parse(string s)
         {
@@ -216,13 +205,10 @@ namespace Xamarin.Forms
         readonly string _name;
         Keyboard(string name) { _name = name; }
         public static Keyboard Default { get; } = new Keyboard("Default");
-        public static Keyboard Plain { get; } = new Keyboard("Plain");
         public static Keyboard Text { get; } = new Keyboard("Text");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
         public static Keyboard Email { get; } = new Keyboard("Email");
         public static Keyboard Numeric { get; } = new Keyboard("Numeric");
         public static Keyboard Telephone { get; } = new Keyboard("Telephone");
-        public static Keyboard Url { get; } = new Keyboard("Url");
         public override string ToString() => _name;
 
         internal static Keyboard Parse(string s)
@@ -248,7 +234,6 @@ namespace Xamarin.Forms
     /// <summary>Base of the string converters XAML applies (ConvertFromInvariantString).</summary>
     public abstract class TypeConverter
     {
-        public virtual bool CanConvertFrom(Type sourceType) => sourceType == typeof(string);
         public abstract object ConvertFromInvariantString(string value);
     }
 
@@ -256,7 +241,6 @@ namespace Xamarin.Forms
     public sealed class TypeConverterAttribute : Attribute
     {
         public TypeConverterAttribute(Type type) { ConverterTypeName = type.AssemblyQualifiedName; }
-        public TypeConverterAttribute(string typeName) { ConverterTypeName = typeName; }
         public string ConverterTypeName { get; }
     }
 

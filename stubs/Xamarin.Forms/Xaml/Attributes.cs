@@ -4,20 +4,13 @@ using System;
 namespace Xamarin.Forms.Xaml
 {
     [Flags]
-    public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+    public enum XamlCompilationOptions { Compile = 2 }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
     public sealed class XamlCompilationAttribute : Attribute
     {
         public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { XamlCompilationOptions = xamlCompilationOptions; }
         public XamlCompilationOptions XamlCompilationOptions { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public sealed class XamlFilePathAttribute : Attribute
-    {
-        public XamlFilePathAttribute(string filePath = "") { FilePath = filePath; }
-        public string FilePath { get; }
     }
 
     public interface IMarkupExtension
@@ -32,13 +25,7 @@ namespace Xamarin.Forms.Xaml
 
     public interface IProvideValueTarget
     {
-        object TargetObject { get; }
         object TargetProperty { get; }
-    }
-
-    public interface IRootObjectProvider
-    {
-        object RootObject { get; }
     }
 
     public class XamlParseException : Exception

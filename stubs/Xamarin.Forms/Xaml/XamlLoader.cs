@@ -23,12 +23,6 @@ namespace Xamarin.Forms.Xaml
             new XamlLoader(view, callingType.Assembly).Load(xaml);
             return view;
         }
-
-        public static TXaml LoadFromXaml<TXaml>(this TXaml view, string xaml)
-        {
-            new XamlLoader(view, view.GetType().Assembly).Load(xaml);
-            return view;
-        }
     }
 
     /// <summary>Embedded .xaml resources of an assembly, by their root x:Class.</summary>
@@ -252,7 +246,7 @@ namespace Xamarin.Forms.Xaml
         object CreateValue(XElement el)
         {
             var o = Create(el);
-            return o is IMarkupExtension me && !(o is BindableObject) ? me.ProvideValue(new ServiceProvider(null, null, _root)) : o;
+            return o is IMarkupExtension me && !(o is BindableObject) ? me.ProvideValue(new ServiceProvider(null)) : o;
         }
 
         object CreateTemplateContent(XElement el)
@@ -628,7 +622,7 @@ namespace Xamarin.Forms.Xaml
                 if (cp != null)
                     Assign(ext, Member.Of(type, cp), Value(positional[0], el), el);
             }
-            var sp = new ServiceProvider(target, member?.Property ?? (object)member?.Info, _root);
+            var sp = new ServiceProvider(member?.Property ?? (object)member?.Info);
             var bindingIface = type.GetInterfaces().FirstOrDefault(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IMarkupExtension<>));
             if (bindingIface != null)
                 return bindingIface.GetMethod("ProvideValue").Invoke(ext, new object[] { sp });
@@ -710,12 +704,10 @@ namespace Xamarin.Forms.Xaml
             return app?.ResourcesIfAny != null && app.Resources.TryGetValue(key, out value);
         }
 
-        sealed class ServiceProvider : IServiceProvider, IProvideValueTarget, IRootObjectProvider
+        sealed class ServiceProvider : IServiceProvider, IProvideValueTarget
         {
-            public ServiceProvider(object target, object property, object root) { TargetObject = target; TargetProperty = property; RootObject = root; }
-            public object TargetObject { get; }
+            public ServiceProvider(object property) { TargetProperty = property; }
             public object TargetProperty { get; }
-            public object RootObject { get; }
             public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
         }
     }
