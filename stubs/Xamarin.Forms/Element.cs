@@ -178,7 +178,6 @@ namespace Xamarin.Forms
         public FlowDirection FlowDirection { get => (FlowDirection)GetValue(FlowDirectionProperty); set => SetValue(FlowDirectionProperty, value); }
         public double Width => WidthRequest;
         public double Height => HeightRequest;
-        public double X => 0;
 
         ResourceDictionary _resources;
         internal ResourceDictionary ResourcesIfAny => _resources;
@@ -454,7 +453,6 @@ namespace Xamarin.Forms
 
         public void Add(string key, object value) { _own.Add(key, value); RaiseChanged(); }
         public void Add(Style implicitStyle) => Add(implicitStyle.TargetType.FullName, implicitStyle);
-        public void Add(ResourceDictionary mergedResourceDictionary) => _merged.Add(mergedResourceDictionary);
 
         public bool TryGetValue(string key, out object value)
         {

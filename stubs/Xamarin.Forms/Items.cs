@@ -14,7 +14,6 @@ namespace Xamarin.Forms
     {
         public DataTemplate() { }
         public DataTemplate(Func<object> loadTemplate) { LoadTemplate = loadTemplate; }
-        public DataTemplate(Type type) { LoadTemplate = () => Activator.CreateInstance(type); }
         public Func<object> LoadTemplate { get; set; }
         public object CreateContent() => LoadTemplate?.Invoke();
     }

@@ -99,7 +99,6 @@ namespace Xamarin.Forms
         public interface IGridList<T> : IList<T> where T : View
         {
             void Add(View view, int left, int top);
-            void Add(View view, int left, int right, int top, int bottom);
         }
 
         sealed class GridList : IGridList<View>
@@ -107,11 +106,6 @@ namespace Xamarin.Forms
             readonly IList<View> _inner;
             public GridList(Grid g) { _inner = ((Layout<View>)g).Children; }
             public void Add(View view, int left, int top) { SetColumn(view, left); SetRow(view, top); _inner.Add(view); }
-            public void Add(View view, int left, int right, int top, int bottom)
-            {
-                SetColumn(view, left); SetRow(view, top); SetColumnSpan(view, right - left); SetRowSpan(view, bottom - top);
-                _inner.Add(view);
-            }
             public View this[int index] { get => _inner[index]; set => _inner[index] = value; }
             public int Count => _inner.Count;
             public bool IsReadOnly => false;

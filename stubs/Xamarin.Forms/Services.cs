@@ -56,43 +56,21 @@ namespace Xamarin.Forms
 
     public static class DependencyService
     {
-        static readonly Dictionary<Type, Func<object>> Factories = new Dictionary<Type, Func<object>>();
         static readonly Dictionary<Type, object> Instances = new Dictionary<Type, object>();
 
-        public static void Register<T>() where T : class => Register<T, T>();
-        public static void Register<TInterface, TImpl>() where TInterface : class where TImpl : class, TInterface
-        {
-            lock (Factories)
-            {
-                Factories[typeof(TInterface)] = () => Activator.CreateInstance(typeof(TImpl));
-                Instances.Remove(typeof(TInterface));
-            }
-        }
         public static void RegisterSingleton<T>(T instance) where T : class
         {
-            lock (Factories)
+            lock (Instances)
                 Instances[typeof(T)] = instance;
         }
 
         /// <summary>The registered implementation (one shared instance), or null when none is registered.</summary>
-        public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
+        public static T Get<T>() where T : class
         {
-            lock (Factories)
-            {
-                if (fetchTarget == DependencyFetchTarget.NewInstance)
-                    return Factories.TryGetValue(typeof(T), out var f) ? (T)f() : null;
-                if (Instances.TryGetValue(typeof(T), out var o))
-                    return (T)o;
-                if (!Factories.TryGetValue(typeof(T), out var make))
-                    return null;
-                var made = (T)make();
-                Instances[typeof(T)] = made;
-                return made;
-            }
+            lock (Instances)
+                return Instances.TryGetValue(typeof(T), out var o) ? (T)o : null;
         }
     }
-
-    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
 
     public interface IMessagingCenter { }
 
@@ -175,23 +153,13 @@ namespace Xamarin.Forms
     public class Command : ICommand
     {
         readonly Action<object> _execute;
-        readonly Func<object, bool> _canExecute;
 
         public Command(Action execute) : this(o => execute()) { }
         public Command(Action<object> execute) { _execute = execute ?? throw new ArgumentNullException(nameof(execute)); }
-        public Command(Action execute, Func<bool> canExecute) : this(o => execute(), o => canExecute()) { }
-        public Command(Action<object> execute, Func<object, bool> canExecute) : this(execute) { _canExecute = canExecute; }
 
         public event EventHandler CanExecuteChanged;
-        public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
+        public bool CanExecute(object parameter) => true;
         public void Execute(object parameter) => _execute(parameter);
-    }
-
-    public sealed class Command<T> : Command
-    {
-        public Command(Action<T> execute) : base(o => execute(o == null ? default(T) : (T)Conv.To(o, typeof(T)))) { }
-        public Command(Action<T> execute, Func<T, bool> canExecute)
-            : base(o => execute(o == null ? default(T) : (T)Conv.To(o, typeof(T))), o => canExecute(o == null ? default(T) : (T)Conv.To(o, typeof(T)))) { }
     }
 
     public class Easing
@@ -207,23 +175,21 @@ namespace Xamarin.Forms
     }
 
     /// <summary>An animation tree; running it calls every callback once with its final value.</summary>
-    public class Animation : IEnumerable<Animation>
+    public class Animation
     {
         readonly List<Animation> _children = new List<Animation>();
         readonly Action<double> _callback;
-        readonly double _start, _end;
+        readonly double _end;
         readonly Action _finished;
 
         public Animation() { }
         public Animation(Action<double> callback, double start = 0, double end = 1, Easing easing = null, Action finished = null)
         {
             _callback = callback;
-            _start = start;
             _end = end;
             _finished = finished;
         }
 
-        public void Add(double beginAt, double finishAt, Animation animation) => _children.Add(animation);
         public Animation WithConcurrent(Action<double> callback, double start = 0, double end = 1, Easing easing = null, double beginAt = 0, double finishAt = 1)
         {
             _children.Add(new Animation(callback, start, end, easing));
@@ -237,9 +203,6 @@ namespace Xamarin.Forms
                 c.RunToEnd();
             _finished?.Invoke();
         }
-
-        public IEnumerator<Animation> GetEnumerator() => _children.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public static class AnimationExtensions

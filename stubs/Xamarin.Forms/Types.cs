@@ -40,7 +40,6 @@ namespace Xamarin.Forms
         public Color(double r, double g, double b) : this(r, g, b, 1) { }
         [JsonConstructor]
         public Color(double r, double g, double b, double a) { R = r; G = g; B = b; A = a; }
-        public Color(double value) : this(value, value, value, 1) { }
 
         public bool IsDefault => R < 0;
         public static readonly Color Default = new Color(-1, -1, -1, -1);
@@ -64,8 +63,6 @@ namespace Xamarin.Forms
         public static readonly Color White = new Color(1, 1, 1);
         public static readonly Color Black = new Color(0, 0, 0);
         public static readonly Color Red = FromHex("#FF0000");
-        public static readonly Color Green = FromHex("#008000");
-        public static readonly Color Blue = FromHex("#0000FF");
         public static readonly Color Gray = FromHex("#808080");
         public static readonly Color LightGray = FromHex("#D3D3D3");
         public static readonly Color DarkGray = FromHex("#A9A9A9");
@@ -206,7 +203,6 @@ namespace Xamarin.Forms
         Keyboard(string name) { _name = name; }
         public static Keyboard Default { get; } = new Keyboard("Default");
         public static Keyboard Text { get; } = new Keyboard("Text");
-        public static Keyboard Email { get; } = new Keyboard("Email");
         public static Keyboard Numeric { get; } = new Keyboard("Numeric");
         public static Keyboard Telephone { get; } = new Keyboard("Telephone");
         public override string ToString() => _name;
