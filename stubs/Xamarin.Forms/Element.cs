@@ -176,8 +176,6 @@ namespace Xamarin.Forms
         public Style Style { get => (Style)GetValue(StyleProperty); set => SetValue(StyleProperty, value); }
         public IVisual Visual { get => (IVisual)GetValue(VisualProperty); set => SetValue(VisualProperty, value); }
         public FlowDirection FlowDirection { get => (FlowDirection)GetValue(FlowDirectionProperty); set => SetValue(FlowDirectionProperty, value); }
-        public double Width => WidthRequest;
-        public double Height => HeightRequest;
 
         ResourceDictionary _resources;
         internal ResourceDictionary ResourcesIfAny => _resources;
@@ -266,19 +264,7 @@ namespace Xamarin.Forms
         public object Parameter { get; }
     }
 
-    public sealed class SwipeGestureRecognizer : GestureRecognizer
-    {
-        public static readonly BindableProperty DirectionProperty = BindableProperty.Create("Direction", typeof(SwipeDirection), typeof(SwipeGestureRecognizer), default(SwipeDirection));
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(SwipeGestureRecognizer), null);
-        public SwipeDirection Direction { get => (SwipeDirection)GetValue(DirectionProperty); set => SetValue(DirectionProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public event EventHandler<SwipedEventArgs> Swiped;
-    }
-
-    public class SwipedEventArgs : EventArgs
-    {
-        public SwipeDirection Direction { get; }
-    }
+    public class SwipedEventArgs : EventArgs { }
 
     public static class NameScopeExtensions
     {

@@ -265,9 +265,6 @@ namespace Xamarin.Forms
     public class ToolbarItem : Element
     {
         public string Text { get; set; }
-        public ImageSource IconImageSource { get; set; }
-        public System.Windows.Input.ICommand Command { get; set; }
-        public event EventHandler Clicked;
     }
 
     [ContentProperty("Content")]
@@ -288,8 +285,6 @@ namespace Xamarin.Forms
     public class NavigationPage : Page
     {
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
-        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create("BarBackgroundColor", typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create("BarTextColor", typeof(Color), typeof(NavigationPage), Color.Default);
 
         readonly List<Page> _stack = new List<Page>();
 
@@ -298,9 +293,6 @@ namespace Xamarin.Forms
 
         public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-
-        public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
-        public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
 
         public Page CurrentPage => _stack.LastOrDefault();
         public Page RootPage => _stack.FirstOrDefault();

@@ -29,7 +29,6 @@ namespace Xamarin.Forms
 
         public static string RuntimePlatform { get; set; } = Android;
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
-        public static FlowDirection FlowDirection { get; set; } = FlowDirection.LeftToRight;
 
         public static void SetFlags(IReadOnlyList<string> flags) { }
 
@@ -127,9 +126,6 @@ namespace Xamarin.Forms
 
     public class OnIdiom<T>
     {
-        bool _hasDefault;
-        T _default;
-        public T Default { get => _default; set { _hasDefault = true; _default = value; } }
         public T Phone { get; set; }
         public T Tablet { get; set; }
         public T Desktop { get; set; }
@@ -145,7 +141,7 @@ namespace Xamarin.Forms
                 case TargetIdiom.Desktop: return onIdiom.Desktop;
                 case TargetIdiom.TV: return onIdiom.TV;
                 case TargetIdiom.Watch: return onIdiom.Watch;
-                default: return onIdiom._hasDefault ? onIdiom._default : default(T);
+                default: return default(T);
             }
         }
     }

@@ -18,7 +18,6 @@ namespace Xamarin.Forms
     public enum ScrollOrientation { Vertical, Horizontal }
     public enum ScrollBarVisibility { Default, Never }
     public enum ClearButtonVisibility { Never, WhileEditing }
-    [Flags] public enum SwipeDirection { Down = 8 }
     public enum SeparatorVisibility { Default, None }
     public enum ScrollToPosition { Start, Center, End }
     public enum GridUnitType { Absolute, Star, Auto }

@@ -23,11 +23,6 @@ namespace Xamarin.Forms.Xaml
         new T ProvideValue(IServiceProvider serviceProvider);
     }
 
-    public interface IProvideValueTarget
-    {
-        object TargetProperty { get; }
-    }
-
     public class XamlParseException : Exception
     {
         public XamlParseException(string message, Exception innerException = null) : base(message, innerException) { }

@@ -246,7 +246,7 @@ namespace Xamarin.Forms.Xaml
         object CreateValue(XElement el)
         {
             var o = Create(el);
-            return o is IMarkupExtension me && !(o is BindableObject) ? me.ProvideValue(new ServiceProvider(null)) : o;
+            return o is IMarkupExtension me && !(o is BindableObject) ? me.ProvideValue(new ServiceProvider()) : o;
         }
 
         object CreateTemplateContent(XElement el)
@@ -622,7 +622,7 @@ namespace Xamarin.Forms.Xaml
                 if (cp != null)
                     Assign(ext, Member.Of(type, cp), Value(positional[0], el), el);
             }
-            var sp = new ServiceProvider(member?.Property ?? (object)member?.Info);
+            var sp = new ServiceProvider();
             var bindingIface = type.GetInterfaces().FirstOrDefault(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IMarkupExtension<>));
             if (bindingIface != null)
                 return bindingIface.GetMethod("ProvideValue").Invoke(ext, new object[] { sp });
@@ -704,10 +704,8 @@ namespace Xamarin.Forms.Xaml
             return app?.ResourcesIfAny != null && app.Resources.TryGetValue(key, out value);
         }
 
-        sealed class ServiceProvider : IServiceProvider, IProvideValueTarget
+        sealed class ServiceProvider : IServiceProvider
         {
-            public ServiceProvider(object property) { TargetProperty = property; }
-            public object TargetProperty { get; }
             public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
         }
     }
