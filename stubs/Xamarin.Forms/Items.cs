@@ -157,38 +157,6 @@ namespace Xamarin.Forms
     {
     }
 
-    public interface IItemsLayout { }
-
-    [TypeConverter(typeof(ItemsLayoutTypeConverter))]
-    public class LinearItemsLayout : IItemsLayout
-    {
-        public LinearItemsLayout(ItemsLayoutOrientation orientation) { Orientation = orientation; }
-        public ItemsLayoutOrientation Orientation { get; }
-        public static readonly IItemsLayout Vertical = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
-        public static readonly IItemsLayout Horizontal = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-    }
-
-    public class GridItemsLayout : LinearItemsLayout
-    {
-        public GridItemsLayout(ItemsLayoutOrientation orientation) : base(orientation) { }
-    }
-
-    public enum ItemsLayoutOrientation { Vertical, Horizontal }
-
-    public class ItemsLayoutTypeConverter : TypeConverter
-    {
-        public override object ConvertFromInvariantString(string value)
-        {
-            switch (value.Trim())
-            {
-                case "HorizontalList": return LinearItemsLayout.Horizontal;
-                case "VerticalGrid": return new GridItemsLayout(ItemsLayoutOrientation.Vertical);
-                case "HorizontalGrid": return new GridItemsLayout(ItemsLayoutOrientation.Horizontal);
-                default: return LinearItemsLayout.Vertical;
-            }
-        }
-    }
-
     public class SelectionChangedEventArgs : EventArgs
     {
         public SelectionChangedEventArgs(IReadOnlyList<object> previousSelection, IReadOnlyList<object> currentSelection)
@@ -336,13 +304,11 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColor", typeof(Color), typeof(SwipeItem), Color.Default);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(SwipeItem), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(SwipeItem), null);
-        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create("IsVisible", typeof(bool), typeof(SwipeItem), true);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
         public event EventHandler<EventArgs> Invoked;
 
         /// <summary>Host hook: the user invoked this swipe item (Command, then Invoked with sender = this item).</summary>

@@ -187,7 +187,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TitleProperty = BindableProperty.Create("Title", typeof(string), typeof(Page), null);
         public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create("IconImageSource", typeof(ImageSource), typeof(Page), null);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(Page), default(Thickness));
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create("IsBusy", typeof(bool), typeof(Page), false);
 
         internal static readonly List<PendingAlert> PendingAlertsList = new List<PendingAlert>();
 
@@ -202,7 +201,6 @@ namespace Xamarin.Forms
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
         public new INavigation Navigation => _navigation ?? (_navigation = new PageNavigation(this));
 
         /// <summary>True while the page is shown (between Appearing and Disappearing).</summary>
@@ -260,11 +258,6 @@ namespace Xamarin.Forms
             AlertShown?.Invoke(a);
             return a.Done.Task;
         }
-    }
-
-    public class ToolbarItem : Element
-    {
-        public string Text { get; set; }
     }
 
     [ContentProperty("Content")]

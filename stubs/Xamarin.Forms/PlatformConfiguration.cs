@@ -28,7 +28,6 @@ namespace Xamarin.Forms
 namespace Xamarin.Forms.PlatformConfiguration
 {
     public sealed class iOS : IConfigPlatform { }
-    public sealed class Android : IConfigPlatform { }
 }
 
 namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
