@@ -96,7 +96,6 @@ namespace Xamarin.Forms
             TopPage?.SendAppearing();
         }
 
-
         internal Task PushModal(Page page)
         {
             if (IsStarted)

@@ -123,7 +123,6 @@ namespace Xamarin.Forms
         }
     }
 
-
     public class OnIdiom<T>
     {
         public T Phone { get; set; }

@@ -19,7 +19,7 @@ namespace Xamarin.Forms
     public enum ScrollBarVisibility { Default, Never }
     public enum ClearButtonVisibility { Never, WhileEditing }
     public enum SeparatorVisibility { Default, None }
-    public enum ScrollToPosition { Start, Center, End }
+    public enum ScrollToPosition { Center, End }
     public enum GridUnitType { Absolute, Star, Auto }
     public enum FlowDirection { MatchParent, LeftToRight, RightToLeft }
     public enum SelectionMode { None }
