@@ -14,7 +14,6 @@ namespace Xamarin.Forms
     {
         public DataTemplate() { }
         public DataTemplate(Func<object> loadTemplate) { LoadTemplate = loadTemplate; }
-        public DataTemplate(Type type) { LoadTemplate = () => Activator.CreateInstance(type); }
         public Func<object> LoadTemplate { get; set; }
         public object CreateContent() => LoadTemplate?.Invoke();
     }
@@ -152,54 +151,10 @@ namespace Xamarin.Forms
         public override IEnumerable<Element> LogicalChildren => Tracker.Views.ToList();
 
         public event EventHandler<ItemsViewScrolledEventArgs> Scrolled;
-        public event EventHandler RemainingItemsThresholdReached;
-        public int RemainingItemsThreshold { get; set; } = -1;
-        public void SendRemainingItemsThresholdReached() => RemainingItemsThresholdReached?.Invoke(this, EventArgs.Empty);
-        public void ScrollTo(object item, object group = null, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-            => Scrolled?.Invoke(this, new ItemsViewScrolledEventArgs());
-        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-            => Scrolled?.Invoke(this, new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = index });
     }
 
     public class ItemsViewScrolledEventArgs : EventArgs
     {
-        public double VerticalOffset { get; set; }
-        public int FirstVisibleItemIndex { get; set; }
-    }
-
-    public interface IItemsLayout { }
-
-    [TypeConverter(typeof(ItemsLayoutTypeConverter))]
-    public class LinearItemsLayout : IItemsLayout
-    {
-        public LinearItemsLayout(ItemsLayoutOrientation orientation) { Orientation = orientation; }
-        public ItemsLayoutOrientation Orientation { get; }
-        public double ItemSpacing { get; set; }
-        public static readonly IItemsLayout Vertical = new LinearItemsLayout(ItemsLayoutOrientation.Vertical);
-        public static readonly IItemsLayout Horizontal = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal);
-    }
-
-    public class GridItemsLayout : LinearItemsLayout
-    {
-        public GridItemsLayout(ItemsLayoutOrientation orientation) : base(orientation) { }
-        public GridItemsLayout(int span, ItemsLayoutOrientation orientation) : base(orientation) { Span = span; }
-        public int Span { get; set; } = 1;
-    }
-
-    public enum ItemsLayoutOrientation { Vertical, Horizontal }
-
-    public class ItemsLayoutTypeConverter : TypeConverter
-    {
-        public override object ConvertFromInvariantString(string value)
-        {
-            switch (value.Trim())
-            {
-                case "HorizontalList": return LinearItemsLayout.Horizontal;
-                case "VerticalGrid": return new GridItemsLayout(ItemsLayoutOrientation.Vertical);
-                case "HorizontalGrid": return new GridItemsLayout(ItemsLayoutOrientation.Horizontal);
-                default: return LinearItemsLayout.Vertical;
-            }
-        }
     }
 
     public class SelectionChangedEventArgs : EventArgs
@@ -219,15 +174,10 @@ namespace Xamarin.Forms
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(CollectionView), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((CollectionView)b).SelectedItemChanged(o, n));
         public static readonly BindableProperty SelectionChangedCommandProperty = BindableProperty.Create("SelectionChangedCommand", typeof(ICommand), typeof(CollectionView), null);
-        public static readonly BindableProperty ItemsLayoutProperty = BindableProperty.Create("ItemsLayout", typeof(IItemsLayout), typeof(CollectionView), LinearItemsLayout.Vertical);
-        public static readonly BindableProperty EmptyViewProperty = BindableProperty.Create("EmptyView", typeof(object), typeof(CollectionView), null);
 
         public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public ICommand SelectionChangedCommand { get => (ICommand)GetValue(SelectionChangedCommandProperty); set => SetValue(SelectionChangedCommandProperty, value); }
-        [TypeConverter(typeof(ItemsLayoutTypeConverter))]
-        public IItemsLayout ItemsLayout { get => (IItemsLayout)GetValue(ItemsLayoutProperty); set => SetValue(ItemsLayoutProperty, value); }
-        public object EmptyView { get => GetValue(EmptyViewProperty); set => SetValue(EmptyViewProperty, value); }
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
         void SelectedItemChanged(object o, object n)
@@ -266,33 +216,24 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create("HasUnevenRows", typeof(bool), typeof(ListView), false);
         public static readonly BindableProperty RowHeightProperty = BindableProperty.Create("RowHeight", typeof(int), typeof(ListView), -1);
         public static readonly BindableProperty SeparatorVisibilityProperty = BindableProperty.Create("SeparatorVisibility", typeof(SeparatorVisibility), typeof(ListView), SeparatorVisibility.Default);
-        public static readonly BindableProperty SeparatorColorProperty = BindableProperty.Create("SeparatorColor", typeof(Color), typeof(ListView), Color.Default);
         public static readonly BindableProperty IsPullToRefreshEnabledProperty = BindableProperty.Create("IsPullToRefreshEnabled", typeof(bool), typeof(ListView), false);
         public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create("IsRefreshing", typeof(bool), typeof(ListView), false, BindingMode.TwoWay);
-        public static readonly BindableProperty RefreshCommandProperty = BindableProperty.Create("RefreshCommand", typeof(ICommand), typeof(ListView), null);
         public static readonly BindableProperty HeaderProperty = BindableProperty.Create("Header", typeof(object), typeof(ListView), null);
         public static readonly BindableProperty FooterProperty = BindableProperty.Create("Footer", typeof(object), typeof(ListView), null);
         public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create("VerticalScrollBarVisibility", typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
         public new event EventHandler<ScrolledEventArgs> Scrolled;
-        /// <summary>Host hook: the list was scrolled to the given vertical offset.</summary>
-        public void SendScrolled(double y) => Scrolled?.Invoke(this, new ScrolledEventArgs(0, y));
-        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create("HorizontalScrollBarVisibility", typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
 
         public ListView() { }
-        public ListView(ListViewCachingStrategy cachingStrategy) { }
 
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
         public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
         public SeparatorVisibility SeparatorVisibility { get => (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); set => SetValue(SeparatorVisibilityProperty, value); }
-        public Color SeparatorColor { get => (Color)GetValue(SeparatorColorProperty); set => SetValue(SeparatorColorProperty, value); }
         public bool IsPullToRefreshEnabled { get => (bool)GetValue(IsPullToRefreshEnabledProperty); set => SetValue(IsPullToRefreshEnabledProperty, value); }
         public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
-        public ICommand RefreshCommand { get => (ICommand)GetValue(RefreshCommandProperty); set => SetValue(RefreshCommandProperty, value); }
         public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
         public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
@@ -322,16 +263,6 @@ namespace Xamarin.Forms
 
         /// <summary>Host hook: an item scrolled into view.</summary>
         public void SendItemAppearing(object item) => ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item, IndexOf(item)));
-
-        /// <summary>Host hook: pull to refresh.</summary>
-        public void BeginRefresh()
-        {
-            IsRefreshing = true;
-            RefreshCommand?.Execute(null);
-            Refreshing?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void EndRefresh() => IsRefreshing = false;
     }
 
     /// <summary>ItemsSource/ItemTemplate attached to any Layout&lt;View&gt;: children follow the source.</summary>
@@ -371,17 +302,13 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(SwipeItem), null);
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColor", typeof(Color), typeof(SwipeItem), Color.Default);
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create("IconImageSource", typeof(ImageSource), typeof(SwipeItem), null);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(SwipeItem), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(SwipeItem), null);
-        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create("IsVisible", typeof(bool), typeof(SwipeItem), true);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
-        public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
         public event EventHandler<EventArgs> Invoked;
 
         /// <summary>Host hook: the user invoked this swipe item (Command, then Invoked with sender = this item).</summary>
@@ -410,7 +337,6 @@ namespace Xamarin.Forms
     {
         readonly ElementCollection<ISwipeItem> _items;
         public SwipeItems() { _items = new ElementCollection<ISwipeItem>(i => Adopt(i as Element), i => Disown(i as Element)); }
-        public SwipeItems(IEnumerable<ISwipeItem> items) : this() { foreach (var i in items) Add(i); }
         public SwipeMode Mode { get; set; }
         public SwipeBehaviorOnInvoked SwipeBehaviorOnInvoked { get; set; }
         public ISwipeItem this[int index] { get => _items[index]; set => _items[index] = value; }
@@ -447,9 +373,5 @@ namespace Xamarin.Forms
         public SwipeItems RightItems { get => (SwipeItems)GetValue(RightItemsProperty); set => SetValue(RightItemsProperty, value); }
         public SwipeItems TopItems { get => (SwipeItems)GetValue(TopItemsProperty); set => SetValue(TopItemsProperty, value); }
         public SwipeItems BottomItems { get => (SwipeItems)GetValue(BottomItemsProperty); set => SetValue(BottomItemsProperty, value); }
-        public void Open(OpenSwipeItem openSwipeItem) { }
-        public void Close() { }
     }
-
-    public enum OpenSwipeItem { LeftItems, TopItems, RightItems, BottomItems }
 }

@@ -28,7 +28,6 @@ namespace Xamarin.Forms
 namespace Xamarin.Forms.PlatformConfiguration
 {
     public sealed class iOS : IConfigPlatform { }
-    public sealed class Android : IConfigPlatform { }
 }
 
 namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
@@ -36,7 +35,7 @@ namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
     using FormsElement = Xamarin.Forms.VisualElement;
     using FormsPage = Xamarin.Forms.Page;
 
-    public enum UIStatusBarAnimation { None, Slide, Fade }
+    public enum UIStatusBarAnimation { None, Fade }
 
     public static class Page
     {
