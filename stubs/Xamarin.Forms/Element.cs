@@ -94,7 +94,7 @@ namespace Xamarin.Forms
         {
             for (Element e = this; e != null; e = e.Parent)
             {
-                var rd = e is VisualElement ve ? ve.ResourcesIfAny : e is Application a ? a.ResourcesIfAny : null;
+                var rd = e.ResourcesIfAny;
                 if (rd != null && rd.TryGetValue(key, out value))
                     return true;
                 if (e is Application)
@@ -103,6 +103,30 @@ namespace Xamarin.Forms
             value = null;
             var app = Application.Current;
             return app?.ResourcesIfAny != null && app.Resources.TryGetValue(key, out value);
+        }
+
+        ResourceDictionary _resources;
+        internal ResourceDictionary ResourcesIfAny => _resources;
+        public ResourceDictionary Resources
+        {
+            get
+            {
+                if (_resources == null)
+                {
+                    _resources = new ResourceDictionary();
+                    _resources.Changed += ReapplyResources;
+                }
+                return _resources;
+            }
+            set
+            {
+                if (_resources != null)
+                    _resources.Changed -= ReapplyResources;
+                _resources = value;
+                if (value != null)
+                    value.Changed += ReapplyResources;
+                ReapplyResources();
+            }
         }
 
         /// <summary>Re-resolves every DynamicResource of this element and all it owns.</summary>
@@ -177,29 +201,6 @@ namespace Xamarin.Forms
         public IVisual Visual { get => (IVisual)GetValue(VisualProperty); set => SetValue(VisualProperty, value); }
         public FlowDirection FlowDirection { get => (FlowDirection)GetValue(FlowDirectionProperty); set => SetValue(FlowDirectionProperty, value); }
 
-        ResourceDictionary _resources;
-        internal ResourceDictionary ResourcesIfAny => _resources;
-        public ResourceDictionary Resources
-        {
-            get
-            {
-                if (_resources == null)
-                {
-                    _resources = new ResourceDictionary();
-                    _resources.Changed += ReapplyResources;
-                }
-                return _resources;
-            }
-            set
-            {
-                if (_resources != null)
-                    _resources.Changed -= ReapplyResources;
-                _resources = value;
-                if (value != null)
-                    value.Changed += ReapplyResources;
-                ReapplyResources();
-            }
-        }
 
         IList<TriggerBase> _triggers;
         public IList<TriggerBase> Triggers => _triggers ?? (_triggers = new ElementCollection<TriggerBase>(t => t.AttachTo(this), t => t.DetachFrom(this)));

@@ -14,7 +14,6 @@ namespace Xamarin.Forms
         static Application _current;
         Page _mainPage;
         readonly List<Page> _modal = new List<Page>();
-        ResourceDictionary _resources;
 
         public Application()
         {
@@ -54,28 +53,6 @@ namespace Xamarin.Forms
             }
         }
 
-        internal ResourceDictionary ResourcesIfAny => _resources;
-        public ResourceDictionary Resources
-        {
-            get
-            {
-                if (_resources == null)
-                {
-                    _resources = new ResourceDictionary();
-                    _resources.Changed += ReapplyResources;
-                }
-                return _resources;
-            }
-            set
-            {
-                if (_resources != null)
-                    _resources.Changed -= ReapplyResources;
-                _resources = value;
-                if (value != null)
-                    value.Changed += ReapplyResources;
-                ReapplyResources();
-            }
-        }
 
         /// <summary>Pages pushed modally, bottom first.</summary>
         public IReadOnlyList<Page> ModalStack => _modal;

@@ -693,7 +693,7 @@ namespace Xamarin.Forms.Xaml
             for (int i = _building.Count - 1; i >= 0; i--)
             {
                 var o = _building[i];
-                var rd = o as ResourceDictionary ?? (o as VisualElement)?.ResourcesIfAny ?? (o as Application)?.ResourcesIfAny;
+                var rd = o as ResourceDictionary ?? (o as Element)?.ResourcesIfAny;
                 if (rd != null && rd.TryGetValue(key, out value))
                     return true;
             }
