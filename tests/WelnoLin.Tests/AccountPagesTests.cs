@@ -163,7 +163,7 @@ namespace WelnoLin.Tests
 
         static void Profile(Shop shop, string tile)
         {
-            shop.Phone.Tap("#" + Regex.Match(shop.Show(), "#(\\d+) ProfilePage").Groups[1].Value);
+            shop.OpenProfileTab();
             shop.Phone.Tap(tile);
         }
 

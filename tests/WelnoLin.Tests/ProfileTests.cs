@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using Microsoft.Extensions.DependencyInjection;
 using WelnoLin.Helpers;
 using Xamarin.Essentials;
@@ -16,7 +15,7 @@ namespace WelnoLin.Tests
             using (var shop = Shop.Open())
             {
                 SignIn(shop);
-                OpenProfileTab(shop);
+                shop.OpenProfileTab();
                 shop.Phone.Tap("My profile");
                 Assert.Contains("text=\"Sami\"", shop.Show());
                 Assert.Contains("text=\"Haddad\"", shop.Show());
@@ -44,7 +43,7 @@ namespace WelnoLin.Tests
             {
                 // HomePage.xaml (a first-commit page): BestSellerViewAll TextColor="{DynamicResource DarkLabelTextColor}"
                 Assert.Equal("#FFEEEEEE", HomeLabelColor(shop));
-                OpenProfileTab(shop);
+                shop.OpenProfileTab();
                 shop.Phone.TakeOutput();
                 shop.Phone.Tap("ThemImage");
                 Assert.Contains("[statusbar] #FFF4F4F6", shop.Phone.TakeOutput());
@@ -53,7 +52,7 @@ namespace WelnoLin.Tests
 
                 shop.Start();
                 Assert.Equal("#FF222831", HomeLabelColor(shop));
-                OpenProfileTab(shop);
+                shop.OpenProfileTab();
                 shop.Phone.Tap("ThemImage");
                 Assert.Equal("#FFEEEEEE", HomeLabelColor(shop));
                 Assert.Equal(0, shop.Phone.Ui(() => Settings.SelectedTheme));
@@ -65,7 +64,7 @@ namespace WelnoLin.Tests
         {
             using (var shop = Shop.Open(signedIn: true))
             {
-                OpenProfileTab(shop);
+                shop.OpenProfileTab();
                 shop.Phone.Tap("Settings");
                 shop.Phone.Pick("LangPicker", "العربية");
                 Assert.Contains("BestSellerViewAll \"الأكثر مبيعاً\"", shop.Show());
@@ -82,7 +81,7 @@ namespace WelnoLin.Tests
         {
             using (var shop = Shop.Open(signedIn: true))
             {
-                OpenProfileTab(shop);
+                shop.OpenProfileTab();
                 Assert.Contains("verlab \"v" + shop.Phone.Ui(() => VersionTracking.CurrentVersion) + "\"", shop.Show());
                 foreach (var tile in new[] { "My orders:MyOrderPage", "My profile:ProfileEditPage", "Discount codes:MyDiscounts",
                     "My favourites:ProductsListPage", "My addresses:MyAddress", "Recently viewed:ProductsListPage",
@@ -117,9 +116,6 @@ namespace WelnoLin.Tests
             shop.Phone.Type("passentry", "secret1");
             shop.Phone.Enter("passentry");
         }
-
-        static void OpenProfileTab(Shop shop) =>
-            shop.Phone.Tap("#" + Regex.Matches(shop.Show(), @"#(\d+) ProfilePage\s*$", RegexOptions.Multiline).Last().Groups[1].Value);
 
         static Page Top() => ((NavigationPage)Application.Current.MainPage).CurrentPage is TabbedPage tabs ? tabs.CurrentPage
             : ((NavigationPage)Application.Current.MainPage).CurrentPage;

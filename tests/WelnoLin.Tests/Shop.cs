@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Host;
 using Microsoft.AspNetCore.Builder;
@@ -48,6 +49,10 @@ namespace WelnoLin.Tests
         public string SmsCode(string phone) => Server.Services.GetRequiredService<ShopServer.Shop>().SmsCode(phone);
 
         public string Show() => Phone.Show();
+
+        /// <summary>Taps the Profile tab (it has no title, so by its number on the screen).</summary>
+        public void OpenProfileTab() =>
+            Phone.Tap("#" + Regex.Matches(Show(), @"#(\d+) ProfilePage\s*$", RegexOptions.Multiline).Last().Groups[1].Value);
 
         public void Dispose()
         {

@@ -278,7 +278,7 @@ namespace WelnoLin.Tests
                 shop.Phone.Tap("Basket");
                 shop.Phone.Back();
                 Assert.Contains("[page] HomePage", shop.Show());
-                shop.Phone.Tap(Regex.Match(shop.Show(), @"(#\d+) ProfilePage").Groups[1].Value);
+                shop.OpenProfileTab();
                 Assert.Contains("[page] ProfilePage", shop.Show());
                 shop.Phone.Back();
                 Assert.Contains("[page] HomePage", shop.Show());
