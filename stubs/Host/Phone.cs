@@ -30,6 +30,9 @@ namespace Host
             _ui.Crashed = e => Console.WriteLine("[crash] " + e);
             HttpWatch.Start();
             HttpWatch.Ended = _ui.Touch;
+            // HttpClient starts and ends each request on pool threads: when waiting threads hold the pool (the driver's, a
+            // test runner's), a new one comes only after ~0.5 s, past settle's grace, and a request would be missed
+            System.Threading.ThreadPool.SetMinThreads(16, 16);
         }
 
         /// <summary>Plays the device: URLs, Preferences file, platform services, then creates and starts the app and settles.</summary>
