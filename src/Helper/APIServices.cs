@@ -92,6 +92,7 @@ namespace WelnoLin.Services
                 }
                 if (Result.StatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
+                    PopupsHelper.Loading.Dismiss(null);
                     Application.Current.MainPage.ShowPopup(new MessageBox(AppResources.Unauthorized, "expired.png"));
                     Settings.Reset();
                     Application.Current.MainPage = new NavigationPage(new MainPage());
@@ -417,7 +418,7 @@ namespace WelnoLin.Services
         public async static Task<MyOrderModel> GetOrder(Guid ID)
         {
             ResultModel Result = await ApiBase(new MInputModel { Model = ID }, "GetOrder");
-            if (!Result.IsError)
+            if (Result != null && !Result.IsError)
             {
                 return JsonConvert.DeserializeObject<MyOrderModel>(Result.Model.ToString());
             }

@@ -45,7 +45,7 @@ namespace ShopServer
                 ["Search"] = (u, m, i) => Search(u, In<SearchModel>(m)),
                 ["UpdateFav"] = (u, m, i) => UpdateFav(u, (long)m[0], (bool)m[1]),
                 ["AddToCart2"] = (u, m, i) => AddToCart(u, In<AddProductModel>(m)),
-                ["GetCart"] = (u, m, i) => new { Products = u.Cart.Select(Line).ToList(), Addresses = Addresses(u), Limit = Data.Setting.MinOrder, LimitMax = Data.Setting.HeightOrder },
+                ["GetCart"] = (u, m, i) => new { Products = u.Cart.Select(l => Line(u, l)).ToList(), Addresses = Addresses(u), Limit = Data.Setting.MinOrder, LimitMax = Data.Setting.HeightOrder },
                 ["UpdateQty"] = (u, m, i) => UpdateQty(u, In<Guid>(m[0]), (float)m[1]),
                 ["DeleteProduct"] = (u, m, i) => u.Cart.RemoveAll(l => l.DetailsID == In<Guid>(m)) > 0 ? "1" : Reply.Fail("0"),
                 ["GetAddresses"] = (u, m, i) => Addresses(u),
@@ -268,7 +268,7 @@ namespace ShopServer
             {
                 Prod = new
                 {
-                    owner.ID, owner.Name, owner.NameEn, CategoryName = category?.Name, CategoryNameEn = category?.NameEn,
+                    owner.ID, owner.Name, owner.NameEn, owner.CategoryID, CategoryName = category?.Name, CategoryNameEn = category?.NameEn,
                     img = owner.Img, Price = owner.Units.FirstOrDefault()?.Price ?? 0, owner.isArt,
                     ISFav = user != null && user.Favs.Contains(owner.ID), BaseAttr = owner.BaseAttr ?? new BaseAttr(),
                 },
@@ -327,16 +327,20 @@ namespace ShopServer
 
         // ---- basket
 
-        ProductCM Line(CartLine l)
+        // The unit's stock is shared by every cart line of that product unit: a line's Max is what the others leave.
+        static float InCart(User u, CartLine l) => u.Cart.Where(o => o != l && o.ProductID == l.ProductID && o.Unit == l.Unit).Sum(o => o.Qty);
+
+        ProductCM Line(User u, CartLine l)
         {
             var p = Find(l.ProductID);
-            var unit = p.Units.Find(u => u.ID == l.Unit);
+            var unit = p.Units.Find(x => x.ID == l.Unit);
             var chosen = p.Attrs.SelectMany(a => a.Details.Where(d => l.Attrs.Contains(d.ID)).Select(d => (a, d))).ToList();
-            var max = Max(unit);
+            var others = InCart(u, l);
+            var max = (short)Math.Max(0, Math.Floor(Max(unit) - others + 0.001));
             return new ProductCM
             {
                 ID = p.ID, Name = p.Name, NameEn = p.NameEn, Img = p.Img, Price = unit.Price + chosen.Sum(x => x.d.Price), Qty = l.Qty, Max = max,
-                ProductUnit = unit.Name, ProductUnitEn = unit.NameEn, DetailsID = l.DetailsID, IsAvailable = max > 0 && l.Qty <= max + 0.001f,
+                ProductUnit = unit.Name, ProductUnitEn = unit.NameEn, DetailsID = l.DetailsID, IsAvailable = Max(unit) > 0 && l.Qty + others <= Max(unit) + 0.001f,
                 Atts = chosen.Select(x => new AttributeCM { Name = x.a.Name, NameEn = x.a.NameEn, Value = x.d.Name, ValueEn = x.d.NameEn, PID = x.a.ID, DID = x.d.ID }).ToList(),
             };
         }
@@ -355,7 +359,7 @@ namespace ShopServer
             }
             var attrs = (m.Attrs ?? new List<Guid>()).Where(id => p.Attrs.Any(a => a.Details.Any(d => d.ID == id))).Distinct().OrderBy(id => id).ToList();
             var line = u.Cart.Find(l => l.ProductID == p.ID && l.Unit == unit.ID && l.Attrs.SequenceEqual(attrs));
-            if ((line?.Qty ?? 0) + qty > Max(unit) + 0.001f)
+            if (InCart(u, new CartLine { ProductID = p.ID, Unit = unit.ID }) + qty > Max(unit) + 0.001f)
             {
                 return new { DetailsID = line?.DetailsID ?? Guid.Empty, Status = "QtyError" };
             }
@@ -376,7 +380,7 @@ namespace ShopServer
                 return Reply.Fail("NotFound");
             }
             qty = Tenths(qty);
-            if (qty <= 0 || qty > Line(line).Max + 0.001f)
+            if (qty <= 0 || qty > Line(u, line).Max + 0.001f)
             {
                 return Reply.Fail("QtyError");
             }
@@ -493,7 +497,7 @@ namespace ShopServer
         object PlaceOrder(User u, PlaceOrderModel m)
         {
             object Result(string code) => new { Code = code };
-            var lines = u.Cart.Select(Line).Where(l => l.IsAvailable).ToList();
+            var lines = u.Cart.Select(l => Line(u, l)).Where(l => l.IsAvailable).ToList();
             if (lines.Count == 0)
             {
                 return Result("CartIsEmpty");

@@ -1,4 +1,4 @@
-// Stand-in for the Xamarin.Forms item views (DataTemplate, Cell/ViewCell, ListView, CollectionView, BindableLayout,
+// Stand-in for the Xamarin.Forms item views (DataTemplate, Cell/ViewCell, ListView, CollectionView, CarouselView, BindableLayout,
 // SwipeView/SwipeItems): one view per item built from the template, BindingContext = item, following
 // INotifyCollectionChanged (Add/Insert/Remove/Replace/Move/Reset) of the ItemsSource.
 using System;
@@ -185,6 +185,17 @@ namespace Xamarin.Forms
             SelectionChangedCommand?.Execute(null);
             SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(o == null ? new object[0] : new[] { o }, n == null ? new object[0] : new[] { n }));
         }
+    }
+
+    /// <summary>Shows one item at a time: the view of CurrentItem (the first item's while none is current).</summary>
+    public class CarouselView : ItemsView
+    {
+        public static readonly BindableProperty CurrentItemProperty = BindableProperty.Create("CurrentItem", typeof(object), typeof(CarouselView), null, BindingMode.TwoWay);
+
+        public object CurrentItem { get => GetValue(CurrentItemProperty); set => SetValue(CurrentItemProperty, value); }
+
+        public override IEnumerable<Element> LogicalChildren
+            => Tracker.Views.Where(v => Equals(v.BindingContext, CurrentItem)).DefaultIfEmpty(Tracker.Views.FirstOrDefault()).Take(1).Where(v => v != null).ToList();
     }
 
     public class ItemTappedEventArgs : EventArgs

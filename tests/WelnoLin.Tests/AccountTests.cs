@@ -147,7 +147,12 @@ namespace WelnoLin.Tests
                 shop.Phone.Type("PassEntry", "abc");
                 shop.Phone.Type("PassConEntry", "abc");
                 shop.Phone.Tap("ButtonWithSpinner");
-                Assert.Contains("[toast] The password must have at least 6 characters", shop.Phone.TakeOutput());
+                Assert.Contains("[toast] The password must have at least 6 characters, with a lower-case letter", shop.Phone.TakeOutput());
+                shop.Phone.Type("PassEntry", "123456");
+                shop.Phone.Type("PassConEntry", "123456");
+                shop.Phone.Tap("ButtonWithSpinner");
+                Assert.Contains("[alert] Sorry: The password must have at least 6 characters, with a lower-case letter", shop.Phone.TakeOutput());
+                shop.Phone.Alert(true);
                 Assert.Null(Customer(shop, "0991000077"));
 
                 shop.Phone.Type("PhoneNumberEntry", "0991000001");
@@ -238,11 +243,17 @@ namespace WelnoLin.Tests
         {
             using (var shop = Shop.Open(signedIn: true))
             {
-                Assert.Contains("[tabs]", shop.Show());
+                shop.OpenProfileTab();
+                shop.Phone.Tap("My orders");
                 Customer(shop, "0991000001").Password = "changed1";
-                shop.Phone.Tap("Basket");
-                Assert.Contains("[popup] MessageBox \"Your session has expired, please sign in again\"", shop.Phone.TakeOutput());
-                Assert.Contains("[page] MainPage", shop.Show());
+                shop.Phone.TakeOutput();
+                shop.Phone.Tap("1001");
+                var output = shop.Phone.TakeOutput();
+                Assert.Contains("[popup] MessageBox \"Your session has expired, please sign in again\"", output);
+                Assert.DoesNotContain("[crash]", output);
+                var screen = shop.Show();
+                Assert.Contains("[page] MainPage", screen);
+                Assert.DoesNotContain("ActivityIndicator", screen);
                 Assert.False(shop.Phone.Ui(() => Settings.IsLogin));
                 Assert.Equal("", shop.Phone.Ui(() => Settings.Password));
             }
@@ -272,9 +283,15 @@ namespace WelnoLin.Tests
             {
                 shop.Phone.Ui(() => CrossFirebasePushNotification.Current.Token = "fcm-refreshed");
                 Assert.Equal("fcm-refreshed", Customer(shop, "0991000001").NotiToken);
+                shop.OpenProfileTab();
+                shop.Phone.Tap("Notifications");
+                Assert.Contains("Nothing here yet", shop.Show());
                 shop.Phone.TakeOutput();
                 shop.Phone.Push("Sale", "Apples -20%");
                 Assert.Equal("[notification] Sale: Apples -20%", shop.Phone.TakeOutput().Trim());
+                var screen = shop.Show();
+                Assert.Contains("\"Apples -20%\"", screen);
+                Assert.DoesNotContain("Nothing here yet", screen);
             }
         }
     }

@@ -45,19 +45,18 @@ namespace WelnoLin.Tests
         [Fact]
         public void BasketKeepsEachLineWithinItsMaximumAndTellsWhatIsOutOfStock()
         {
-            // blue T-shirt M (2 in stock), full-fat milk, skimmed milk, mango (none in stock)
-            using (var shop = Shop.Open(signedIn: true, change: Cart(Line(302, 2, (0, 0)), Line(201, 1, (0, 0)), Line(201, 1, (0, 1)), Line(4, 1))))
+            // blue T-shirt M (2 in stock, shared with the L line), full-fat milk, skimmed milk, mango (none in stock), blue T-shirt L
+            using (var shop = Shop.Open(signedIn: true, change: Cart(Line(302, 1, (0, 0)), Line(201, 1, (0, 0)), Line(201, 1, (0, 1)), Line(4, 1), Line(302, 1, (0, 1)))))
             {
                 var p = shop.Phone;
                 p.Tap("Basket");
                 p.Tap(At(shop, Plus, 0));
                 p.Tap(At(shop, Minus, 1));
                 p.Tap(At(shop, Plus, 2));
-                Assert.Equal(new[] { 2f, 1f, 2f, 1f }, Customer(shop).Cart.Select(l => l.Qty));
+                Assert.Equal(new[] { 1f, 1f, 2f, 1f, 1f }, Customer(shop).Cart.Select(l => l.Qty));
                 var screen = shop.Show();
-                Assert.Contains("Piece X 2", screen);
                 Assert.Contains("Out of stock", screen);
-                Assert.Contains("Label \"65,500 SP\"", screen); // 2 x 27,000 + 3,500 + 2 x 4,000, the mango left out
+                Assert.Contains("Label \"67,500 SP\"", screen); // 27,000 + 3,500 + 2 x 4,000 + 29,000, the mango left out
 
                 p.TakeOutput();
                 p.Tap("Mango");
@@ -78,7 +77,12 @@ namespace WelnoLin.Tests
                 var p = shop.Phone;
                 p.Tap("Basket");
                 p.Tap("Check out");
+                p.Type("CodeEntry", "SAVE10");
+                p.Tap("CheckCodeButton");
+                p.Tap("OK");
+                p.Type("CodeEntry", "");
                 p.Pick("AddressPicker", "Work");
+                Assert.Contains("TotalPriceLabel \"7,290 SP\"", shop.Show());
                 p.Type("CodeEntry", "SAVE10");
                 p.Tap("CheckCodeButton");
                 p.Tap("OK");

@@ -157,6 +157,7 @@ namespace WelnoLin.Tests
                 shop.Phone.Tap("Red apple");
                 var screen = shop.Show();
                 Assert.Contains("CatLabel \"Fruits\"", screen);
+                Assert.DoesNotContain("T-shirt", Between(screen, "BestSellerScrollView", "MinusButton"));
                 Assert.Contains("PriceLabel \"4,000 SP\"", screen);
                 shop.Phone.Tap("PlusButton");
                 shop.Phone.Tap("PlusButton");
@@ -180,6 +181,7 @@ namespace WelnoLin.Tests
                 shop.Phone.Tap("ImageArea");
                 Assert.Contains("from Red\n[gallery] 2 photos, from Blue", shop.Phone.TakeOutput().Replace("\r", ""));
                 screen = shop.Show();
+                Assert.Matches("ImagesView\\s+#\\d+ CachedImage image=comptshirt-blue.png\\s+#\\d+ Label NameLabel", screen);
                 Assert.Contains("PriceLabel \"27,000 SP\"", screen);
                 Assert.Contains("items=[M, L]", screen);
                 shop.Phone.Tap("BackButton");
@@ -217,6 +219,19 @@ namespace WelnoLin.Tests
                 Assert.Contains("[toast] The quantity is not available", shop.Phone.TakeOutput());
                 Assert.Contains("[page] ProductDetail", shop.Show());
                 Assert.Equal(3, Customer(shop).Cart.Single(l => l.ProductID == 1).Qty);
+
+                shop.Phone.Tap("BackButton");
+                shop.Phone.Tap("Clothes");
+                shop.Phone.Tap("Red cotton T-shirt");
+                shop.Phone.Pick("BaseAttrPicker", "Blue");
+                shop.Phone.Tap("PlusButton");
+                shop.Phone.Tap("AddBasket");
+                shop.Phone.Tap("Red cotton T-shirt");
+                shop.Phone.Pick("BaseAttrPicker", "Blue");
+                shop.Phone.Pick("M", "L");
+                shop.Phone.Tap("AddBasket");
+                Assert.Contains("[toast] The quantity is not available", shop.Phone.TakeOutput());
+                Assert.Equal(2, Customer(shop).Cart.Where(l => l.ProductID == 302).Sum(l => l.Qty));
             }
         }
 

@@ -271,6 +271,7 @@ namespace WelnoLin.ViewModel
         {
 
             DiscountID = Guid.Empty;
+            Discount = null;
             ISCodeCheck = false;
             CodeCheckedIsVisible = false;
             CodeIsVisible = true;
