@@ -328,19 +328,21 @@ namespace ShopServer
         // ---- basket
 
         // The unit's stock is shared by every cart line of that product unit: a line's Max is what the others leave.
-        static float InCart(User u, CartLine l) => u.Cart.Where(o => o != l && o.ProductID == l.ProductID && o.Unit == l.Unit).Sum(o => o.Qty);
+        static float InCart(User u, long product, Guid unit, CartLine except = null) =>
+            u.Cart.Where(o => o != except && o.ProductID == product && o.Unit == unit).Sum(o => o.Qty);
 
         ProductCM Line(User u, CartLine l)
         {
             var p = Find(l.ProductID);
             var unit = p.Units.Find(x => x.ID == l.Unit);
             var chosen = p.Attrs.SelectMany(a => a.Details.Where(d => l.Attrs.Contains(d.ID)).Select(d => (a, d))).ToList();
-            var others = InCart(u, l);
-            var max = (short)Math.Max(0, Math.Floor(Max(unit) - others + 0.001));
+            var others = InCart(u, l.ProductID, l.Unit, l);
+            var stock = Max(unit);
+            var max = (short)Math.Max(0, Math.Floor(stock - others + 0.001));
             return new ProductCM
             {
                 ID = p.ID, Name = p.Name, NameEn = p.NameEn, Img = p.Img, Price = unit.Price + chosen.Sum(x => x.d.Price), Qty = l.Qty, Max = max,
-                ProductUnit = unit.Name, ProductUnitEn = unit.NameEn, DetailsID = l.DetailsID, IsAvailable = Max(unit) > 0 && l.Qty + others <= Max(unit) + 0.001f,
+                ProductUnit = unit.Name, ProductUnitEn = unit.NameEn, DetailsID = l.DetailsID, IsAvailable = stock > 0 && l.Qty + others <= stock + 0.001f,
                 Atts = chosen.Select(x => new AttributeCM { Name = x.a.Name, NameEn = x.a.NameEn, Value = x.d.Name, ValueEn = x.d.NameEn, PID = x.a.ID, DID = x.d.ID }).ToList(),
             };
         }
@@ -359,7 +361,7 @@ namespace ShopServer
             }
             var attrs = (m.Attrs ?? new List<Guid>()).Where(id => p.Attrs.Any(a => a.Details.Any(d => d.ID == id))).Distinct().OrderBy(id => id).ToList();
             var line = u.Cart.Find(l => l.ProductID == p.ID && l.Unit == unit.ID && l.Attrs.SequenceEqual(attrs));
-            if (InCart(u, new CartLine { ProductID = p.ID, Unit = unit.ID }) + qty > Max(unit) + 0.001f)
+            if (InCart(u, p.ID, unit.ID) + qty > Max(unit) + 0.001f)
             {
                 return new { DetailsID = line?.DetailsID ?? Guid.Empty, Status = "QtyError" };
             }

@@ -195,7 +195,13 @@ namespace Xamarin.Forms
         public object CurrentItem { get => GetValue(CurrentItemProperty); set => SetValue(CurrentItemProperty, value); }
 
         public override IEnumerable<Element> LogicalChildren
-            => Tracker.Views.Where(v => Equals(v.BindingContext, CurrentItem)).DefaultIfEmpty(Tracker.Views.FirstOrDefault()).Take(1).Where(v => v != null).ToList();
+        {
+            get
+            {
+                var shown = Tracker.Views.FirstOrDefault(v => Equals(v.BindingContext, CurrentItem)) ?? Tracker.Views.FirstOrDefault();
+                return shown == null ? new Element[0] : new[] { shown };
+            }
+        }
     }
 
     public class ItemTappedEventArgs : EventArgs
