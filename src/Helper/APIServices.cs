@@ -44,7 +44,7 @@ namespace WelnoLin.Services
                 }
                 return new ResultModel { IsError = true, massage = AppResources.CheckInternetConnction, Code = "0", Model = null, IsNetworkErorr = true };
             }
-            var Http = new HttpClient(new HttpClientHandler());
+            using var Http = new HttpClient(new HttpClientHandler());
             if (mInput is MInputModel mInputModel) {
                 mInputModel.Version = VersionTracking.CurrentVersion;
                 mInputModel.OS = Device.RuntimePlatform;
@@ -96,7 +96,7 @@ namespace WelnoLin.Services
                     Application.Current.MainPage.ShowPopup(new MessageBox(AppResources.Unauthorized, "expired.png"));
                     Settings.Reset();
                     Application.Current.MainPage = new NavigationPage(new MainPage());
-                    return null;
+                    return new ResultModel { IsError = true, massage = AppResources.Unauthorized, Code = Result.StatusCode.ToString(), Model = null };
                 }
                 if (Result.IsSuccessStatusCode)
                 {
@@ -126,10 +126,10 @@ namespace WelnoLin.Services
             {
                 return "";
             }
-            var Http = new HttpClient(new HttpClientHandler());
+            using var Http = new HttpClient(new HttpClientHandler());
             try
             {
-                HttpResponseMessage Result = await Http.GetAsync(MapUrl);
+                using HttpResponseMessage Result = await Http.GetAsync(MapUrl);
                 if (Result.IsSuccessStatusCode)
                 {
                     return await Result.Content.ReadAsStringAsync();
@@ -330,7 +330,7 @@ namespace WelnoLin.Services
         public async static Task<bool> DeleteProduct(Guid ID, bool ISWait = false)
         {
             ResultModel Result = await ApiBase(new MInputModel { Model = ID }, "DeleteProduct", ISWait);
-            if (Result.IsError == false || Result.Model.ToString() == "1")
+            if (!Result.IsError && Result.Model.ToString() == "1")
             {
                 return true;
             }
@@ -575,7 +575,10 @@ namespace WelnoLin.Services
         {
             var result = await APIServices.ApiBase(new MInputModel { Model = ex }, "ErorrReport", false
                 );
-            Application.Current.MainPage.DisplayAlert(result.Model.ToString(), "Erorr Report Number " + result.Model.ToString(), "OK");
+            if (result.Model != null)
+            {
+                Application.Current.MainPage.DisplayAlert(result.Model.ToString(), "Erorr Report Number " + result.Model.ToString(), "OK");
+            }
         }
         public async static Task<bool> RequestResetPass(string PhoneNumber)
         {

@@ -42,8 +42,8 @@ namespace WelnoLin.Helpers
         }
         public static string Password
         {
-            get => Preferences.Get("Password", "");
-            set => Preferences.Set("Password", value);
+            get => SecureStorage.GetAsync("Password").Result ?? "";
+            set => SecureStorage.SetAsync("Password", value).Wait();
         }
         public static string Email
         {
@@ -77,8 +77,8 @@ namespace WelnoLin.Helpers
         }
         public static string Token
         {
-            get => Preferences.Get("Token", "");
-            set => Preferences.Set("Token", value);
+            get => SecureStorage.GetAsync("Token").Result ?? "";
+            set => SecureStorage.SetAsync("Token", value).Wait();
         }
         public static string LastUpdateRequest
         {
@@ -104,6 +104,7 @@ namespace WelnoLin.Helpers
             var lastUpdateRequest = LastUpdateRequest;
             var lastUpdateRequestVersion = LastUpdateRequestVersion;
             Preferences.Clear();
+            SecureStorage.RemoveAll();
             SelectLanguage = language;
             SelectedTheme = theme;
             FirstLaunch = firstLaunch;

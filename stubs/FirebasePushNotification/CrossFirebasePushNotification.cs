@@ -1,5 +1,6 @@
 // Stands in for Plugin.FirebasePushNotification: the device's push token and the notification events; the phone's
-// "push <title> <body>" command calls Receive, which raises OnNotificationReceived with Data title/body.
+// "push <title> <body>" command calls Receive, which raises OnNotificationReceived with Data title/body (an empty one
+// left out, as a message sent without it).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -42,7 +43,14 @@ namespace Plugin.FirebasePushNotification
 
         /// <summary>A notification arrives while the app runs.</summary>
         public void Receive(string title, string body)
-            => OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(new Dictionary<string, object> { ["title"] = title, ["body"] = body }));
+        {
+            var data = new Dictionary<string, object>();
+            if (title != "")
+                data["title"] = title;
+            if (body != "")
+                data["body"] = body;
+            OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));
+        }
     }
 
     public class FirebasePushNotificationTokenEventArgs : EventArgs

@@ -44,6 +44,7 @@ namespace Host
                 Directory.CreateDirectory(dataDir);
                 SetApiUrls(apiUrl);
                 Preferences.StorageFile = Path.Combine(dataDir, "preferences.json");
+                SecureStorage.StorageFile = Path.Combine(dataDir, "securestorage.json");
                 DependencyService.RegisterSingleton<Toast>(new PhoneToast());
                 DependencyService.RegisterSingleton<IEnvironment>(new PhoneEnvironment());
                 Page.AlertShown += phone.PrintAlert;

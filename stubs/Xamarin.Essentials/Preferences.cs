@@ -22,9 +22,7 @@ namespace Xamarin.Essentials
                 lock (gate)
                 {
                     storageFile = value;
-                    values = value != null && File.Exists(value)
-                        ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(value)) ?? new Dictionary<string, string>()
-                        : new Dictionary<string, string>();
+                    values = Load(value);
                 }
             }
         }
@@ -66,12 +64,20 @@ namespace Xamarin.Essentials
             }
         }
 
-        static void Save()
+        static void Save() => Save(storageFile, values);
+
+        /// <summary>The values kept in a JSON file (none when there is no file); SecureStorage keeps its own file the same way.</summary>
+        internal static Dictionary<string, string> Load(string file) =>
+            file != null && File.Exists(file)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file)) ?? new Dictionary<string, string>()
+                : new Dictionary<string, string>();
+
+        internal static void Save(string file, Dictionary<string, string> values)
         {
-            if (storageFile == null)
+            if (file == null)
                 return;
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(storageFile)));
-            File.WriteAllText(storageFile, JsonConvert.SerializeObject(values, Formatting.Indented));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+            File.WriteAllText(file, JsonConvert.SerializeObject(values, Formatting.Indented));
         }
     }
 }

@@ -104,6 +104,10 @@ namespace WelnoLin.Tests
                 Assert.Contains("[tabs]", shop.Show());
                 Assert.Equal("0991000001", shop.Phone.Ui(() => Settings.IsLogin && Settings.IsConfirm ? Settings.PhoneNumber : null));
                 Assert.Equal(CrossFirebasePushNotification.Current.Token, Customer(shop, "0991000001").NotiToken);
+                // the password and the push token stay out of the plain preferences file
+                var preferences = System.IO.File.ReadAllText(System.IO.Path.Combine(shop.DataDir, "preferences.json"));
+                Assert.DoesNotContain("secret1", preferences);
+                Assert.DoesNotContain(CrossFirebasePushNotification.Current.Token, preferences);
             }
         }
 
@@ -257,6 +261,15 @@ namespace WelnoLin.Tests
                 Assert.False(shop.Phone.Ui(() => Settings.IsLogin));
                 Assert.Equal("", shop.Phone.Ui(() => Settings.Password));
             }
+            // a 401 to a caller that reads the answer (a new push token sent with an expired session)
+            using (var shop = Shop.Open(signedIn: true))
+            {
+                Customer(shop, "0991000001").Password = "changed1";
+                shop.Phone.TakeOutput();
+                shop.Phone.Ui(() => CrossFirebasePushNotification.Current.Token = "fcm-refreshed");
+                Assert.DoesNotContain("[crash]", shop.Phone.TakeOutput());
+                Assert.Contains("[page] MainPage", shop.Show());
+            }
         }
 
         [Fact]
@@ -292,6 +305,9 @@ namespace WelnoLin.Tests
                 var screen = shop.Show();
                 Assert.Contains("\"Apples -20%\"", screen);
                 Assert.DoesNotContain("Nothing here yet", screen);
+                // a notification whose data has no body
+                shop.Phone.Push("Sale", "");
+                Assert.Equal("[notification] Sale:", shop.Phone.TakeOutput().Trim());
             }
         }
     }

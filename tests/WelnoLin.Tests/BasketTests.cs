@@ -36,6 +36,13 @@ namespace WelnoLin.Tests
                 p.Tap("Check out");
                 Assert.Contains("[page] CheckoutPage", shop.Show());
                 p.Back();
+                // a delete the server does not answer keeps the line
+                p.Ui(() => WelnoLin.Services.APIServices.APIUrl = shop.ApiUrl + "gone/");
+                p.Tap("Delete");
+                Assert.DoesNotContain("[crash]", p.TakeOutput());
+                p.Tap("OK");
+                p.Ui(() => WelnoLin.Services.APIServices.APIUrl = shop.ApiUrl);
+                Assert.Single(Customer(shop).Cart);
                 p.Tap("Delete");
                 Assert.Contains("Your basket is empty", shop.Show());
                 Assert.Empty(Customer(shop).Cart);

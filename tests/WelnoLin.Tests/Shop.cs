@@ -32,8 +32,9 @@ namespace WelnoLin.Tests
                 File.WriteAllText(Path.Combine(shop.DataDir, "preferences.json"), new JObject
                 {
                     ["FirstLaunch"] = "False", ["SelectLanguage"] = "en", ["IsLogin"] = "True", ["IsConfirm"] = "True",
-                    ["PhoneNumber"] = "0991000001", ["Password"] = "secret1",
+                    ["PhoneNumber"] = "0991000001",
                 }.ToString());
+                File.WriteAllText(Path.Combine(shop.DataDir, "securestorage.json"), new JObject { ["Password"] = "secret1" }.ToString());
             }
             shop.Start();
             return shop;

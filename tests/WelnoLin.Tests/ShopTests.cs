@@ -105,8 +105,15 @@ namespace WelnoLin.Tests
         [Fact]
         public void SearchShowsNoItemsAndTheErrorStateWhenTheServerIsGone()
         {
-            using (var shop = Shop.Open(signedIn: true))
+            using (var shop = Shop.Open(signedIn: true, change: d => d["Products"][0]["Units"] = new Newtonsoft.Json.Linq.JArray()))
             {
+                // a product that has no units left is still listed
+                shop.Phone.Type("SearchEntry", "apple");
+                shop.Phone.Enter("SearchEntry");
+                Assert.DoesNotContain("[crash]", shop.Phone.TakeOutput());
+                Assert.Contains("\"Red apple\"", shop.Show());
+                shop.Phone.Tap("BackButton");
+
                 shop.Phone.Type("SearchEntry", "zzz");
                 shop.Phone.Enter("SearchEntry");
                 Assert.Contains("Nothing here yet", shop.Show());

@@ -18,7 +18,7 @@ namespace Target.ViewModels.GetProduct
             get
             {
                 if (Prod == null || Prod.BaseAttr == null || Prod.BaseAttr.Details == null || Prod.BaseAttr.Details.Count == 0 || Units == null || Units.Count == 0)
-                    return this.Prod.img;
+                    return this.Prod?.img;
                 return Prod.BaseAttr.Details.OrderBy(item => item.ProductID).ToList()[0].Img;
             }
         }
@@ -27,7 +27,9 @@ namespace Target.ViewModels.GetProduct
         {
             get
             {
-                if (Prod == null || Prod.BaseAttr == null || Prod.BaseAttr.Details == null || Prod.BaseAttr.Details.Count == 0 || Units == null || Units.Count == 0)
+                if (Units == null || Units.Count == 0)
+                    return Prod?.Price.ToString();
+                if (Prod == null || Prod.BaseAttr == null || Prod.BaseAttr.Details == null || Prod.BaseAttr.Details.Count == 0)
                     return Units[0].Price.ToString();
                 var Unit = Units.Where(item => item.prodID == Prod.BaseAttr.Details.OrderBy(item2 => item2.ProductID).ToList()[0].ProductID).FirstOrDefault();
                 if (Unit != null)
@@ -61,7 +63,7 @@ namespace Target.ViewModels.GetProduct
 
         public bool ProductCountIsVisible { get
             {
-                if (Prod.BaseAttr == null || (Prod.BaseAttr.Details.Count == 1 && Units.Count == 1))
+                if ((Prod.BaseAttr == null || Prod.BaseAttr.Details.Count == 1) && Units.Count == 1)
                     return false;
                 return true;
             } }

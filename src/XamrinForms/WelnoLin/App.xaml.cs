@@ -30,7 +30,7 @@ namespace WelnoLin
             };
             CrossFirebasePushNotification.Current.OnNotificationReceived += (s, p) =>
             {
-                Notifications.Show(p.Data["title"].ToString(),p.Data["body"].ToString());
+                Notifications.Show(p.Data.TryGetValue("title", out var title) ? title?.ToString() : "", p.Data.TryGetValue("body", out var body) ? body?.ToString() : "");
             };
             CrossFirebasePushNotification.Current.OnNotificationOpened += (s, p) =>
             {
