@@ -27,11 +27,10 @@ namespace WelnoLin.Views.Pages
 
     public partial class ProductDetail : Base.BasePage
     {
-        readonly Target.ViewModels.GetProduct.GetProduct _products;
+        Target.ViewModels.GetProduct.GetProduct _products => ViewModel.Product;
         ProductDetailViewModel ViewModel;
         public ProductDetail(Target.ViewModels.GetProduct.GetProduct product)
         {
-            this._products = product;
             InitializeComponent();
             LoadTemplates();
             ViewModel = new ProductDetailViewModel(product);
@@ -52,7 +51,7 @@ namespace WelnoLin.Views.Pages
 
             if (product.isAvailable)
             {
-                Navigation.PopModalAsync();
+                await Navigation.PopModalAsync();
                 await Navigation.PushModalAsync(new ProductDetail(product));
             }
         }
