@@ -122,7 +122,7 @@ namespace WelnoLin.Views.Pages
             {
                 return;
             }
-            await Navigation.PushAsync(new ProductDetail(null));
+            await Navigation.PushAsync(new ProductDetail(testProduct.Id));
         }
 
 
