@@ -49,6 +49,7 @@ namespace WelnoLin.Views.Pages {
                 await LoadApiDataAsync();
                 return;
             }
+            UpdateParentObjecet((BaseProdDetail)PageParam);
             LoadContent((BaseProdDetail)PageParam);
         }
 
@@ -59,7 +60,7 @@ namespace WelnoLin.Views.Pages {
                 return;
             }
             IsCancelClick = true;
-            LoadContent((BaseProdDetail)PageParam);
+            LoadContent(ParentObject);
         }
 
         List<Api_BaseProduct_List_Result> BestSellers = null;
@@ -68,6 +69,7 @@ namespace WelnoLin.Views.Pages {
             if (BestSellers == null) {
                 BestSellers = _dbManagerService.NewSelectedProductList();
                 if (BestSellers?.Count > 0) {
+                    var position = 0;
                     BestSellerList.ItemTemplate = new DataTemplate(() => {
                         CachedImage ImageLoader = new CachedImage() {
                             ErrorPlaceholder = "noimage",
@@ -76,7 +78,7 @@ namespace WelnoLin.Views.Pages {
                         };
                         ImageLoader.SetBinding(CachedImage.LoadingPlaceholderProperty, new Binding(".", stringFormat: "https://media.shop.example/imgs/144x144{0}"));
                         ImageLoader.SetBinding(CachedImage.SourceProperty, new Binding(".", stringFormat: "https://media.shop.example/imgs/comp{0}"));
-                        var tapGesture = new TapGestureRecognizer();
+                        var tapGesture = new TapGestureRecognizer { CommandParameter = position++ };
                         tapGesture.Tapped += TapGestureRecognizer_Tapped;
                         ImageLoader.GestureRecognizers.Add(tapGesture);
                         return new ContentView { Content = ImageLoader };
@@ -135,11 +137,13 @@ namespace WelnoLin.Views.Pages {
                 if(res.Content != null) {
                     LoadContent(res.Content);
                     UpdateParentObjecet(res.Content);
-                    ButtonWithSpinner.VisibilityStatus(false);
+                } else {
+                    (Navigation.NavigationStack[0]).ShowInfoAlert($"Product could not be loaded");
                 }
-                
+                ButtonWithSpinner.VisibilityStatus(false);
             }, (res, o) => {
-
+                ButtonWithSpinner.VisibilityStatus(false);
+                (Navigation.NavigationStack[0]).ShowInfoAlert($"Product could not be loaded");
             }, __Int(PageParam));
         }
 
@@ -148,7 +152,7 @@ namespace WelnoLin.Views.Pages {
             var pos = obj.GestureRecognizers[0].CommandParameter;
             if (pos != null) {
                 var posn = __Int(pos);
-                if (ParentObject.ParentType == "BaseProduct") {
+                if (ParentObject?.ParentType == "BaseProduct") {
                     var baseProductDetail = Name_Value.BaseProductDetailList.FirstOrDefault((b) => b.ProdDetailId == ParentObject.ParentDetailId);
                     if (baseProductDetail != null) {
                         var res = baseProductDetail.BaseProductDetailValue.Attributes.OrderBy(s => s.AttrOrder).ToList();
