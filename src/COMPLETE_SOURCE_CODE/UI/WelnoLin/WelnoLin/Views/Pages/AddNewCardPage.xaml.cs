@@ -59,6 +59,7 @@ namespace WelnoLin.Views.Pages {
             grid.Children.Add(creditCardView);
 
             var firstEntry = new BorderlessEntry();
+            firstEntry.SetBinding(Entry.TextProperty, new Binding("CardName"));
             StyleEntry(firstEntry);
             var firstRow = new StackLayout { Orientation = StackOrientation.Horizontal };
             firstRow.Children.Add(CreateCardIcon("\uEC8E", cardColorConverter));
@@ -81,7 +82,7 @@ namespace WelnoLin.Views.Pages {
             expirationEntry.Placeholder = AppResources.Expiration;
             expirationEntry.SetBinding(Entry.TextProperty, new Binding("CardExpirationDate"));
             StyleEntry(expirationEntry);
-            expirationEntry.Behaviors.Add(new XamarinFastEntryBehaviour { Mask = "##/##", MaxLength = 19 });
+            expirationEntry.Behaviors.Add(new XamarinFastEntryBehaviour { Mask = "##/##", MaxLength = 5 });
             var expirationRow = new StackLayout { Orientation = StackOrientation.Horizontal };
             expirationRow.Children.Add(CreateCardIcon("\uEC45", cardColorConverter));
             expirationRow.Children.Add(expirationEntry);
