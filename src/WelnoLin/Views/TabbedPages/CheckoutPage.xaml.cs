@@ -163,7 +163,7 @@ namespace WelnoLin.Views.TabbedPages
             catch (Exception) { }
         }
 
-        private void ClickItem(object sender, EventArgs e)
+        private async void ClickItem(object sender, EventArgs e)
         {
             try
             {
@@ -197,7 +197,7 @@ namespace WelnoLin.Views.TabbedPages
 
                             var downloader = new FFImageLoading.Forms.WebUtils.Downloader();
 #if AOS
-                            var cachedData = downloader.DownloadAsync(url).Result;
+                            var cachedData = await downloader.DownloadAsync(url);
                             await Task.Run(() => { InitFullsGallary(photolist, cachedData.GetStream()); });
 #elif IOS
                             await Task.Run(() =>
@@ -212,7 +212,7 @@ namespace WelnoLin.Views.TabbedPages
                 });
 
                 showIndicator.IsVisible = true;
-                Task.Run(async () =>
+                await Task.Run(async () =>
                 {
                     await Task.Delay(500);
                     Device.BeginInvokeOnMainThread(async () =>
