@@ -86,7 +86,7 @@ namespace WelnoLin.Views.TabbedPages
                 int minQty = int.Parse(d.Qty_Min);
                 int unitQty = int.Parse(d.Qty_Step);
 
-                if (qty > minQty)
+                if (qty - unitQty >= minQty)
                 {
                     d.Qty = (qty - unitQty).ToString();
                     UpdateCart(d);
@@ -115,7 +115,7 @@ namespace WelnoLin.Views.TabbedPages
                 int maxQty = int.Parse(d.Qty_Max);
                 int unitQty = int.Parse(d.Qty_Step);
 
-                if (maxQty > qty)
+                if (qty + unitQty <= maxQty)
                 {
                     d.Qty = (qty + unitQty).ToString();
                     UpdateCart(d);
