@@ -123,7 +123,7 @@ namespace WelnoLin.Views.TabbedPages
             }
 
             await AlertMultipleOptionsAsync(GetString(Resource.String.status_contact_support), options,
-                (index) =>
+                async (index) =>
                 {
                     try
                     {
@@ -131,6 +131,7 @@ namespace WelnoLin.Views.TabbedPages
                     }
                     catch (Exception exception)
                     {
+                        await DisplayError(GetString(Resource.String.status_unexpected_error));
                     }
                 });
         }
