@@ -133,6 +133,8 @@ namespace WelnoLin.Views.ModalPages
                     map.Pins.Add(loc);
                     if (IsPointInPolygon(new Position(requestLocation.Latitude, requestLocation.Longitude), positions))
                         NavBar.OkVisible = true;
+                    else
+                        SelectedLocation = null;
 
                 }
             }

@@ -131,7 +131,7 @@ namespace WelnoLin.Views.PartialViews
             }
         }
         public static BindableProperty NavigationTitleProperty = BindableProperty.Create(nameof(NavigationTitle), typeof(string), typeof(NavigationBarPartialView), string.Empty, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue)
-                      => ((NavigationBarPartialView)bindable).NavigationTitle = newValue.ToString());
+                      => ((NavigationBarPartialView)bindable).NavigationTitle = (string)newValue);
         public string NavigationTitle
         {
             get => (string)GetValue(NavigationTitleProperty);
