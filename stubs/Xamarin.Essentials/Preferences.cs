@@ -10,49 +10,64 @@ namespace Xamarin.Essentials
 {
     public static class Preferences
     {
-        static readonly object gate = new object();
-        static Dictionary<string, string> values = new Dictionary<string, string>();
-        static string storageFile;
+        static readonly KeyValueFile store = new KeyValueFile();
 
         public static string StorageFile
         {
-            get => storageFile;
-            set
-            {
-                lock (gate)
-                {
-                    storageFile = value;
-                    values = Load(value);
-                }
-            }
+            get => store.File;
+            set => store.File = value;
         }
 
-        public static void Clear()
-        {
-            lock (gate)
-            {
-                values.Clear();
-                Save();
-            }
-        }
+        public static void Clear() => store.Clear();
 
         public static string Get(string key, string defaultValue) => Read(key, defaultValue, s => s);
         public static bool Get(string key, bool defaultValue) => Read(key, defaultValue, bool.Parse);
         public static int Get(string key, int defaultValue) => Read(key, defaultValue, s => int.Parse(s, CultureInfo.InvariantCulture));
         public static DateTime Get(string key, DateTime defaultValue) => Read(key, defaultValue, s => DateTime.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind));
 
-        public static void Set(string key, string value) => Write(key, value);
-        public static void Set(string key, bool value) => Write(key, value.ToString());
-        public static void Set(string key, int value) => Write(key, value.ToString(CultureInfo.InvariantCulture));
-        public static void Set(string key, DateTime value) => Write(key, value.ToString("o", CultureInfo.InvariantCulture));
+        public static void Set(string key, string value) => store.Set(key, value);
+        public static void Set(string key, bool value) => store.Set(key, value.ToString());
+        public static void Set(string key, int value) => store.Set(key, value.ToString(CultureInfo.InvariantCulture));
+        public static void Set(string key, DateTime value) => store.Set(key, value.ToString("o", CultureInfo.InvariantCulture));
 
         static T Read<T>(string key, T defaultValue, Func<string, T> parse)
         {
-            lock (gate)
-                return values.TryGetValue(key, out var s) && s != null ? parse(s) : defaultValue;
+            var s = store.Get(key);
+            return s != null ? parse(s) : defaultValue;
+        }
+    }
+
+    /// <summary>Strings by key, in memory and, once File is set, loaded from and saved to that JSON file
+    /// (Preferences and SecureStorage each keep one).</summary>
+    internal sealed class KeyValueFile
+    {
+        readonly object gate = new object();
+        Dictionary<string, string> values = new Dictionary<string, string>();
+        string file;
+
+        public string File
+        {
+            get => file;
+            set
+            {
+                lock (gate)
+                {
+                    file = value;
+                    values = value != null && System.IO.File.Exists(value)
+                        ? JsonConvert.DeserializeObject<Dictionary<string, string>>(System.IO.File.ReadAllText(value)) ?? new Dictionary<string, string>()
+                        : new Dictionary<string, string>();
+                }
+            }
         }
 
-        static void Write(string key, string value)
+        /// <summary>The value kept under the key, or null.</summary>
+        public string Get(string key)
+        {
+            lock (gate)
+                return values.TryGetValue(key, out var s) ? s : null;
+        }
+
+        public void Set(string key, string value)
         {
             lock (gate)
             {
@@ -64,20 +79,21 @@ namespace Xamarin.Essentials
             }
         }
 
-        static void Save() => Save(storageFile, values);
+        public void Clear()
+        {
+            lock (gate)
+            {
+                values.Clear();
+                Save();
+            }
+        }
 
-        /// <summary>The values kept in a JSON file (none when there is no file); SecureStorage keeps its own file the same way.</summary>
-        internal static Dictionary<string, string> Load(string file) =>
-            file != null && File.Exists(file)
-                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file)) ?? new Dictionary<string, string>()
-                : new Dictionary<string, string>();
-
-        internal static void Save(string file, Dictionary<string, string> values)
+        void Save()
         {
             if (file == null)
                 return;
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
-            File.WriteAllText(file, JsonConvert.SerializeObject(values, Formatting.Indented));
+            System.IO.File.WriteAllText(file, JsonConvert.SerializeObject(values, Formatting.Indented));
         }
     }
 }
