@@ -119,6 +119,34 @@ namespace WelnoLin.Tests
                 Assert.Contains("We encountered a problem", screen);
                 Assert.Contains("Button \"Retry\"", screen);
                 Assert.Equal(0, Cards(screen));
+
+                // a search from the results page fails the same way
+                shop.Phone.Enter("SearchEntry");
+                Assert.Contains("We encountered a problem", shop.Show());
+            }
+        }
+
+        [Fact]
+        public void SearchFetchesAPageAgainAfterItFailed()
+        {
+            using (var shop = Shop.Open(signedIn: true))
+            {
+                shop.Phone.Type("SearchEntry", "a e");
+                shop.Phone.Enter("SearchEntry");
+                var url = shop.Server.Urls.First();
+                shop.Server.StopAsync().GetAwaiter().GetResult();
+                shop.Phone.Scroll("BestSeller");
+                Assert.DoesNotContain("ActivityIndicator (running)", shop.Show());
+                var again = ShopServer.Server.StartAsync(url).GetAwaiter().GetResult();
+                try
+                {
+                    shop.Phone.Scroll("BestSeller");
+                    Assert.Equal(25, Cards(shop.Show()));
+                }
+                finally
+                {
+                    again.StopAsync().GetAwaiter().GetResult();
+                }
             }
         }
 

@@ -192,8 +192,10 @@ namespace WelnoLin.ViewModel
                     Products.Add(item);
                 if (ProductsList.Count < SearchModel.ProductCount)
                     IsFinish = true;
-                IsLoading = false;
             }
+            else
+                PagesLoaded.Remove(SearchModel.ProductPage);
+            IsLoading = false;
             IsRefreshing = false;
             return ProductsList != null;
 
@@ -207,6 +209,7 @@ namespace WelnoLin.ViewModel
                 Products = new ObservableCollection<GetProduct>();
 
             SearchModel.ProductPage = 0;
+            PagesLoaded = new List<int> { 0 };
             SearchModel.KeyWords = SearchText.Split(' ').ToList();
             if (SearchModel.KeyWords.Count > 0)
                 SearchModel.KeyWords.Remove("");
@@ -221,6 +224,8 @@ namespace WelnoLin.ViewModel
                 else
                     MainState = LayoutState.None;
             }
+            else
+                MainState = LayoutState.Error;
             IsBusy = false;
             return Result != null;
         }
@@ -254,6 +259,8 @@ namespace WelnoLin.ViewModel
                     }
                 }
             }
+            else
+                MainState = LayoutState.Error;
             IsBusy = false;
         }
 
