@@ -99,13 +99,25 @@ namespace WelnoLin.ViewModel
             {
                 if (ServerQty.TryGetValue(item.DetailsID, out float Qty) && Qty != item.Qty)
                 {
-                    _ = APIServices.UpdateQty(item.DetailsID, item.Qty);
+                    _ = SendQty(item.DetailsID, item.Qty);
                 }
-                ServerQty[item.DetailsID] = item.Qty;
+                else
+                {
+                    ServerQty[item.DetailsID] = item.Qty;
+                }
             }
             Total = Products.Where(item => item.IsAvailable).Sum(item => item.Price * item.Qty);
             OnPropertyChanged("ProductIsVisible");
             OnPropertyChanged("CartISEmpty");
+        }
+
+        // the quantity counts as the server's only once UpdateQty took it, so a failed edit is sent again
+        private async Task SendQty(Guid DetailsID, float Qty)
+        {
+            if (await APIServices.UpdateQty(DetailsID, Qty))
+            {
+                ServerQty[DetailsID] = Qty;
+            }
         }
     }
 }

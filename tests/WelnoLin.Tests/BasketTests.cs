@@ -66,6 +66,22 @@ namespace WelnoLin.Tests
         }
 
         [Fact]
+        public void BasketSendsAgainAQuantityTheServerRefused()
+        {
+            using (var shop = Shop.Open(signedIn: true, change: Cart(Line(101, 1), Line(103, 1))))
+            {
+                var p = shop.Phone;
+                p.Tap("Basket");
+                var tomato = Data(shop).Products.Single(x => x.ID == 101).Units[0];
+                tomato.Stock = 1;
+                p.Tap(At(shop, Plus, 0));
+                tomato.Stock = 40;
+                p.Tap(At(shop, Plus, 1));
+                Assert.Equal(new[] { 2f, 2f }, Customer(shop).Cart.Select(l => l.Qty));
+            }
+        }
+
+        [Fact]
         public void CheckoutPlacesTheOrderAndContinueShoppingGoesHome()
         {
             using (var shop = Shop.Open(signedIn: true, change: d =>
