@@ -307,6 +307,10 @@ namespace WelnoLin.ViewModel
                 IsVisibleBack = false;
                 IsVisibleLogout = true;
             }
+            else
+            {
+                RegisterViewIsVisible = true;
+            }
             IsVisibleResend = true;
             LableText = AppResources.Signup;
             RegisterCommand = new Command(Register);
@@ -385,13 +389,11 @@ namespace WelnoLin.ViewModel
             {
                 if (_PhoneNumber.StartsWith("09") && _PhoneNumber.Replace(" ", "").Length == 10)
                 {
-                    BC5 = Color.Red;
                     BC4 = Color.White;
                 }
                 else
                 {
                     BC4 = Color.Red;
-                    BC5 = Color.White;
                 }
             }
 
@@ -519,7 +521,7 @@ namespace WelnoLin.ViewModel
                     await SPage.InnerBoxView.ScaleTo(50, 1000);
                     Helpers.PopupsHelper.Loading.Dismiss(null);
                     HomeTabbedPage site = new HomeTabbedPage();
-                    NavigationPage view = new NavigationPage(new HomeTabbedPage());
+                    NavigationPage view = new NavigationPage(site);
                     NavigationPage.SetHasNavigationBar(view, false);
                     NavigationPage.SetHasNavigationBar(site, false);
                     Application.Current.MainPage = view;

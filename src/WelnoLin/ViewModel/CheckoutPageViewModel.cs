@@ -220,6 +220,7 @@ namespace WelnoLin.ViewModel
             set
             {
                 _DeliveryTime = value;
+                AsSoonAsPossible = value == null;
                 OnPropertyChanged("DeliveryTime");
             }
         }
@@ -332,7 +333,7 @@ namespace WelnoLin.ViewModel
 
         private async void PlaceOrder()
         {
-            if (!ISCodeCheck && Code != "")
+            if (!ISCodeCheck && !string.IsNullOrWhiteSpace(Code))
             {
                 await CheckCode();
                 if (DiscountID == Guid.Empty)
@@ -344,7 +345,7 @@ namespace WelnoLin.ViewModel
                 App.Current.MainPage.ShowPopup(new Popups.Views.MessageBox(Languages.AppResources.PlzSelectAddress, "error.png"));
                 return;
             }
-            var Result = await Services.APIServices.PlaceOrder(SelectedAddres.ID, DiscountID, DeliveryTime ?? TimeSpan.Zero, "0", Note);
+            var Result = await Services.APIServices.PlaceOrder(SelectedAddres.ID, DiscountID, AsSoonAsPossible ? TimeSpan.Zero : DeliveryTime ?? TimeSpan.Zero, "0", Note);
             Helpers.PopupsHelper.Loading.Dismiss(null);
             switch (Result?.Code)
             {

@@ -91,7 +91,7 @@ namespace WelnoLin.ViewModel
             catch (Exception)
             {
 
-                IsBusy = false; MainState = LayoutState.None;
+                IsBusy = false; MainState = LayoutState.Error;
                 return false;
             }
         }

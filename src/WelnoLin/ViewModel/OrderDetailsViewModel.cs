@@ -342,7 +342,7 @@ namespace WelnoLin.ViewModel
                     default:
                         break;
                 }
-                OrderDeliveredTimeIsVisible = Order.Status == "3";
+                OrderDeliveredTimeIsVisible = res.Order.Status == "3";
                 ISHasDicount = res.Discount.ID != Guid.Empty;
                 IsNotDelivered = res.Order.Status == "0";
                 RejectNoteIsVisible = res.Order.Status == "5";

@@ -34,7 +34,7 @@ namespace WelnoLin.ViewModel
                 OnPropertyChanged("Products");
             }
         }
-        public ProductsListPageViewModel(ObservableCollection<GetProduct> Products, string Title)
+        public ProductsListPageViewModel(ObservableCollection<GetProduct> Products, string Title) : this()
         {
             this.Products = Products;
             if (Products.Count == 0)
