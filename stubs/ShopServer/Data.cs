@@ -1,5 +1,5 @@
 // Stand-in for the shop server's database: the records of shopdata.json, held in memory.
-// Property names are those the app reads (src/Target/Models, src/TargetProto/Models), misspellings included.
+// Property names are those the app reads (src/Target/Models, src/Target/ViewModels), misspellings included.
 using System;
 using System.Collections.Generic;
 
