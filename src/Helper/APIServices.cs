@@ -68,7 +68,6 @@ namespace WelnoLin.Services
                     || Url == "CheckUpdate"
                     || Url == "GetHomePageData"
                     || Url == "Search"
-                    || Url == "CheckUpdate"
                     || Url == "GetRandomProduct"
                     || Url == "ChackCodeResetPass"
                     || Url == "ResetPass"
@@ -100,7 +99,7 @@ namespace WelnoLin.Services
                 }
                 if (Result.IsSuccessStatusCode)
                 {
-                    return JsonConvert.DeserializeObject<ResultModel>(await Result.Content.ReadAsStringAsync()); ;
+                    return JsonConvert.DeserializeObject<ResultModel>(await Result.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -161,7 +160,7 @@ namespace WelnoLin.Services
                     Settings.BarthDay = user.BirthDay;
                     Settings.IsConfirm = user.PhoneNumberConfirmed;
                     Settings.UserID = user.Id;
-                    Settings.Name = (user.FirstName) + " " + (user.LastNmae);
+                    Settings.Name = user.FirstName + " " + user.LastNmae;
                     SendNotiToken();
                 }
                 return !Result.IsError;
@@ -210,7 +209,7 @@ namespace WelnoLin.Services
                 Settings.LastName = user.LastNmae;
                 Settings.BarthDay = user.BirthDay;
                 Settings.UserID = user.Id;
-                Settings.Name = (user.FirstName) + " " + (user.LastNmae);
+                Settings.Name = user.FirstName + " " + user.LastNmae;
                 SendNotiToken();
                 //End auto login
             }
@@ -461,7 +460,7 @@ namespace WelnoLin.Services
                 Settings.FirstName = firstName;
                 Settings.LastName = lastName;
                 Settings.BarthDay = BirthDay;
-                Settings.Name = (firstName) + " " + (lastName);
+                Settings.Name = firstName + " " + lastName;
             }
 
             return !Result.IsError;
@@ -573,8 +572,7 @@ namespace WelnoLin.Services
         }
         public async static void ErorrReport(Exception ex)
         {
-            var result = await APIServices.ApiBase(new MInputModel { Model = ex }, "ErorrReport", false
-                );
+            var result = await ApiBase(new MInputModel { Model = ex }, "ErorrReport", false);
             if (result.Model != null)
             {
                 Application.Current.MainPage.DisplayAlert(result.Model.ToString(), "Erorr Report Number " + result.Model.ToString(), "OK");
@@ -636,7 +634,7 @@ namespace WelnoLin.Services
                     Settings.BarthDay = user.BirthDay;
                     Settings.IsConfirm = user.PhoneNumberConfirmed;
                     Settings.UserID = user.Id;
-                    Settings.Name = (user.FirstName) + " " + (user.LastNmae);
+                    Settings.Name = user.FirstName + " " + user.LastNmae;
                     SendNotiToken();
                     return true;
 

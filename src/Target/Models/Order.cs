@@ -52,8 +52,8 @@ namespace Target.Models
             }
         }
         public int RotLike { get =>this.Rate==1? 0 : 180; }
-        public bool IsRate { get => this.Rate == 0 ? false : true; }
-        public bool IsDisLike { get => this.Rate == 2 ? true : false; }
+        public bool IsRate { get => this.Rate != 0; }
+        public bool IsDisLike { get => this.Rate == 2; }
 
         public ICollection<Order_Detail> Details { get; set; }
         public ICollection<Order_Offer> Offers { get; set; }

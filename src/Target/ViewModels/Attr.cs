@@ -12,7 +12,7 @@ namespace Target.ViewModels
         public string NameEn { get; set; }
         public string DisplayName { get => WelnoLin.Helpers.Settings.SelectLanguage == "ar" ? Name : NameEn; }
         public List<AttrDetail> Details { get; set; }
-        public bool IsVisible { get => Details.Count == 1 ? false : true; }
+        public bool IsVisible { get => Details.Count != 1; }
         AttrDetail _SelectedDetails;
         public AttrDetail SelectedDetails
         {

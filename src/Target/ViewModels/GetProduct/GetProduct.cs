@@ -18,7 +18,7 @@ namespace Target.ViewModels.GetProduct
             get
             {
                 if (Prod == null || Prod.BaseAttr == null || Prod.BaseAttr.Details == null || Prod.BaseAttr.Details.Count == 0 || Units == null || Units.Count == 0)
-                    return this.Prod?.img;
+                    return Prod?.img;
                 return Prod.BaseAttr.Details.OrderBy(item => item.ProductID).ToList()[0].Img;
             }
         }
@@ -92,7 +92,7 @@ namespace Target.ViewModels.GetProduct
         public GetProduct()
         {
             Prod = new Prod();
-            Prod.BaseAttr = new Target.ViewModels.BaseAttr();
+            Prod.BaseAttr = new BaseAttr();
             Prod.BaseAttr.Details = new List<BaseAttrDetail>();
             Attrs = new List<Attr>();
             Units = new List<Units>();
@@ -164,7 +164,7 @@ namespace Target.ViewModels.GetProduct
             for (int i = 0; i < DS.Tables[5].Rows.Count; i++)
             {
                 var currentRow = DS.Tables[5].Rows[i];
-                this.Units.Add(new ViewModels.Units()
+                this.Units.Add(new Units()
                 {
                     ID = Guid.Parse(currentRow[0].ToString()),
                     Name = currentRow[1].ToString(),
