@@ -175,7 +175,7 @@ namespace WelnoLin.ViewModel
 
 
 
-        UserAddress _SelectedAddres { get; set; }
+        UserAddress _SelectedAddres;
         public UserAddress SelectedAddres { get { return _SelectedAddres; }
             set
             {
@@ -196,17 +196,17 @@ namespace WelnoLin.ViewModel
                 CalculateTotal();
                 OnPropertyChanged("Addresses");
                 _Addresses.CollectionChanged += _Addresses_CollectionChanged;
-                OnPropertyChanged("ISNoAddress");
+                OnPropertyChanged("HasAddresses");
       
             }
         }
 
         private void _Addresses_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            OnPropertyChanged("ISNoAddress");
+            OnPropertyChanged("HasAddresses");
         }
 
-        public bool ISNoAddress { get
+        public bool HasAddresses { get
             {
                 if (Addresses == null) return false;
                 return Addresses.Count > 0;

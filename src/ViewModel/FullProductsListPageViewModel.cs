@@ -33,14 +33,14 @@ namespace WelnoLin.ViewModel
         }
 
         public Category Category { get; }
-        private string _Title;
+        private string _NTitle;
 
         public string NTitle
         {
-            get => _Title;
+            get => _NTitle;
             set
             {
-                _Title = value;
+                _NTitle = value;
                 OnPropertyChanged("NTitle");
             }
         }

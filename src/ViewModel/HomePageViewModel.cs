@@ -131,15 +131,15 @@ namespace WelnoLin.ViewModel
 
         private void Search()
         {
-            var t = Application.Current.MainPage.Navigation;
-            var a = new SearchModel
+            var navigation = Application.Current.MainPage.Navigation;
+            var searchModel = new SearchModel
             {
                 CategoryID = 0,
                 KeyWords = SearchText.Split(' ').ToList(),
                 ProductCount = 20,
                 ProductPage = 0,
             };
-            t.PushAsync(new Views.Pages.FullProductsListPage(a, Languages.AppResources.SearchResult, SearchText, null));
+            navigation.PushAsync(new Views.Pages.FullProductsListPage(searchModel, Languages.AppResources.SearchResult, SearchText, null));
         }
 
         public bool FavIsVisible 
@@ -294,8 +294,8 @@ namespace WelnoLin.ViewModel
             {
                 try
                 {
-                    var Ss = Preferences.Get("HomePageViewModel", JsonConvert.SerializeObject(new HomePageViewModel()));
-                    await LoadLocal(JsonConvert.DeserializeObject<HomePageViewModel>(Ss));
+                    var saved = Preferences.Get("HomePageViewModel", JsonConvert.SerializeObject(new HomePageViewModel()));
+                    await LoadLocal(JsonConvert.DeserializeObject<HomePageViewModel>(saved));
                 }
                 catch (Exception ex)
                 {
@@ -307,14 +307,14 @@ namespace WelnoLin.ViewModel
             if (Result != null)
             {
 
-                var s = new HomePageViewModel();
+                var fresh = new HomePageViewModel();
 
-                s.BestSellProducts = new ObservableCollection<GetProduct>(Result.BestSellProducts);
-                s.FavProducts = new ObservableCollection<GetProduct>(Result.FavProducts);
-                s.MobileSliders = new ObservableCollection<SliderModel>(Result.MobileSliders);
+                fresh.BestSellProducts = new ObservableCollection<GetProduct>(Result.BestSellProducts);
+                fresh.FavProducts = new ObservableCollection<GetProduct>(Result.FavProducts);
+                fresh.MobileSliders = new ObservableCollection<SliderModel>(Result.MobileSliders);
                 try
                 {
-                    s.Categorys = new ObservableCollection<Category>(Result.Categorys.Where(item => item.CategoryID == 0 && item.ID != 0).Select(a => new Category
+                    fresh.Categorys = new ObservableCollection<Category>(Result.Categorys.Where(item => item.CategoryID == 0 && item.ID != 0).Select(a => new Category
                     {
                         Categorys = new ObservableCollection<Category>(Result.Categorys.Where(item => item.CategoryID == a.ID).OrderBy(item => item.Index).ToList()),
                         ID = a.ID,
@@ -333,16 +333,16 @@ namespace WelnoLin.ViewModel
 
                 }
 
-                s.WebSetting = Result.Setting;
-                s.Sliders = new ObservableCollection<WebSlider>(Result.Sliders);
-                Sliders = s.Sliders;
-                s.ISLoad = true;
-                s.LastViews = LastViews;
-                Preferences.Set("HomePageViewModel", JsonConvert.SerializeObject(s));
+                fresh.WebSetting = Result.Setting;
+                fresh.Sliders = new ObservableCollection<WebSlider>(Result.Sliders);
+                Sliders = fresh.Sliders;
+                fresh.ISLoad = true;
+                fresh.LastViews = LastViews;
+                Preferences.Set("HomePageViewModel", JsonConvert.SerializeObject(fresh));
 
                 if (!ISLoad) 
                 {
-                    LoadLocal(s);
+                    LoadLocal(fresh);
                 }
             }
             
@@ -364,21 +364,21 @@ namespace WelnoLin.ViewModel
         public async Task<bool> GetProduct()
         {
             IsBusy2 = true;
-            var s = await APIServices.GetRandomProduct();
-            if (s != null)
+            var products = await APIServices.GetRandomProduct();
+            if (products != null)
             {
                 if (Products.Count == 0)
                 {
-                    Products = s;
-                    Preferences.Set("RandomeProducts", JsonConvert.SerializeObject(s));
+                    Products = products;
+                    Preferences.Set("RandomeProducts", JsonConvert.SerializeObject(products));
                 }
                 else
                 {
-                    Preferences.Set("RandomeProducts", JsonConvert.SerializeObject(s));
+                    Preferences.Set("RandomeProducts", JsonConvert.SerializeObject(products));
                 }
             }
             IsBusy2 = false;
-            return s != null;
+            return products != null;
         }
 
         private string _SearchText;

@@ -65,8 +65,8 @@ namespace WelnoLin.ViewModel
                 }
             }
 
-            var re = await APIServices.GetMap();
-            Positions = JsonConvert.DeserializeObject<List<Position>>(re);
+            var map = await APIServices.GetMap();
+            Positions = JsonConvert.DeserializeObject<List<Position>>(map);
             OnPropertyChanged(nameof(showAdd));
 
         }
@@ -125,8 +125,8 @@ namespace WelnoLin.ViewModel
                 }
             }
 
-            var re = await APIServices.GetMap();
-            Positions = JsonConvert.DeserializeObject<List<Position>>(re);
+            var map = await APIServices.GetMap();
+            Positions = JsonConvert.DeserializeObject<List<Position>>(map);
             OnPropertyChanged(nameof(showAdd));
             return ISLoad;
         }

@@ -269,14 +269,14 @@ namespace WelnoLin.ViewModel
         {
             if (await Application.Current.MainPage.DisplayAlert(Languages.AppResources.Confirm, Languages.AppResources.CancelOrderConfirmMes, Languages.AppResources.Yes, Languages.AppResources.No))
             {
-               var IsCancel = await APIServices.CancelOrder(Order.ID);
+               var result = await APIServices.CancelOrder(Order.ID);
                 PopupsHelper.Loading.Dismiss(null);
-                if (IsCancel == "2")
+                if (result == "2")
                 {
                     Application.Current.MainPage.ShowPopup(new MessageBox(Languages.AppResources.CancelOrderFaildMes, "error.png"));
 
                 }
-                if(IsCancel=="3")
+                if(result=="3")
                 {
                     ISCancel = true;
                     Order.Status = "4";
@@ -348,12 +348,12 @@ namespace WelnoLin.ViewModel
                 RejectNoteIsVisible = res.Order.Status == "5";
                 if (res.Discount.Type == 1)
                 {
-                    TotalWithDiscount = Math.Round((double)(res.Order.Total - (res.Order.Total * (Convert.ToSingle(res.Discount.Val) / 100)))).ToString();
+                    TotalWithDiscount = Math.Round(res.Order.Total - (res.Order.Total * (Convert.ToSingle(res.Discount.Val) / 100))).ToString();
                     DiscountAmount = res.Discount.Val+"%";
                 }
                 else
                 {
-                    TotalWithDiscount = Math.Round((double)(res.Order.Total -res.Discount.Val)).ToString();
+                    TotalWithDiscount = Math.Round(res.Order.Total -res.Discount.Val).ToString();
                     DiscountAmount = res.Discount.Val+" "+ Languages.AppResources.SP;
                 }
                 FinalTotal = Math.Round(Convert.ToDouble(TotalWithDiscount) + Order.DeliveryCost).ToString() + " ";

@@ -75,7 +75,7 @@ namespace WelnoLin.ViewModel
             }
         }
 
-        private string _SelectedImage { get; set; }
+        private string _SelectedImage;
         public string SelectedImage
         {
             get => _SelectedImage;
@@ -85,7 +85,7 @@ namespace WelnoLin.ViewModel
                 OnPropertyChanged("SelectedImage");
             }
         }
-        public short _Qty { get; set; }
+        private short _Qty;
         public short Qty
         {
             get => _Qty; set
@@ -140,8 +140,6 @@ namespace WelnoLin.ViewModel
         {
             get
             {
-                var x = ISFloatQty;
-
                 return $"{ SelectedProductUnit.Price:n0}" + " " + AppResources.SP;
             }
         }
@@ -221,11 +219,11 @@ namespace WelnoLin.ViewModel
         }
         public bool ProductUnitIsVisible
         {
-            get => ProductUnit == null ? false : !(ProductUnit.Count == 1);
+            get => ProductUnit != null && ProductUnit.Count != 1;
         }
         public bool BaseAttrDetailsIsVisible
         {
-            get => BaseAttrDetails == null ? false : !(BaseAttrDetails.Count == 1);
+            get => BaseAttrDetails != null && BaseAttrDetails.Count != 1;
         }
 
         private List<OneValueAtrrs> _OneValueAtrr;
@@ -364,9 +362,7 @@ namespace WelnoLin.ViewModel
                 Ids.Add(item.SelectedDetails.ID);
             }
             var addproduct = new AddProductModel() { ID = CurrentID, QTY = ISFloatQty ? FloatQty : Qty, Unit = SelectedProductUnit.ID, Attrs = Ids };
-            var x = await APIServices.AddToCart(addproduct);
-
-            return x;
+            return await APIServices.AddToCart(addproduct);
         }
 
         private void QtyPlus()
@@ -455,7 +451,7 @@ namespace WelnoLin.ViewModel
         {
             MainState = LayoutState.Loading;
             IsBusy2 = true;
-            List<GetProduct> b;
+            List<GetProduct> products;
             var searchModel = new SearchModel
             {
                 CategoryID = Product.Prod.CategoryID,
@@ -464,11 +460,11 @@ namespace WelnoLin.ViewModel
                 KeyWords = Product.Prod.Name.Split(' ').ToList()
             };
 
-            b = await APIServices.Search(searchModel, false);
+            products = await APIServices.Search(searchModel, false);
 
-            if (b != null)
+            if (products != null)
             {
-                BestSellProducts = b.Where(item => item.Prod.ID != Product.Prod.ID).ToList();
+                BestSellProducts = products.Where(item => item.Prod.ID != Product.Prod.ID).ToList();
             }
             MainState = LayoutState.None;
 

@@ -341,7 +341,7 @@ namespace WelnoLin.ViewModel
         {
             IsVisibleResend = false;
 
-            await Task.Delay(Convert.ToInt32(TimeSpan.FromSeconds(120).TotalMilliseconds));
+            await Task.Delay(TimeSpan.FromSeconds(120));
 
             IsVisibleResend = true;
         }
