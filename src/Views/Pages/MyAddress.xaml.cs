@@ -1,186 +1,101 @@
-using WelnoLin.CustomControl;
-using WelnoLin.Languages;
-using WelnoLin.MarkupExtensions;
-using WelnoLin.Views.CustomView;
+using System;
+using WelnoLin.Models;
+using WelnoLin.Views.ModalPages;
+using WelnoLin.ViewModel;
 using WelnoLin.Views.Pages.Base;
-using WelnoLin.Views.PartialViews;
-using FFImageLoading.Forms;
-using Xamanimation;
-using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.CommunityToolkit.UI.Views.Options;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace WelnoLin.Views.Pages
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyAddress : BasePage
     {
-        private StackLayout DetailsLoader;
-        private ButtonWithSpinner ButtonWithSpinner;
-
-        private void InitializeComponent()
+        #region Private Members
+        bool _open = false;
+        #endregion
+        #region ViewModel
+        MyAddressPageViewModel ViewModel;
+        #endregion
+        #region End Pages
+        OrderDetails OrderDetails;
+        AddNewAddressPage AAPage;
+        #endregion
+        #region Outer Class
+        #endregion
+        public MyAddress()
         {
-            SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
-            SetDynamicResource(BackgroundColorProperty, "BackgroundColor");
-            NavigationPage.SetHasNavigationBar(this, false);
+            InitializeComponent();
+            ViewModel = new MyAddressPageViewModel();
+            BindingContext = ViewModel;
+        }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ViewModel.Load();
+        }
+        #region Events
+        private void OpenDetailClick(object sender, EventArgs e)
+        {
+            if (!(sender is StackLayout _sender))
+                return;
 
-            var grid = new Grid { Margin = new Thickness(10) };
-            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(50) });
-            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            if (!(_sender.BindingContext is ProductListModel _item))
+                return;
+            _item.VisibleItemDelete = _item.VisibleItemDelete == _open ? true : false;
+            _item.Rotate = _item.VisibleItemDelete == _open ? 0 : 90;
 
-            var headerLayout = new StackLayout { HeightRequest = 50 };
-            var navigationBar = new NavigationBarPartialView();
-            navigationBar.BackButtonVisibler = true;
-            navigationBar.SetValue(NavigationBarPartialView.FavVisibleProperty, false);
-            navigationBar.SetBinding(NavigationBarPartialView.AddVisibleProperty, new Binding("showAdd"));
-            navigationBar.SetValue(NavigationBarPartialView.IsModalpageProperty, false);
-            navigationBar.AddButtonClick += NavigationBarPartialView_AddButtonClick;
-            navigationBar.SetValue(NavigationBarPartialView.NavigationTitleProperty, AppResources.MyAddress);
-            headerLayout.Children.Add(navigationBar);
-            grid.Children.Add(headerLayout);
+        }
+        private async void ProductDetailClick(object sender, EventArgs e)
+        {
+            if (!(sender is StackLayout _sender))
+                return;
 
-            var scrollView = new ScrollView();
-            Grid.SetRow(scrollView, 1);
+            if (!(_sender.BindingContext is Target.Models.Order _item))
+                return;
+            OrderDetails = new OrderDetails(_item);
+            OrderDetails.Disappearing += OrderDetails_Disappearing;
+            await Navigation.PushAsync(OrderDetails);
+        }
+        private void OrderDetails_Disappearing(object sender, EventArgs e)
+        {
 
-            var mainLayout = new StackLayout();
-            mainLayout.SetBinding(StateLayout.CurrentStateProperty, new Binding("MainState"));
-            mainLayout.SetValue(StateLayout.AnimateStateChangesProperty, true);
+        }
+        private async void SwipeItem_Invoked(object sender, EventArgs e)
+        {
+            if (!(sender is SwipeItem swipeItem))
+                return;
 
-            // Loading state
-            var loadingView = new StateView { StateKey = LayoutState.Loading };
-            DetailsLoader = new StackLayout();
+            if (!(swipeItem.BindingContext is Target.Models.UserAddress item))
+                return;
+            await ViewModel.Delete(item);
+        }
+        private async void SwipeItem_Invoked_1(object sender, EventArgs e)
+        {
+            if (!(sender is SwipeItem swipeItem))
+                return;
 
-            var loadingStoryBoard = new StoryBoard();
-            loadingStoryBoard.Target = DetailsLoader;
-            loadingStoryBoard.RepeatForever = true;
-            loadingStoryBoard.Animations.Add(new FadeToAnimation { Opacity = 0.5, Duration = "500" });
-            loadingStoryBoard.Animations.Add(new FadeToAnimation { Opacity = 1, Duration = "500" });
-            loadingStoryBoard.Animations.Add(new FadeToAnimation { Opacity = 0.5, Duration = "500" });
-            loadingStoryBoard.Animations.Add(new FadeToAnimation { Opacity = 1, Duration = "500" });
-            loadingStoryBoard.Animations.Add(new FadeToAnimation { Opacity = 0.5, Duration = "500" });
-            loadingStoryBoard.Animations.Add(new FadeToAnimation { Opacity = 1, Duration = "500" });
-            DetailsLoader.Resources.Add("LoadingDetails", loadingStoryBoard);
-
-            var busyTrigger = new DataTrigger(typeof(StackLayout))
-            {
-                Binding = new Binding("IsBusy"),
-                Value = "true"
-            };
-            busyTrigger.EnterActions.Add(new BeginAnimation { Animation = loadingStoryBoard });
-            DetailsLoader.Triggers.Add(busyTrigger);
-
-            DetailsLoader.Children.Add(CreatePlaceholderCard());
-            DetailsLoader.Children.Add(CreatePlaceholderCard());
-            DetailsLoader.Children.Add(CreatePlaceholderCard());
-            loadingView.Content = DetailsLoader;
-            StateLayout.GetStateViews(mainLayout).Add(loadingView);
-
-            // Empty state
-            var emptyView = new StateView { StateKey = LayoutState.Empty };
-            var emptyLayout = new StackLayout();
-            var emptyImage = new CachedImage
-            {
-                Aspect = Aspect.AspectFit,
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                VerticalOptions = LayoutOptions.CenterAndExpand
-            };
-            emptyImage.Source = (ImageSource)((IMarkupExtension)new EmbeddedImage { ResourceId = "WelnoLin.Images.placeorder1.png" }).ProvideValue(null);
-            emptyLayout.Children.Add(emptyImage);
-
-            var emptyLabel = new Label
-            {
-                FontSize = 25,
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                LineBreakMode = LineBreakMode.TailTruncation,
-                Text = AppResources.NoItems,
-                VerticalOptions = LayoutOptions.StartAndExpand,
-                VerticalTextAlignment = TextAlignment.Center
-            };
-            emptyLabel.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
-            emptyLabel.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
-            emptyLayout.Children.Add(emptyLabel);
-            emptyView.Content = emptyLayout;
-            StateLayout.GetStateViews(mainLayout).Add(emptyView);
-
-            // Error state
-            var errorView = new StateView { StateKey = LayoutState.Error };
-            var errorLayout = new StackLayout();
-            var errorImage = new Image
-            {
-                Aspect = Aspect.AspectFit,
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                VerticalOptions = LayoutOptions.CenterAndExpand
-            };
-            errorImage.Source = (ImageSource)((IMarkupExtension)new EmbeddedImage { ResourceId = "WelnoLin.Images.Noconnectionve.png" }).ProvideValue(null);
-            errorLayout.Children.Add(errorImage);
-
-            var errorLabel = new Label
-            {
-                Margin = new Thickness(20),
-                FontSize = 25,
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                LineBreakMode = LineBreakMode.CharacterWrap,
-                HorizontalTextAlignment = TextAlignment.Center,
-                Text = AppResources.WeEncounteredAproblem,
-                VerticalOptions = LayoutOptions.StartAndExpand,
-                VerticalTextAlignment = TextAlignment.Center
-            };
-            errorLabel.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
-            errorLabel.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
-            errorLayout.Children.Add(errorLabel);
-
-            ButtonWithSpinner = new ButtonWithSpinner();
-            ButtonWithSpinner.Margin = new Thickness(20);
-            ButtonWithSpinner.SetValue(ButtonWithSpinner.TextProperty, AppResources.Retry);
-            ButtonWithSpinner.SetValue(ButtonWithSpinner.FontSizeProperty, 15d);
-            ButtonWithSpinner.SetBinding(ButtonWithSpinner.CommandProperty, new Binding("RetryCommand"));
-            ButtonWithSpinner.SetBinding(ButtonWithSpinner.IsBusyProperty, new Binding("IsBusy"));
-            errorLayout.Children.Add(ButtonWithSpinner);
-            errorView.Content = errorLayout;
-            StateLayout.GetStateViews(mainLayout).Add(errorView);
-
-            // Address list
-            var addressesView = new RepeaterView();
-            addressesView.SetBinding(RepeaterView.ItemsSourceProperty, new Binding("Addresses"));
-            addressesView.Margin = new Thickness(0, 0, 0, 10);
-            addressesView.Padding = new Thickness(2);
-
-            var itemTemplate = new DataTemplate();
-            var templateLoader = new AddressItemTemplate();
-            templateLoader.ParentValues = new object[] { itemTemplate, addressesView, mainLayout, scrollView, grid, this };
-            templateLoader.Root = this;
-            itemTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
-            addressesView.SetValue(RepeaterView.ItemTemplateProperty, itemTemplate);
-            mainLayout.Children.Add(addressesView);
-
-            scrollView.Content = mainLayout;
-            grid.Children.Add(scrollView);
-            Content = grid;
+            if (!(swipeItem.BindingContext is Target.Models.UserAddress item))
+                return;
+            await ViewModel.SetPrimary(item);
+        }
+        #endregion
+        private void NavigationBarPartialView_AddButtonClick(object sender, EventArgs e)
+        {
+            AAPage = new AddNewAddressPage(ViewModel.Positions);
+            AAPage.Disappearing += AAPage_Disappearing;
+            Navigation.PushModalAsync(AAPage);
         }
 
-        private PancakeView CreatePlaceholderCard()
+        private void AAPage_Disappearing(object sender, EventArgs e)
         {
-            var card = new PancakeView
+            if (AAPage.ViewModel.Address != null)
             {
-                Margin = new Thickness(5),
-                HeightRequest = 100,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                VerticalOptions = LayoutOptions.StartAndExpand
-            };
-            card.SetDynamicResource(BackgroundColorProperty, "ItemColor");
-            card.SetValue(PancakeView.CornerRadiusProperty, new CornerRadius(8));
-            card.SetValue(PancakeView.ElevationProperty, 2);
-            card.SetValue(PancakeView.HasShadowProperty, false);
-
-            var cardLayout = new StackLayout();
-            cardLayout.Children.Add(new BoxView
-            {
-                BackgroundColor = new Color(0.8, 0.8, 0.8, 1),
-                HeightRequest = 100,
-                WidthRequest = 100,
-                HorizontalOptions = LayoutOptions.Fill
-            });
-            card.Content = cardLayout;
-            return card;
+                ViewModel.Addresses.Add(AAPage.ViewModel.Address);
+                ViewModel.MainState = Xamarin.CommunityToolkit.UI.Views.LayoutState.None;
+            }
         }
     }
 }

@@ -1,87 +1,157 @@
-using System;
+using Target.Models;
+using Target.ViewModels.GetProduct;
+using WelnoLin.Helpers;
+using WelnoLin.Languages;
 using WelnoLin.Models;
-using Xamarin.Essentials;
+using WelnoLin.Models.ApiViewModel;
+using WelnoLin.Services;
+using WelnoLin.ViewModel;
+using WelnoLin.Views.Pages.Base;
+using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace WelnoLin.Views.Pages
 {
-    public partial class OrderDetails : Base.BasePage
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OrderDetails : BasePage
     {
-        private void LoadDataTemplate()
+        public Order order;
+        bool _open = false;
+        public OrderDetailsViewModel ViewModel;
+
+        public OrderDetails(Order order)
         {
-            OrderList.ItemTemplate = new DataTemplate(() =>
+            InitializeComponent();
+            LoadDataTemplate();
+            ViewModel = new OrderDetailsViewModel(order);
+
+            switch (order.Status)
             {
-                // ***** ROOT *****
-                WelnoLin.Views.CustomView.PancakeView root = new WelnoLin.Views.CustomView.PancakeView()
+                case "0":
+                    sp.Step = 1;
+                    break;
+                case "1":
+                    sp.Step = 2;
+                    break;
+                case "2":
+                    sp.Step = 3;
+                    break;
+                case "3":
+                    sp.Step = 4;
+                    break;
+                case "4":
+                    sp.Step = 0;
+                    break;
+                default:
+                    sp.Step = 0;
+                    break;
+            }
+            BindingContext = ViewModel;
+            this.order = order;
+        }
+
+        private async void ClickItem(object sender, System.EventArgs e)
+        {
+            if (!(sender is StackLayout stckL))
+            {
+                return;
+            }
+
+            var productCM = stckL.BindingContext as ProductCM;
+            if (productCM == null)
+            {
+                return;
+            }
+            var product = await APIServices.GetProduct(productCM.ID);
+            PopupsHelper.Loading.Dismiss(null);
+
+            if (product == null || !product.IsVisible)
+            {
+                if (Device.RuntimePlatform == "Android")
                 {
-                    Margin = new Thickness(0, 0, 0, 0),
-                    Padding = new Thickness(0),
-                    HeightRequest = 60
-                };
-                root.SetDynamicResource(StyleProperty, "PancakeFrameStyle");
-
-                StackLayout stackBackColor = new StackLayout() { Padding = new Thickness(5) };
-                stackBackColor.SetDynamicResource(BackgroundColorProperty, "ItemColor");
-                stackBackColor.Orientation = StackOrientation.Horizontal;
-                stackBackColor.VerticalOptions = LayoutOptions.FillAndExpand;
-                TapGestureRecognizer recognizer = new TapGestureRecognizer();
-                recognizer.Tapped += ClickItem;
-                stackBackColor.GestureRecognizers.Add(recognizer);
-
-                SwipeView swipeView = new SwipeView();
-
-
-                WelnoLin.Views.CustomView.PancakeView pancake = new WelnoLin.Views.CustomView.PancakeView() { Padding = new Thickness(0), HorizontalOptions = LayoutOptions.Start };
-                pancake.SetDynamicResource(StyleProperty, "PancakeFrameStyle");
-                pancake.VerticalOptions = LayoutOptions.FillAndExpand;
-
-                Image image = new Image { Aspect = Aspect.AspectFill, HeightRequest = 50 };
-                image.SetBinding(Image.SourceProperty, new Binding("Img", BindingMode.Default, null, null, "https://shop.example/imgs/144x144{0}"));
-                image.WidthRequest = 50;
-
-                pancake.Content = image;
-
-                stackBackColor.Children.Add(pancake);
-
-                StackLayout stackLayout2 = new StackLayout() { HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.EndAndExpand };
-
-                Label NameProduct = new Label();
-                NameProduct.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
-                NameProduct.FontSize = 15;
-                NameProduct.SetBinding(Label.TextProperty, new Binding("DisplayName"));
-                NameProduct.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
-
-                stackLayout2.Children.Add(NameProduct);
-
-
-                Label ProductUnitRate = new Label();
-                ProductUnitRate.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
-                ProductUnitRate.FontSize = 12;
-                ProductUnitRate.SetDynamicResource(Label.TextColorProperty, "DescLabelColor");
-                Span unitSpan = new Span();
-                unitSpan.SetBinding(Span.TextProperty, new Binding("DisplayProductUnit"));
-                Span qtySpan = new Span();
-                qtySpan.SetBinding(Span.TextProperty, new Binding("Qty"));
-                ProductUnitRate.FormattedText = new FormattedString { Spans = { unitSpan, new Span { Text = " X " }, qtySpan } };
-
-                stackLayout2.Children.Add(ProductUnitRate);
-
-                stackBackColor.Children.Add(stackLayout2);
-
-                
-                swipeView.Content = stackBackColor;
-
-                root.Content = swipeView;
-
-                // *** SET CELL VIEW ***
-
-                return new ViewCell
+                    DependencyService.Get<DependencyServices.Toast>().Show(AppResources.OutOfStockMessage2);
+                }
+                else
                 {
-                    View = root
-                };
+                    _ = this.DisplayToastAsync(new Xamarin.CommunityToolkit.UI.Views.Options.ToastOptions()
+                    {
+                        IsRtl = Settings.SelectLanguage == "ar",
+                        Duration = System.TimeSpan.FromSeconds(3),
+                        MessageOptions = new Xamarin.CommunityToolkit.UI.Views.Options.MessageOptions()
+                        {
+                            Message = AppResources.OutOfStockMessage2,
+                        }
+                    });
+                }
+                return;
+            }
 
-            });
+            if (product != null)
+            {
+                await Navigation.PushModalAsync(new ProductDetail(product));
+            }
+
+        }
+
+        private void OpenDetailClick(object sender, System.EventArgs e)
+        {
+            if (!(sender is StackLayout stckL))
+            {
+                return;
+            }
+            var testproduct = stckL.BindingContext as ProductListModel;
+            if (testproduct != null)
+            {
+                testproduct.VisibleItemDelete = testproduct.VisibleItemDelete == _open;
+                testproduct.Rotate = testproduct.VisibleItemDelete == _open ? 0 : 90;
+
+            }
+        }
+
+        private async void ProductDetailClick(object sender, System.EventArgs e)
+        {
+
+            if (!(sender is StackLayout stckL))
+            {
+                return;
+            }
+            var testProduct = stckL.BindingContext as ProductListModel;
+
+            if (testProduct is null)
+            {
+                return;
+            }
+            await Navigation.PushAsync(new ProductDetail(testProduct.Id));
+        }
+
+
+
+        private void NB_DeleteButtonClick(object sender, System.EventArgs e)
+        {
+            ViewModel.CancelOrder();
+        }
+
+        private void TapGestureRecognizer_Tapped(object sender, System.EventArgs e)
+        {
+            ViewModel.Order.RateP = 1;
+
+        }
+
+        private void TapGestureRecognizer_Tapped_1(object sender, System.EventArgs e)
+        {
+            ViewModel.Order.RateP = 2;
+
+        }
+
+        private void TapGestureRecognizer_Tapped_2(object sender, System.EventArgs e)
+        {
+
+        }
+
+        private async void BasePage_Appearing(object sender, System.EventArgs e)
+        {
+            await ViewModel.Load();
         }
     }
 }
