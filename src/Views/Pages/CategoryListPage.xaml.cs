@@ -9,7 +9,7 @@ namespace WelnoLin.Views.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CategoryListPage : Pages.Base.BasePage
     {
-        public new Target.Models.Category Category { get; }
+        public Target.Models.Category Category { get; }
 
         public CategoryListPage(Target.Models.Category Category)
         {
@@ -20,15 +20,15 @@ namespace WelnoLin.Views.Pages
 
         private void ProductDetailClick(object sender, EventArgs e)
         {
-            if (!(sender is CustomView.PancakeView panacakeView)) return;
-            if (!(panacakeView.BindingContext is Target.Models.Category category)) return;
-            Application.Current.MainPage.Navigation.PushAsync
-(new FullProductsListPage(new WelnoLin.Models.ApiViewModel.SearchModel()
-{
-    KeyWords = new System.Collections.Generic.List<string>(),
-        CategoryID = category.ID,
-        ProductPage = 0, ProductCount = 20,
-}, category.DisplayName, ""));
+            if (!(sender is CustomView.PancakeView pancakeView)) return;
+            if (!(pancakeView.BindingContext is Target.Models.Category category)) return;
+            Application.Current.MainPage.Navigation.PushAsync(new FullProductsListPage(new WelnoLin.Models.ApiViewModel.SearchModel()
+            {
+                KeyWords = new System.Collections.Generic.List<string>(),
+                CategoryID = category.ID,
+                ProductPage = 0,
+                ProductCount = 20,
+            }, category.DisplayName, ""));
         }
 	}
 }

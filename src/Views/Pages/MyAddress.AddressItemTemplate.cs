@@ -1,5 +1,3 @@
-#pragma warning disable 1591
-
 using WelnoLin.Languages;
 using WelnoLin.Views.CustomView;
 using Xamarin.Forms;
@@ -7,7 +5,7 @@ using Xamarin.Forms.Internals;
 
 namespace WelnoLin.Views.Pages
 {
-    public partial class MyAddress : global::WelnoLin.Views.Pages.Base.BasePage
+    public partial class MyAddress : Base.BasePage
     {
         private sealed partial class AddressItemTemplate
         {
@@ -156,5 +154,3 @@ namespace WelnoLin.Views.Pages
         }
     }
 }
-
-#pragma warning restore 1591

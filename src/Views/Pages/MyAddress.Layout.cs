@@ -83,7 +83,7 @@ namespace WelnoLin.Views.Pages
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
-            emptyImage.Source = (ImageSource)((IMarkupExtension)new EmbeddedImage { ResourceId = "WelnoLin.Images.placeorder1.png" }).ProvideValue(null);
+            emptyImage.Source = (ImageSource)new EmbeddedImage { ResourceId = "WelnoLin.Images.placeorder1.png" }.ProvideValue(null);
             emptyLayout.Children.Add(emptyImage);
 
             var emptyLabel = new Label
@@ -110,7 +110,7 @@ namespace WelnoLin.Views.Pages
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
-            errorImage.Source = (ImageSource)((IMarkupExtension)new EmbeddedImage { ResourceId = "WelnoLin.Images.Noconnectionve.png" }).ProvideValue(null);
+            errorImage.Source = (ImageSource)new EmbeddedImage { ResourceId = "WelnoLin.Images.Noconnectionve.png" }.ProvideValue(null);
             errorLayout.Children.Add(errorImage);
 
             var errorLabel = new Label

@@ -39,23 +39,23 @@ namespace WelnoLin.Views.Pages
         #region Events
         private void OpenDetailClick(object sender, EventArgs e)
         {
-            if (!(sender is StackLayout _sender))
+            if (!(sender is StackLayout stackLayout))
                 return;
 
-            if (!(_sender.BindingContext is ProductListModel _item))
+            if (!(stackLayout.BindingContext is ProductListModel productListModel))
                 return;
-            _item.VisibleItemDelete = _item.VisibleItemDelete == _open ? true : false;
-            _item.Rotate = _item.VisibleItemDelete == _open ? 0 : 90;
+            productListModel.VisibleItemDelete = productListModel.VisibleItemDelete == _open;
+            productListModel.Rotate = productListModel.VisibleItemDelete == _open ? 0 : 90;
 
         }
         private async void ProductDetailClick(object sender, EventArgs e)
         {
-            if (!(sender is StackLayout _sender))
+            if (!(sender is StackLayout stackLayout))
                 return;
 
-            if (!(_sender.BindingContext is Target.Models.Order _item))
+            if (!(stackLayout.BindingContext is Target.Models.Order order))
                 return;
-            OrderDetails = new OrderDetails(_item);
+            OrderDetails = new OrderDetails(order);
             OrderDetails.Disappearing += OrderDetails_Disappearing;
             await Navigation.PushAsync(OrderDetails);
         }

@@ -106,7 +106,7 @@ namespace WelnoLin.Views.Pages
                 Aspect = Aspect.AspectFit,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                Source = (ImageSource)((IMarkupExtension)new EmbeddedImage { ResourceId = "WelnoLin.Images.placeorder1.png" }).ProvideValue(null)
+                Source = (ImageSource)new EmbeddedImage { ResourceId = "WelnoLin.Images.placeorder1.png" }.ProvideValue(null)
             };
             emptyContent.Children.Add(emptyImage);
 
@@ -134,7 +134,7 @@ namespace WelnoLin.Views.Pages
                 Aspect = Aspect.AspectFit,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                Source = (ImageSource)((IMarkupExtension)new EmbeddedImage { ResourceId = "WelnoLin.Images.Noconnectionve.png" }).ProvideValue(null)
+                Source = (ImageSource)new EmbeddedImage { ResourceId = "WelnoLin.Images.Noconnectionve.png" }.ProvideValue(null)
             };
             errorContent.Children.Add(errorImage);
 

@@ -182,7 +182,7 @@ namespace WelnoLin.Views.Pages
 
         private static ImageSource LoadEmbeddedImage(string resourceId)
         {
-            return (ImageSource)((IMarkupExtension)new EmbeddedImage { ResourceId = resourceId }).ProvideValue(null);
+            return (ImageSource)new EmbeddedImage { ResourceId = resourceId }.ProvideValue(null);
         }
     }
 }

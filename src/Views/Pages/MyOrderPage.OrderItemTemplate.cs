@@ -52,27 +52,27 @@ namespace WelnoLin.Views.Pages
                 labelDate.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
                 grid.Children.Add(labelDate);
 
-                Label labelDate2 = new Label
+                Label labelDateValue = new Label
                 {
                     FontSize = 15,
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
                     VerticalOptions = LayoutOptions.CenterAndExpand,
                 };
-                labelDate2.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProLight");
-                labelDate2.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
-                labelDate2.SetBinding(Label.TextProperty, new Binding("Date2"));
-                grid.Children.Add(labelDate2, 1, 0);
+                labelDateValue.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProLight");
+                labelDateValue.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
+                labelDateValue.SetBinding(Label.TextProperty, new Binding("Date2"));
+                grid.Children.Add(labelDateValue, 1, 0);
 
-                Label labelNumber2 = new Label
+                Label labelNumberValue = new Label
                 {
                     FontSize = 15,
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
                     VerticalOptions = LayoutOptions.CenterAndExpand,
                 };
-                labelNumber2.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProLight");
-                labelNumber2.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
-                labelNumber2.SetBinding(Label.TextProperty, new Binding("Number"));
-                grid.Children.Add(labelNumber2, 1, 1);
+                labelNumberValue.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProLight");
+                labelNumberValue.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
+                labelNumberValue.SetBinding(Label.TextProperty, new Binding("Number"));
+                grid.Children.Add(labelNumberValue, 1, 1);
 
                 Label labelNumber = new Label
                 {
@@ -96,33 +96,33 @@ namespace WelnoLin.Views.Pages
                 labelStatus.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
                 grid.Children.Add(labelStatus, 0, 2);
 
-                Label label = new Label
+                Label labelStatusValue = new Label
                 {
                     FontSize = 15,
                     HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.CenterAndExpand
                 };
-                label.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProLight");
-                label.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
-                label.SetBinding(Label.TextProperty, new Binding("StatusText"));
-                Frame rateFrame = new Frame()
+                labelStatusValue.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProLight");
+                labelStatusValue.SetDynamicResource(Label.TextColorProperty, "WhiteDarkFontColor");
+                labelStatusValue.SetBinding(Label.TextProperty, new Binding("StatusText"));
+                Frame statusFrame = new Frame()
                 {
                     CornerRadius = 5,
                     HasShadow = Device.RuntimePlatform == Device.Android,
                     Padding = 5,
                     Margin = 0,
-                    Content = label
+                    Content = labelStatusValue
                 };
-                rateFrame.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BGColor"));
+                statusFrame.SetBinding(VisualElement.BackgroundColorProperty, new Binding("BGColor"));
 
                 StackLayout statusStack = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.Center,
                 };
-                statusStack.Children.Add(rateFrame);
+                statusStack.Children.Add(statusFrame);
                 grid.Children.Add(statusStack, 1, 2);
 
-                Label labelDateGoal = new Label
+                Label labelTotal = new Label
                 {
                     FontAttributes = FontAttributes.Bold,
                     FontSize = 22,
@@ -131,11 +131,11 @@ namespace WelnoLin.Views.Pages
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Margin = new Thickness(0, 0, 10, 0)
                 };
-                labelDateGoal.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
-                labelDateGoal.SetDynamicResource(Label.TextColorProperty, "PriceLabelColor");
-                labelDateGoal.SetBinding(Label.TextProperty, ((IMarkupExtension<BindingBase>)new PriceFormat() { Price = "Total" }).ProvideValue(null));
-                Grid.SetColumnSpan(labelDateGoal, 2);
-                grid.Children.Add(labelDateGoal, 0, 3);
+                labelTotal.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProRegular");
+                labelTotal.SetDynamicResource(Label.TextColorProperty, "PriceLabelColor");
+                labelTotal.SetBinding(Label.TextProperty, new PriceFormat() { Price = "Total" }.ProvideValue(null));
+                Grid.SetColumnSpan(labelTotal, 2);
+                grid.Children.Add(labelTotal, 0, 3);
 
                 PancakeView frameRate = new PancakeView() { 
                     VerticalOptions= LayoutOptions.FillAndExpand,

@@ -53,12 +53,12 @@ namespace WelnoLin.Views.Pages
 
         private async void ClickItem(object sender, System.EventArgs e)
         {
-            if (!(sender is StackLayout stckL))
+            if (!(sender is StackLayout stackLayout))
             {
                 return;
             }
 
-            var productCM = stckL.BindingContext as ProductCM;
+            var productCM = stackLayout.BindingContext as ProductCM;
             if (productCM == null)
             {
                 return;
@@ -96,15 +96,15 @@ namespace WelnoLin.Views.Pages
 
         private void OpenDetailClick(object sender, System.EventArgs e)
         {
-            if (!(sender is StackLayout stckL))
+            if (!(sender is StackLayout stackLayout))
             {
                 return;
             }
-            var testproduct = stckL.BindingContext as ProductListModel;
-            if (testproduct != null)
+            var productListModel = stackLayout.BindingContext as ProductListModel;
+            if (productListModel != null)
             {
-                testproduct.VisibleItemDelete = testproduct.VisibleItemDelete == _open;
-                testproduct.Rotate = testproduct.VisibleItemDelete == _open ? 0 : 90;
+                productListModel.VisibleItemDelete = productListModel.VisibleItemDelete == _open;
+                productListModel.Rotate = productListModel.VisibleItemDelete == _open ? 0 : 90;
 
             }
         }
@@ -112,17 +112,17 @@ namespace WelnoLin.Views.Pages
         private async void ProductDetailClick(object sender, System.EventArgs e)
         {
 
-            if (!(sender is StackLayout stckL))
+            if (!(sender is StackLayout stackLayout))
             {
                 return;
             }
-            var testProduct = stckL.BindingContext as ProductListModel;
+            var productListModel = stackLayout.BindingContext as ProductListModel;
 
-            if (testProduct is null)
+            if (productListModel is null)
             {
                 return;
             }
-            await Navigation.PushAsync(new ProductDetail(testProduct.Id));
+            await Navigation.PushAsync(new ProductDetail(productListModel.Id));
         }
 
 

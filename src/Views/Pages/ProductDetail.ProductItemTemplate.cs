@@ -83,7 +83,7 @@ namespace WelnoLin.Views.Pages {
 					VerticalOptions = LayoutOptions.EndAndExpand
 				};
 				priceLabel.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProBold");
-				priceLabel.SetBinding(Label.TextProperty, ((IMarkupExtension<BindingBase>)new PriceFormat { Price = "Price" }).ProvideValue(null));
+				priceLabel.SetBinding(Label.TextProperty, new PriceFormat { Price = "Price" }.ProvideValue(null));
 				priceLabel.SetDynamicResource(Label.TextColorProperty, "DarkLabelTextColor");
 				priceLayout.Children.Add(priceLabel);
 				infoLayout.Children.Add(priceLayout);

@@ -52,7 +52,7 @@ namespace WelnoLin.Views.Pages
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Opacity = 0.05,
-                Source = (ImageSource)((IMarkupExtension)new EmbeddedImage { ResourceId = "WelnoLin.Images.bg1.png" }).ProvideValue(null)
+                Source = (ImageSource)new EmbeddedImage { ResourceId = "WelnoLin.Images.bg1.png" }.ProvideValue(null)
             };
             Grid.SetRowSpan(backgroundImage, 3);
             rootGrid.Children.Add(backgroundImage);
@@ -78,7 +78,7 @@ namespace WelnoLin.Views.Pages
                 WidthRequest = 150,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                Source = (ImageSource)((IMarkupExtension)new EmbeddedImageSmartStyle { ResourceId = "WelnoLin.Images.logo1.png" }).ProvideValue(null)
+                Source = (ImageSource)new EmbeddedImageSmartStyle { ResourceId = "WelnoLin.Images.logo1.png" }.ProvideValue(null)
             };
             Grid.SetRow(logoImage, 1);
             rootGrid.Children.Add(logoImage);
