@@ -27,7 +27,7 @@ public partial class HomePage : BasePage
     {
         InitializeComponent();
 
-        CategoriesDataTemplate = CreateCategoryItemTemplate(); // moved to Views/TabbedPages/HomePage.xaml.cs
+        CategoriesDataTemplate = CreateCategoryItemTemplate();
 
         if (BindingContext is TabbedPageViewModel vm)
             _viewModel = vm.Main;
