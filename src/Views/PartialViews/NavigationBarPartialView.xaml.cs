@@ -118,15 +118,14 @@ namespace WelnoLin.Views.PartialViews
                 isModalpage = value;
             }
         }
-        public static BindableProperty BackButtonVisibleroperty = BindableProperty.Create(nameof(BackButtonVisibler), typeof(bool), typeof(NavigationBarPartialView), true, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue)
+        public static BindableProperty BackButtonVisiblerProperty = BindableProperty.Create(nameof(BackButtonVisibler), typeof(bool), typeof(NavigationBarPartialView), true, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue)
                       => ((NavigationBarPartialView)bindable).BackButtonVisibler = (bool)newValue);
-        public static readonly BindableProperty BackButtonVisiblerProperty = BackButtonVisibleroperty;
         public bool BackButtonVisibler
         {
-            get => (bool)GetValue(BackButtonVisibleroperty);
+            get => (bool)GetValue(BackButtonVisiblerProperty);
             set
             {
-                SetValue(BackButtonVisibleroperty, value);
+                SetValue(BackButtonVisiblerProperty, value);
                 BackButton.IsVisible = value;
             }
         }

@@ -29,8 +29,7 @@ namespace WelnoLin.Views.TabbedPages
         {
             InitializeComponent();
 
-            ViewModel = BasketPageViewModel.Instance =
-new BasketPageViewModel(true);
+            ViewModel = BasketPageViewModel.Instance = new BasketPageViewModel(true);
             BindingContext = ViewModel;
             CartList.ItemTemplate = new DataTemplate(LoadCartItemTemplate);
         }
@@ -42,8 +41,7 @@ new BasketPageViewModel(true);
 
         protected override void OnDisappearing()
         {
-            Preferences.Set("CartViewModel",
-  Newtonsoft.Json.JsonConvert.SerializeObject(BasketPageViewModel.Instance));
+            Preferences.Set("CartViewModel", Newtonsoft.Json.JsonConvert.SerializeObject(BasketPageViewModel.Instance));
             base.OnDisappearing();
         }
         async void AddAddressClick(object sender, EventArgs e)
@@ -52,23 +50,23 @@ new BasketPageViewModel(true);
         }
         async void ContinueClick(object sender, EventArgs e)
         {
-            if (ViewModel.ProductIsVisible == true)
+            if (ViewModel.ProductIsVisible)
             {
                 await Navigation.PushAsync(new CheckoutPage());
             }
         }
         async void ClickItem(object sender, EventArgs e)
         {
-            var grid = sender as StackLayout;
-            if (grid == null)
+            var stackLayout = sender as StackLayout;
+            if (stackLayout == null)
                 return;
-            var item = grid.BindingContext as ProductCM;
+            var item = stackLayout.BindingContext as ProductCM;
             if (item == null)
                 return;
 
-            var Produtc = await APIServices.GetProduct(item.ID);
+            var product = await APIServices.GetProduct(item.ID);
             PopupsHelper.Loading.Dismiss(null);
-            if (Produtc == null || !Produtc.isAvailable)
+            if (product == null || !product.isAvailable)
             {
                 if (Device.RuntimePlatform == "Android")
                 {
@@ -79,7 +77,7 @@ new BasketPageViewModel(true);
                 {
                     _ = this.DisplayToastAsync(new Xamarin.CommunityToolkit.UI.Views.Options.ToastOptions
                     {
-                        IsRtl = Settings.SelectLanguage == "ar" ? true : false,
+                        IsRtl = Settings.SelectLanguage == "ar",
                         Duration = TimeSpan.FromSeconds(3),
 
                         MessageOptions = new Xamarin.CommunityToolkit.UI.Views.Options.MessageOptions
@@ -94,7 +92,7 @@ new BasketPageViewModel(true);
                
             }
             else
-                await Navigation.PushModalAsync(new ProductDetail(Produtc));
+                await Navigation.PushModalAsync(new ProductDetail(product));
         }
         void MinusClick(object sender, EventArgs e)
         {
@@ -126,10 +124,10 @@ new BasketPageViewModel(true);
         }
         async void SwipeItem_Invoked(object sender, EventArgs e)
         {
-            var swip = sender as SwipeItem;
-            if (swip == null)
+            var swipeItem = sender as SwipeItem;
+            if (swipeItem == null)
                 return;
-            var item = swip.BindingContext as ProductCM;
+            var item = swipeItem.BindingContext as ProductCM;
             if (item == null)
                 return;
             ViewModel.Products.Remove(item);
@@ -137,8 +135,7 @@ new BasketPageViewModel(true);
             if (isDelete)
             {
                 ViewModel.CalculateTotal();
-                Preferences.Set("CartViewModel",
-Newtonsoft.Json.JsonConvert.SerializeObject(BasketPageViewModel.Instance));
+                Preferences.Set("CartViewModel", Newtonsoft.Json.JsonConvert.SerializeObject(BasketPageViewModel.Instance));
             }
             else
             {
@@ -280,7 +277,7 @@ Newtonsoft.Json.JsonConvert.SerializeObject(BasketPageViewModel.Instance));
                 VerticalOptions = LayoutOptions.EndAndExpand
             };
             totalLabel.SetDynamicResource(Label.FontFamilyProperty, "VerdanaProBold");
-            totalLabel.SetBinding(Label.TextProperty, ((IMarkupExtension<BindingBase>)new PriceFormat { Price = "Total" }).ProvideValue(null));
+            totalLabel.SetBinding(Label.TextProperty, new PriceFormat { Price = "Total" }.ProvideValue(null));
             totalLabel.SetDynamicResource(Label.TextColorProperty, "DarkLabelTextColor");
 
             var availableLayout = new StackLayout

@@ -51,7 +51,7 @@ namespace WelnoLin.Views.TabbedPages
 
         private void DeleteItemSwipe(object sender, SwipedEventArgs e)
         {
-            if (!((sender as PancakeView) is { } pancakeView)) return;
+            if (!(sender is PancakeView pancakeView)) return;
 
             if (!(pancakeView.BindingContext is ProductListModel product)) return;
             product.VisibleItemDelete = true;
@@ -59,7 +59,7 @@ namespace WelnoLin.Views.TabbedPages
         }
         private void UndeleteItem(object sender, SwipedEventArgs e)
         {
-            if (!((sender as PancakeView) is { } pancakeView)) return;
+            if (!(sender is PancakeView pancakeView)) return;
 
             if (!(pancakeView.BindingContext is ProductListModel product)) return;
             product.VisibleItemDelete = false;
@@ -71,11 +71,11 @@ namespace WelnoLin.Views.TabbedPages
 
         private async void ClickItem(object sender, EventArgs e)
         {
-            if (!((sender as StackLayout) is { } stack)) return;
+            if (!(sender is StackLayout stack)) return;
             if (!(stack.BindingContext is ProductCM item)) return;
             var product = await APIServices.GetProduct(item.ID);
             PopupsHelper.Loading.Dismiss(null);
-            if (product == null || product.isAvailable == false)
+            if (product == null || !product.isAvailable)
             {
                 if (Device.RuntimePlatform == Device.Android)
                 {
@@ -108,7 +108,7 @@ namespace WelnoLin.Views.TabbedPages
 
         void MinusClick(object sender, System.EventArgs e)
         {
-            if (!((sender as Image) is { } image)) return;
+            if (!(sender is Image image)) return;
             if (!(image.BindingContext is ProductCM product)) return;
             if (product.Qty > 1)
             {
@@ -119,7 +119,7 @@ namespace WelnoLin.Views.TabbedPages
         }
         void PlusClick(object sender, System.EventArgs e)
         {
-            if (!((sender as Image) is { } image)) return;
+            if (!(sender is Image image)) return;
             if (!(image.BindingContext is ProductCM product)) return;
             product.Qty++;
             ViewModel.CalculateTotal();
@@ -129,7 +129,7 @@ namespace WelnoLin.Views.TabbedPages
 
         private async void SwipeItem_Invoked(object sender, EventArgs e)
         {
-            if (!((sender as SwipeItem) is { } swipeItem)) return;
+            if (!(sender is SwipeItem swipeItem)) return;
             if (!(swipeItem.BindingContext is ProductCM product)) return;
             ViewModel.Products.Remove(product);
 

@@ -29,7 +29,7 @@ namespace WelnoLin.Views.TabbedPages
                 DependencyService.Get<IEnvironment>()?.SetStatusBarColor(Xamarin.Forms.Color.FromHex("f4f4f6"), true);
             }
             ViewModel.Load();
-            GetCountriesFromFile();
+            LoadSearchList();
         }
         #endregion
 
@@ -39,7 +39,7 @@ namespace WelnoLin.Views.TabbedPages
             while (true)
             {
                 await Task.Delay(TimeSpan.FromSeconds(20));
-                loginImage.Animate("Shake", Shake(), length: Convert.ToUInt32(500));
+                loginImage.Animate("Shake", Shake(), length: 500);
             }
         }
         #endregion

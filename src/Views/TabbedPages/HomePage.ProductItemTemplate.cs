@@ -8,7 +8,7 @@ using Xamarin.Forms.Xaml;
 
 namespace WelnoLin.Views.TabbedPages {
     public partial class HomePage : BasePage {
-        private sealed partial class ay {
+        private sealed partial class ProductItemTemplate {
             internal HomePage root;
             internal object LoadDataTemplate() {
                 var card = new PancakeView();
@@ -90,7 +90,7 @@ namespace WelnoLin.Views.TabbedPages {
                 priceLabel.VerticalOptions = LayoutOptions.EndAndExpand;
                 var priceFormat = new PriceFormat();
                 priceFormat.Price = "Price";
-                priceLabel.SetBinding(Label.TextProperty, ((IMarkupExtension<BindingBase>)priceFormat).ProvideValue(null));
+                priceLabel.SetBinding(Label.TextProperty, priceFormat.ProvideValue(null));
                 priceLabel.SetDynamicResource(Label.TextColorProperty, "DarkLabelTextColor");
                 availableRow.Children.Add(priceLabel);
                 details.Children.Add(availableRow);

@@ -40,7 +40,7 @@ namespace WelnoLin.Views.TabbedPages
             SlidersView.ItemTemplate = CreateImageItemTemplate();
             CategoriesList.ItemTemplate = CreateCategoryItemTemplate();
             BestSellerList.ItemTemplate = MyFavoritesList.ItemTemplate = PreviousViewedList.ItemTemplate =
-                new DataTemplate(() => new ay { root = this }.LoadDataTemplate());
+                new DataTemplate(() => new ProductItemTemplate { root = this }.LoadDataTemplate());
             
             APIServices.CheckUpdate();            
 
@@ -90,7 +90,7 @@ namespace WelnoLin.Views.TabbedPages
             return shakeAnimation;
         }
 
-        private void GetCountriesFromFile()
+        private void LoadSearchList()
         {
             ViewModel.SearchList = new System.Collections.ObjectModel.ObservableCollection<string>(JsonConvert.DeserializeObject<List<string>>(Preferences.Get("SearchList", JsonConvert.SerializeObject(new List<string>()))));
         }
@@ -125,7 +125,7 @@ namespace WelnoLin.Views.TabbedPages
                 {
                     this.DisplayToastAsync(new ToastOptions
                     {
-                        IsRtl = Helpers.Settings.SelectLanguage == "ar" ? true : false,
+                        IsRtl = Helpers.Settings.SelectLanguage == "ar",
                         Duration = TimeSpan.FromSeconds(3),
                         MessageOptions = new MessageOptions
                         {
@@ -154,12 +154,12 @@ namespace WelnoLin.Views.TabbedPages
             if (item is null)
                 return;
 
-            var Command = item.BindingContext as GetProduct;
-            if (Command is null)
+            var product = item.BindingContext as GetProduct;
+            if (product is null)
                 return;
-            if (Command.isAvailable == true)
+            if (product.isAvailable)
 
-                await Navigation.PushModalAsync(new ProductDetail(Command));
+                await Navigation.PushModalAsync(new ProductDetail(product));
         }
 
         async void ClickCategory(object sender, EventArgs e)
@@ -168,23 +168,23 @@ namespace WelnoLin.Views.TabbedPages
             if (item is null)
                 return;
 
-            var Command = item.BindingContext as Category;
-            if (Command is null)
+            var category = item.BindingContext as Category;
+            if (category is null)
                 return;
 
-            if (Command.Categorys.Count == 1)
+            if (category.Categorys.Count == 1)
             {
                 await Navigation.PushAsync(new FullProductsListPage(new SearchModel
                 {
-                    CategoryID = Command.Categorys[0].ID,
+                    CategoryID = category.Categorys[0].ID,
                     KeyWords = new List<string>(),
                     ProductCount = 20,
                     ProductPage = 0,
-                }, Command.DisplayName,"",Command));
+                }, category.DisplayName,"",category));
             }
             else
             {
-                await Navigation.PushAsync(new CategoryListPage(Command));
+                await Navigation.PushAsync(new CategoryListPage(category));
             }
         }
         async void VireAllTapped(object sender, EventArgs e)
@@ -234,24 +234,24 @@ namespace WelnoLin.Views.TabbedPages
             if (item is null)
                 return;
 
-            var Command = item.BindingContext as SliderModel;
-            if (Command is null)
+            var slider = item.BindingContext as SliderModel;
+            if (slider is null)
                 return;
 
-            if (Command.Product != null)
+            if (slider.Product != null)
             {
-                await Navigation.PushModalAsync(new ProductDetail(Command.Product));
+                await Navigation.PushModalAsync(new ProductDetail(slider.Product));
             }
 
-            if (Command.Category != null)
+            if (slider.Category != null)
             {
                 await Navigation.PushAsync(new FullProductsListPage(new SearchModel
                 {
-                    CategoryID = Command.Category.ID,
+                    CategoryID = slider.Category.ID,
                     KeyWords = new List<string>(),
                     ProductCount = 20,
                     ProductPage = 0,
-                }, Command.Category.DisplayName,"",Command.Category));
+                }, slider.Category.DisplayName,"",slider.Category));
             }
         }
         public void ScrollToAsync()

@@ -19,14 +19,14 @@ namespace WelnoLin.Views.TabbedPages
         {
             InitializeComponent();
             BackgroundColor = Settings.SelectedTheme == 1 ? Color.FromHex("f4f4f6"): Color.FromHex("222831");
-            FontImageSource fontIconSouce = new FontImageSource()
+            FontImageSource fontIconSource = new FontImageSource()
             {
                 Size = 50,
                 Glyph = Settings.SelectedTheme == 1 ? "\xef9e" : "\xee81"
             };
-            fontIconSouce.SetDynamicResource(FontImageSource.FontFamilyProperty, "MaterialFontFamily");
-            fontIconSouce.SetDynamicResource(FontImageSource.ColorProperty, "IconBgColor");
-            ThemImage.Source = fontIconSouce;
+            fontIconSource.SetDynamicResource(FontImageSource.FontFamilyProperty, "MaterialFontFamily");
+            fontIconSource.SetDynamicResource(FontImageSource.ColorProperty, "IconBgColor");
+            ThemImage.Source = fontIconSource;
             verlab.Text = "v" + VersionTracking.CurrentVersion;
                 BindingContext = this;
         }
@@ -37,9 +37,9 @@ namespace WelnoLin.Views.TabbedPages
         }
         private void OrderInfoClick(object sender, EventArgs e)
         {
-            if (sender is WelnoLin.Views.CustomView.PancakeView temp)
+            if (sender is WelnoLin.Views.CustomView.PancakeView pancakeView)
             {
-                switch (temp.ClassId)
+                switch (pancakeView.ClassId)
                 {
                     case "MyOder":
                         OpenPage(new Pages.MyOrderPage());
